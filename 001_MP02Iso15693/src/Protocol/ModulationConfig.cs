@@ -1,0 +1,11 @@
+namespace MP02Iso15693.Protocol
+{
+    public class ModulationConfig
+    {
+        /// <summary>
+        /// No members; present as a placeholder in the protocol namespace.
+        /// </summary>
+        public ModulationConfig() { }
+     
+    }
+}

@@ -1,0 +1,13 @@
+using Avalonia.Controls;
+
+namespace NORMEMEX
+{
+    public partial class CloView : UserControl
+    {
+
+    }
+
+    
+
+
+}

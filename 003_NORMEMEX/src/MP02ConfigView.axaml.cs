@@ -1,0 +1,32 @@
+using Avalonia.Controls;
+using Avalonia;
+using Avalonia.Markup.Xaml;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Platform.Storage;
+using NORMEMEX.Common.Managers;
+using NORMEMEX.Common.Services;
+using NORMEMEX.Common.Logging;
+using NORMEMEX.Common.Navigation;
+using NORMEMEX.Common.Utils;
+using NORMEMEX.Common.Events;
+using NORMEMEX.Common;
+using NORMEMEX.UcBoard.Parts;
+using System.Diagnostics.CodeAnalysis;
+
+namespace NORMEMEX;
+
+public partial class MP02ConfigView : UserControl
+{
+
+    /// <summary>
+    /// Parameterless constructor for the MP02 configuration screen; its only work is loading the
+    /// layout declared in the paired axaml file.
+    /// </summary>
+    public MP02ConfigView()
+    {
+        // Must run before any named control is touched, since controls declared in markup exist
+        // only after this call.
+        InitializeComponent();
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace NORMEMEX.ViewModels;
+
+public class DeviceInfoWindowViewModel:ViewModelBase
+{
+    public DeviceInfoWindowViewModel()
+    {
+    }
+}

@@ -1,0 +1,197 @@
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
+using DALI.Services.Event;
+using NORMEMEX.Common.Config;
+using NORMEMEX.Common.Devices;
+using NORMEMEX.Common.Devices.DALI;
+using NORMEMEX.Common.Utils;
+using NORMEMEX.Event;
+using NORMEMEX.Helpers;
+using NORMEMEX.Models;
+using NORMEMEX.Popups;
+using NORMEMEX.Resources.Languages;
+using NORMEMEX.Utils;
+using NORMEMEX.ViewModels.DialogViews;
+using NORMEMEX.Views;
+using NORMEMEX.Views.DALI;
+using LiveChartsCore;
+using LiveChartsCore.SkiaSharpView;
+using LiveChartsCore.SkiaSharpView.Painting;
+using MsBox.Avalonia.Enums;
+using OxyPlot;
+using OxyPlot.Series;
+using ReactiveUI;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using SkiaSharp;
+using Point = OxyPlot.Point;
+
+namespace NORMEMEX.ViewModels.IDALI;
+
+public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
+{
+    /// <summary>
+    /// Toggles the selected device's membership in group `index`. A non-numeric `index` makes
+    /// int.Parse throw.
+    /// </summary>
+    private async Task Add_Or_Remove_Group(string index)
+    {
+        // A short address of -1 means the device has no address, so nothing is sent and only the
+        // recount runs.
+        if (dyr.SelectedNode != null && dyr.SelectedNode.ShortAddress != -1)
+        {
+            byte shortAddr = (byte)dyr.SelectedNode.ShortAddress;
+            // The command byte is the base command plus the group number. For example, group 3
+            // sends AddToGroup + 3. The cast to byte wraps if the sum passes 255.
+            int commandNumber = (int)DALICommandExtendeds.AddToGroup;
+            int commandNumber1 = (int)DALICommandExtendeds.RemoveFromGroup;
+            int groupId = int.Parse(index);
+
+            // Selected is the group's current membership, so true means this call removes the
+            // device.
+            if (group.Selected)
+            {
+                // 删除该灯具分组
+                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber1 + groupId), DaliAddressType.Device);
+                // On failure the group flag and the tree are left unchanged, and the recount is
+                // skipped.
+                if (!result)
+                {
+                    await dyr.SendDataFailureAsync();
+                    return;
+                }
+
+                // This is cleared before searching for another selected group, so this group is
+                // never picked as the new selection.
+                group.Selected = false;
+                group.Update(false);
+
+                // 移除灯具Node
+                if (dyr.SelectedNode.ParentNode.GroupID != groupId)
+                {
+                    var node = dyr.DeviceNodes.First()
+                        .SubNodes.First(x => x.GroupID == groupId)
+                        .SubNodes.First(x => x.ShortAddress == shortAddr);
+
+                    dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(node);
+
+                    node = null;
+                }
+                else
+                {
+                    var anotherGroup = dyr.GroupSubpageViewModel.GroupModels.FirstOrDefault(x => x.Selected);
+
+                    // This copy is taken before the removal so it can be re-parented to the root
+                    // when no group remains.
+                    var node = (DeviceNode)dyr.SelectedNode.Clone();
+                    dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(dyr.SelectedNode);
+
+                    
+                    if (anotherGroup != null)
+                    {
+                        // Select another group 
+                        dyr.SelectedNode = dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == int.Parse(anotherGroup.Index))
+                            .SubNodes.First(x => x.ShortAddress == shortAddr);
+                    }
+                    else
+                    {
+                        // A root parent with GroupID -1 marks an ungrouped device. The add path
+                        // checks for this mark.
+                        node.ParentNode = new DeviceNode() { IsRoot = true, GroupID = -1 };
+                        dyr.DeviceNodes.First().SubNodes.Add(node);
+
+                        dyr.SelectedNode =
+                            dyr.DeviceNodes.First().SubNodes.First(x => x.ShortAddress == shortAddr);
+                    }
+                    
+                    node = null;
+
+                }
+
+                // Success is reported only after the bus command succeeded and the tree was
+                // updated.
+                await UIHelper.ShowDialogAsyncInUI("Tips", $"Remove from Group {groupId} successfully!",
+                    dyr._MainWindow);
+            }
+
+            else
+            {
+                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber + int.Parse(index)),
+                    DaliAddressType.Device);
+
+                if (!result)
+                {
+                    await dyr.SendDataFailureAsync();
+                    return;
+                }
+
+                group.Selected = true;
+                group.Update(true);
+
+                // 添加灯具Node
+                var model = dyr.DeviceNodes.First().SubNodes.FirstOrDefault(x => x.GroupID == groupId);
+
+                if (model == null)
+                {
+                    var node = new DeviceNode()
+                    {
+                        IsRoot = false,
+                        GroupID = groupId,
+                        Title = $"Group {groupId}",
+                        Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_group.png"))
+                    };
+
+                    // Each group holds its own clone, so one device can appear under several
+                    // groups at once.
+                    var child = (DeviceNode)dyr.SelectedNode.Clone();
+                    child.ParentNode = new DeviceNode() { IsRoot = false, GroupID = groupId };
+
+                    node.SubNodes.Add(child);
+                    dyr.DeviceNodes.First().SubNodes.Add(node);
+
+                    // Only an ungrouped device leaves the root. A device already in another group
+                    // keeps that node and the selection.
+                    if (dyr.SelectedNode.ParentNode.GroupID == -1)
+                    {
+                        dyr.DeviceNodes.First().SubNodes.Remove(dyr.SelectedNode);
+
+                        dyr.SelectedNode =
+                            dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
+                    }
+
+                    node = null;
+                    child = null;
+                }
+                else
+                {
+                    var node = (DeviceNode)dyr.SelectedNode.Clone();
+                    node.ParentNode = new DeviceNode() { IsRoot = false, GroupID = groupId };
+
+
+                    model.SubNodes.Add(node);
+
+                    // This branch checks IsRoot rather than GroupID -1. Ungrouped nodes set both.
+                    if (dyr.SelectedNode.ParentNode.IsRoot)
+                    {
+                        dyr.DeviceNodes.First().SubNodes.Remove(dyr.SelectedNode);
+
+                        dyr.SelectedNode =
+                            dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
+                    }
+
+                    node = null;
+                }
+
+                await UIHelper.ShowDialogAsyncInUI("Tips", $"Add to Group {groupId} successfully!",
+                    dyr._MainWindow);
+            }
+        }
+
+        // This also runs when no device is selected, but not after a failed send.
+        dyr.CalculateDeviceCount();
+    }
+}

@@ -1,0 +1,16 @@
+using Avalonia.Controls;
+using NORMEMEX.ViewModels.DMX;
+
+namespace NORMEMEX.Views.DMX;
+
+public partial class GeneralSettingSubpage : UserControl
+{
+    /// <summary>
+    /// Must run before the page is shown so its controls exist.
+    /// </summary>
+    public GeneralSettingSubpage()
+    {
+        InitializeComponent();
+
+    }
+}

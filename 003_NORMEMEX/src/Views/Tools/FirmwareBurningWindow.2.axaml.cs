@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace NORMEMEX.Views.Tools;
+
+public partial class FirmwareBurningWindow : Window
+{
+}

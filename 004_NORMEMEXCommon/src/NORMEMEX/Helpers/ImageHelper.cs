@@ -1,0 +1,9 @@
+namespace NORMEMEX.Helpers
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class ImageHelper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NORMEMEX.Common.Tracking
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class NativeTraces
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace NORMEMEX.Common.Utils
+{
+    /// <summary>
+    /// UNKNOWN is last and holds the value 6; the default value 0 is MOTOROLA, not UNKNOWN.
+    /// </summary>
+    public enum NFCManufactureType
+    {
+        MOTOROLA,
+        STM,
+        HITACHI,
+        NXP,
+        INFINEON,
+        FUDANM,
+        UNKNOWN
+    }
+}

@@ -1,0 +1,41 @@
+using HidApi;
+using MP02Iso15693;
+using System;
+using System.Linq;
+using static NORMEMEX.Common.Protocols.HIDDeviceHandler;
+
+namespace NORMEMEX.Common.Utils
+{
+    /// <summary>
+    /// NFC manufacture type refered from NFC EDT project
+    /// </summary>
+    public enum NFCManufactureType
+    {
+        UNKNOWN = 0,
+        STM,
+        INFINEON,
+        FUDANM,
+    }
+
+    public class NFCUtils
+    {
+
+        /// <summary>
+        /// Checks only the first four hex characters of the ID, ignoring case.
+        /// </summary>
+        public static NFCManufactureType getNFCTagManufactureType(string tagId)
+        {
+            //https://en.wikipedia.org/wiki/Radio-frequency_identification#ISO/IEC_15963
+             if (tagId.ToUpper().StartsWith("E002")) {
+                return NFCManufactureType.STM;
+            }
+            else if(tagId.ToUpper().StartsWith("E01D")) {
+                return NFCManufactureType.FUDANM;
+            }else if(tagId.ToUpper().StartsWith("E005")){
+                return NFCManufactureType.INFINEON;
+            }
+
+            return NFCManufactureType.UNKNOWN;
+        }
+    }
+}
