@@ -1,0 +1,15 @@
+// Stand-in: the simulated USB bus behind the HidApi stand-in.
+namespace HidApi;
+
+internal interface ISimulatedDevice
+{
+    DeviceInfo Info { get; }
+    void Attach(Device handle);
+    void Detach(Device handle);
+    void OnOutputReport(byte[] report);
+}
+
+internal static class SimulatedBus
+{
+    public static readonly List<ISimulatedDevice> Devices = new();
+}
