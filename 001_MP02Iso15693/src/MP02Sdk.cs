@@ -260,7 +260,7 @@ namespace MP02Iso15693
                         // totalLength - 1; with 3 blocks of 4 bytes a length of 13 gives 12 data
                         // bytes copied from index 5.
                         var totalLength = result.Data[3];
-                        byte actualBlockCount = result.Data[4];
+                        byte actualBlockCount = (byte)((totalLength - 1) / 4);
 
                         // Data
                         int dataLen = totalLength - 1;

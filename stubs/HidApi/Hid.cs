@@ -1,5 +1,7 @@
 // Stand-in for the HidApi.Net package (not served here): only the members NORMEMEX calls.
 // Behind it stands a simulated MP02 USB programmer (see Simulation/), not real USB.
+using HidApi.Simulation;
+
 namespace HidApi;
 
 public static class Hid
@@ -7,7 +9,7 @@ public static class Hid
     /// <summary>Lists the simulated HID devices whose ids match (0 matches any).</summary>
     public static IEnumerable<DeviceInfo> Enumerate(ushort vendorId = 0, ushort productId = 0)
         => SimulatedBus.Devices
-            .Where(d => (vendorId == 0 || d.Info.VendorId == vendorId) && (productId == 0 || d.Info.ProductId == productId))
+            .Where(d => d.Plugged && (vendorId == 0 || d.Info.VendorId == vendorId) && (productId == 0 || d.Info.ProductId == productId))
             .Select(d => d.Info)
             .ToList();
 }
@@ -30,7 +32,7 @@ public sealed class Device : IDisposable
 
     public Device(string path)
     {
-        _device = SimulatedBus.Devices.FirstOrDefault(d => d.Info.Path == path)
+        _device = SimulatedBus.Devices.FirstOrDefault(d => d.Plugged && d.Info.Path == path)
             ?? throw new HidException($"No HID device at {path}");
         _device.Attach(this);
     }
@@ -47,7 +49,7 @@ public sealed class Device : IDisposable
     /// <summary>Sends one output report; byte 0 is the report id.</summary>
     public void Write(ReadOnlySpan<byte> data)
     {
-        if (_disposed) throw new HidException("Device is closed");
+        if (_disposed || !_device.Plugged) throw new HidException("Device is closed or unplugged");
         if (data.Length > 65) throw new HidException("Output report longer than 65 bytes");
         _device.OnOutputReport(data.Slice(1).ToArray());
     }
@@ -55,7 +57,7 @@ public sealed class Device : IDisposable
     /// <summary>Next input report (without report id), or empty after the timeout.</summary>
     public ReadOnlySpan<byte> ReadTimeout(int maxLength, int milliseconds)
     {
-        if (_disposed) throw new HidException("Device is closed");
+        if (_disposed || !_device.Plugged) throw new HidException("Device is closed or unplugged");
         var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
         do
         {

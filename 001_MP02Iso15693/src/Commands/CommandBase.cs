@@ -82,8 +82,8 @@ namespace MP02Iso15693.Commands
         /// </summary>
         public static bool IsErrorResponse(byte[] response)
         {
-            // Any reply of 1 to 4 bytes passes this check and then throws when index 4 is read.
-            if (response.Length < 1) return true;
+            // A reply too short to hold the status byte counts as an error.
+            if (response.Length < 5) return true;
 
             // Byte 4 is the status byte; anything other than zero counts as an error.
             return response[4] != 0x00;
@@ -94,10 +94,10 @@ namespace MP02Iso15693.Commands
         /// </summary>
         public static ErrorCode? GetErrorCode(byte[] response)
         {
-            if (response.Length < 2) return null;
+            if (response.Length < 6) return null;
 
             if (IsErrorResponse(response))
-                return (ErrorCode)response[1];
+                return (ErrorCode)response[5];
 
             return null;
         }

@@ -65,17 +65,17 @@ namespace MP02Iso15693.Commands
                 return CommandResponse.Error(GetErrorCode(response) ?? ErrorCode.UnknownError);
             }
 
-            // The reply needs at least 6 bytes: a flags byte, a lock-status byte, then 4 data
-            // bytes.
-            if (response.Length < 6)
+            // The reply needs at least 10 bytes: the header, the status byte at 4, a lock-status
+            // byte, then 4 data bytes.
+            if (response.Length < 10)
                 return CommandResponse.Error(ErrorCode.UnknownError, "Response too short");
 
             // 解析响应数据
-            bool isLocked = (response[1] & 0x01) != 0;
-            // Bit 0 of byte 1 gives the lock state; bytes 2 to 5 are the block data.
+            bool isLocked = (response[5] & 0x01) != 0;
+            // Bit 0 of byte 5 gives the lock state; bytes 6 to 9 are the block data.
             var blockData = new byte[4];
             // The data is copied and then reversed, so reply bytes 01 02 03 04 become 04 03 02 01.
-            Array.Copy(response, 2, blockData, 0, 4);
+            Array.Copy(response, 6, blockData, 0, 4);
             
             // 数据需要反向（LSB在前）
             Array.Reverse(blockData);

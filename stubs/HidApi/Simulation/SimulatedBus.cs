@@ -1,9 +1,10 @@
 // Stand-in: the simulated USB bus behind the HidApi stand-in.
-namespace HidApi;
+namespace HidApi.Simulation;
 
 internal interface ISimulatedDevice
 {
     DeviceInfo Info { get; }
+    bool Plugged { get; }
     void Attach(Device handle);
     void Detach(Device handle);
     void OnOutputReport(byte[] report);
@@ -11,5 +12,5 @@ internal interface ISimulatedDevice
 
 internal static class SimulatedBus
 {
-    public static readonly List<ISimulatedDevice> Devices = new();
+    public static readonly List<ISimulatedDevice> Devices = new() { Mp02Simulator.Current };
 }
