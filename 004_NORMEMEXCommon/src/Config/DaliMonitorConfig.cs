@@ -1,4 +1,4 @@
-using NORMEMEX.Common.Devices.DALI.DaliFrame;
+using static NORMEMEX.Common.Devices.DALI.DaliFrame;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 

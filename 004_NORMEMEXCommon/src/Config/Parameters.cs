@@ -1,4 +1,5 @@
 using NORMEMEX.Common.Helpers;
+using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Utils;
 using System;
 using System.Collections.Generic;
@@ -56,120 +57,154 @@ namespace NORMEMEX.Common.Config
         public ParametersType ParametersObj { get; set; } = new();
 
         public ConfigType Type { get; set; } = ConfigType.NONE;
+        public bool Loaded { get; set; }
+
+        public class ConfigTypeName {
+            static public readonly string NO_PRODUCT = "none";
+            static public readonly string DMX_NAME = "dmx";
+            static public readonly string NFCA_NAME = "nfca";
+            static public readonly string NFCB_NAME = "nfcb";
+            static public readonly string DALI_NAME = "dali";
+            static public readonly string FLOORLAMP_NAME = "floorlamp";
+        }
+
         /// <summary>
-        /// Returns true only for a recognised product. On empty content it returns false, leaving
-        /// no parameters and a capacity of 64.
+        /// Turns one template param into flat write entries. A prop that has bits becomes one entry
+        /// per bit, and that prop's own value and arrayValue are then not written. Bit values go
+        /// through Convert.ToInt32, which throws OverflowException outside int range. An empty bits
+        /// list yields no entries for that prop.
         /// </summary>
-        public bool Load(string content)
+        static public List<PropJsonType> ParamItemToWriteProps(ParamItemType paramItem)
         {
-            ParametersObj.Clear();
-            if (string.IsNullOrEmpty(content))
-            {
-                return false;
-            }
+            List<PropJsonType> writeProps = new();
 
-            // The whole object is replaced, so the Clear above matters only when deserialization
-            // yields null.
-            ParametersObj = JsonSerializer.Deserialize(content, ParametersTypeContext.Default.ParametersType) ?? new ParametersType();
-
-            // 计算哪些参数有写入
-            var validParam = new List<ParamItemType>();
-            // Only properties that were actually set are kept. A parameter with no set property is
-            // dropped entirely, so it is not written into the image.
-            ParametersObj.parameters.ForEach(parameter =>
-            {
-                bool hasWrite = false;
-                var validParameter = new ParamItemType();
-                parameter.props.ForEach(prop =>
+            paramItem.props.ForEach(item => {
+                if (item.bits != null)
                 {
-                    if (prop.hasSetValue)
+                    item.bits.ForEach(bit =>
                     {
-                        validParameter.props.Add(prop);
-                        hasWrite = true;
-                    }
-                });
-                if (hasWrite)
+                        writeProps.Add(
+                                new PropJsonType()
+                                {
+                                    propName = bit.name,
+                                    bitValue = Convert.ToInt32(bit.value)
+                                });
+                    });
+                }
+                else
                 {
-                    validParameter.name = parameter.name;
-                    validParam.Add(validParameter);
+                    writeProps.Add(
+                            new PropJsonType()
+                            {
+                                propName = item.name,
+                                value = item.value,
+                                arrayValue = item.arrayValue
+                            });
                 }
             });
 
-            ParametersObj.parameters = validParam;
+            return writeProps;
+        }
 
 
-            // Product names must match exactly, including case. Any other name returns false and
-            // leaves Type as it was.
-            if (ParametersObj.product == "DMX")
+        /// <summary>
+        /// Inverse of ParamItemToWriteProps for non-bit props only: bitValue is not read, so
+        /// bit-level writes do not round-trip. The reports list is stored by reference, not copied.
+        /// </summary>
+        static public ParamItemType WritePropsToParamItem(string name,
+                                                    string alias,
+                                                    string section,
+                                                    List<PropJsonType> props,
+                                                    List<PropReportItemType> reports)
+        {
+            ParamItemType _ParamItem = new();
+
+            _ParamItem.name = name;
+            _ParamItem.alias = alias;
+            _ParamItem.section = section;
+
+            _ParamItem.props = new List<PropItemType>();
+            _ParamItem.reports = reports;
+
+            props.ForEach(it => {
+                _ParamItem.props.Add(new PropItemType() { 
+                    name = it.propName,
+                    value = it.value,
+                    arrayValue = it.arrayValue
+                });
+            });
+            return _ParamItem;
+        }
+
+
+        /// <summary>
+        /// Unlike WritePropsToParamItem, section is left at its default empty string.
+        /// </summary>
+        static public ParamItemType MappingToParamItem(string name,
+                                                    string alias,
+                                                    List<JsonDataItemType> mappingItems,
+                                                    List<PropReportItemType> reports)
+        {
+            ParamItemType _ParamItem = new();
+
+            _ParamItem.name = name;
+            _ParamItem.alias = alias;
+
+            _ParamItem.props = new List<PropItemType>();
+            _ParamItem.reports = reports;
+
+            mappingItems.ForEach(x =>
+            {
+                _ParamItem.props.Add(new PropItemType()
+                {
+                    name = x.name,
+                    value = x.value,
+                    arrayValue = x.arrayValue
+                });
+            });
+
+            return _ParamItem;
+        }
+
+
+        /// <summary>
+        /// Returns true only when the parsed type is one of the five known names. Matching is
+        /// case-sensitive. A null parse result or an unknown type leaves Loaded false and Type
+        /// unchanged from its previous value, while ParametersObj still holds the parsed object.
+        /// </summary>
+        public bool Load(string content)
+        {
+            ParametersObj = ParametersTypeJsonHelper.ParseFrom(content);
+
+            Loaded = true;
+            if (ParametersObj?.type == ConfigTypeName.DMX_NAME)
             {
                 Type = ConfigType.DMX;
-                return true;
             }
-            if (ParametersObj.product == "DALI")
-            {
-                Type = ConfigType.DALI;
-                return true;
-            }
-            if (ParametersObj.product == "NFCA")
+            else if (ParametersObj?.type == ConfigTypeName.NFCA_NAME)
             {
                 Type = ConfigType.NFCA;
-                return true;
             }
-            if (ParametersObj.product == "NFCB")
+            else if (ParametersObj?.type == ConfigTypeName.NFCB_NAME)
             {
                 Type = ConfigType.NFCB;
-                return true;
             }
-            if (ParametersObj.product == "FLOORLAMP")
+            else if (ParametersObj?.type == ConfigTypeName.FLOORLAMP_NAME)
             {
                 Type = ConfigType.FLOORLAMP;
-                return true;
             }
-            return false;
-        }
-
-    }
-
-
-    public partial class ParametersType
-    {
-        public string product { get; set; } = "DMX";
-        public int capacity { get; set; } = 64;
-        public List<ParamItemType> parameters { get; set; } = new();
-
-        /// <summary>
-        /// This resets only capacity and the list. The product keeps its current value.
-        /// </summary>
-        internal void Clear()
-        {
-            capacity = 64;
-            parameters.Clear();
+            else if (ParametersObj?.type == ConfigTypeName.DALI_NAME)
+            {
+                Type = ConfigType.DALI;
+            }
+            else
+            {
+                Loaded = false;
+            }
+            return Loaded;
         }
     }
 
-    public partial class ParamItemType
-    {
-        public string name { get; set; } = "";
-        public List<PropItemType> props { get; set; } = new();
-    }
-
-    public partial class PropItemType
-    {
-        public string name { get; set; } = "";
-        /// <summary>
-        /// 0xFF is the "not set" marker, so a plain value of 255 counts as set only when arrayValue
-        /// is also non-blank.
-        /// </summary>
-        public long value { get; set; } = 0xFF;
-        public string arrayValue { get; set; } = "";
-        public List<PropBitsItemType>? bits { get; set; } = new();
-        public bool hasSetValue => (value != 0xFF || !string.IsNullOrEmpty(arrayValue.Trim()));
-    }
-    public partial class PropBitsItemType
-    {
-        public string name { get; set; } = "";
-        public long value { get; set; } = 0;
-    }
 
     [System.Text.Json.Serialization.JsonSerializable(typeof(ParametersType))]
     public partial class ParametersTypeContext : JsonSerializerContext

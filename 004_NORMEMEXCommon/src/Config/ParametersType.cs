@@ -9,5 +9,15 @@ namespace NORMEMEX.Common.Config
         public string type { get; set; } = string.Empty;
         public int capacity { get; set; }
         public List<ParamItemType> parameters { get; set; } = new List<ParamItemType>();
+        public string product { get; set; } = "DMX";
+
+        /// <summary>
+        /// This resets only capacity and the list. The product keeps its current value.
+        /// </summary>
+        internal void Clear()
+        {
+            capacity = 64;
+            parameters.Clear();
+        }
     }
 }

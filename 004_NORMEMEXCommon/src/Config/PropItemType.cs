@@ -11,5 +11,6 @@ namespace NORMEMEX.Common.Config
         public string? arrayValue { get; set; }
 
         public List<PropBitsItemType>? bits { get; set; }
+        public bool hasSetValue => (value != 0xFF || !string.IsNullOrEmpty(arrayValue?.Trim()));
     }
 }

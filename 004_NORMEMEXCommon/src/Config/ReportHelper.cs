@@ -14,9 +14,9 @@ namespace NORMEMEX.Common.Config
         public static ReportData ParseFrom(ParametersType parameters)
         {
             ReportData report = new();
-            report.ReportDate = DateTime.UtcNow;
+            report.ReportDate = System.DateTime.UtcNow;
             report.ReportDescription = "Report Description";
-            report.ReportId = Guid.NewGuid();
+            report.ReportId = System.Guid.NewGuid();
             // A missing type becomes an empty string rather than null.
             report.ReportType = parameters.type?.ToUpper() ?? "";
             // The loop body is empty, so the returned report holds no parameter data.

@@ -189,12 +189,12 @@ public class DALIDevice : IDevice
                 var CloneBytes = (byte[])a.Clone();
                 dataList.Add(CloneBytes);
 
-                // Intermediate frames are collected until a final status arrives. Only SUCCESS,
-                // FAILURE or SUCCESS_WITH_QUERY_VALUE ends the session, and all of them mark
-                // success, FAILURE included.
-                if (StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FrameStatusCode.SUCCESS ||
-                 StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FrameStatusCode.FAILURE ||
-                 StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FrameStatusCode.SUCCESS_WITH_QUERY_VALUE)
+                // Intermediate (echo) frames are collected until a final one arrives. Only a
+                // no-answer, frame-error or answer frame ends the session, and all of them mark
+                // success, frame error included.
+                if (StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FramePayloadType.RESPONSE_BITS_NO_ANSWER ||
+                 StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FramePayloadType.RESPONSE_BITS_FRAME_ERROR ||
+                 StatusCode == (byte)NORMEMEX.Common.Devices.DALI.DaliFrame.FramePayloadType.RESPONSE_BITS_ANSWER)
                 {
                     lock (_DataPublisher)
                     {
@@ -227,7 +227,7 @@ public class DALIDevice : IDevice
         var retSend = DALI.MasterHost.NativeIMaster.SendData(this.CurrentHandlePtr, sentPackage.FullBytes.ToArray());
         // If the native send fails, the call returns at once without timeout and the subscriber
         // stays attached.
-        if (retSend != DALI.MasterHost.NativeIMaster.StatusCode.STATUS_SUCCEED)
+        if (retSend != DALI.MasterHost.NativeIMaster.StatusCode.OK)
         {
             response.timeout = false;
             response.success = false;

@@ -1,7 +1,6 @@
 using NORMEMEX.Common.Core;
 using NORMEMEX.Common.Protocols;
 using NORMEMEX.Common.Reader;
-using NORMEMEX.Common.Utilities;
 using System.Runtime.InteropServices;
 
 namespace NORMEMEX.Common.Devices
@@ -30,7 +29,7 @@ namespace NORMEMEX.Common.Devices
 			string str_devicePath = Marshal.PtrToStringAnsi(devicePath) ?? string.Empty;
 			Console.WriteLine("Event: {0}", eventCode);
 
-			if (eventCode == (int)NativeReader.DeviceEventCode.CONNECTED)
+			if (eventCode == (int)NativeReader.EventCode.DEVICE_ARRIVAL)
 			{
 				// The list is refreshed before any decision, so the first reader found becomes
 				// current only when none is open.
@@ -44,7 +43,7 @@ namespace NORMEMEX.Common.Devices
 					}
 				}
 			}
-			else if (eventCode == (int)NativeReader.DeviceEventCode.DISCONNECTED)
+			else if (eventCode == (int)NativeReader.EventCode.DEVICE_REMOVAL)
 			{
 				Instance.UpdateDevices();
 				if (Instance.IsConnected)

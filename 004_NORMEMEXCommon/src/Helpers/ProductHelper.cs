@@ -11,14 +11,13 @@ using NORMEMEX.Common;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.DMOs;
-using NORMEMEX.Common.Extensions;
 using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Products;
 using NORMEMEX.Common.Programs;
-using NORMEMEX.Common.Products.BaseProductModel;
-using NORMEMEX.Common.Products.ProductTypes;
-using NORMEMEX.Common.Products.MemoryLayoutMapping;
-using NORMEMEX.Common.Protocols.HIDCommand;
+using static NORMEMEX.Common.Products.BaseProductModel;
+using static NORMEMEX.Common.Products.ProductTypes;
+using static NORMEMEX.Common.Products.MemoryLayoutMapping;
+using static NORMEMEX.Common.Protocols.HIDCommand;
 using NORMEMEX.Common.Product;
 
 namespace NORMEMEX.Common.Helpers

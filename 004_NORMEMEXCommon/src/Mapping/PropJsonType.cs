@@ -1,4 +1,4 @@
-using NORMEMEX.Common.Protocols.HIDCommand;
+using static NORMEMEX.Common.Protocols.HIDCommand;
 
 namespace NORMEMEX.Common.Mapping
 {

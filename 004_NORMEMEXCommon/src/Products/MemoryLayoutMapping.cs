@@ -8,7 +8,7 @@ using NORMEMEX.Common.Mapping;
 namespace NORMEMEX.Common.Products
 {
     using static NORMEMEX.Common.EMF.EmfHandler;
-    using static NORMEMEX.Common.ProductTypes;
+    using static NORMEMEX.Common.Products.ProductTypes;
 
     using AddressMappingItemsObjBitsType = Mapping.AddressMappingItemsObjBitsType;
     using AddressMappingItemsObjType = Mapping.AddressMappingItemsObjType;
@@ -67,17 +67,17 @@ namespace NORMEMEX.Common.Products
         private int _DALIMBMappingIndex;
 
 
-        public AddressMappingType FLMapping = null;
+        public AddressMappingType FLMapping;
 
-        public AddressMappingType DALIMapping = null;
+        public AddressMappingType DALIMapping;
 
-        public AddressMappingType DMXMapping = null;
+        public AddressMappingType DMXMapping;
 
-        public AddressMappingType IdentMapping = null;
+        public AddressMappingType IdentMapping;
 
-        public AddressMappingType NFCBMapping = null;
+        public AddressMappingType NFCBMapping;
 
-        public AddressMappingType DALIMBMapping = null;
+        public AddressMappingType DALIMBMapping;
 
         /// <summary>
         /// Every instance type goes through the same native property lookup; only the engine

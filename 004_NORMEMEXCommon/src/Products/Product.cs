@@ -1,3 +1,5 @@
+using NORMEMEX.Common.Products.Interface;
+
 namespace NORMEMEX.Common.Products
 {
     /// <summary>

@@ -10,7 +10,8 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using BaseProductModel;
+using static NORMEMEX.Common.Products.BaseProductModel;
+using static NORMEMEX.Common.Products.ProductTypes;
 
 namespace NORMEMEX.Common.Products
 {
@@ -20,48 +21,31 @@ namespace NORMEMEX.Common.Products
     [JsonSerializable(typeof(BaseProductModel.BaseFeatureModel<NFCAExtensionsDMO>))]
     [JsonSerializable(typeof(BaseProductModel.BaseFeatureModel<NFCBExtensionsDMO>))]
     [JsonSerializable(typeof(BaseProductModel.BaseFeatureModel<FloorlampExtensionsDMO>))]
+    [SuppressMessage("AOT", "IL3050")]
     public partial class ProductFeatures : JsonSerializerContext
     {
+        public BaseFeatureModel<DALIExtensionsDMO> DALIFeatures { get; set; } = new BaseFeatureModel<DALIExtensionsDMO>();
+
+        public BaseFeatureModel<DMXExtensionsDMO> DMXFeatures { get; set; } = new BaseFeatureModel<DMXExtensionsDMO>();
+
+        public BaseFeatureModel<FloorlampExtensionsDMO> FLFeatures { get; set; } = new BaseFeatureModel<FloorlampExtensionsDMO>();
+
+        public BaseFeatureModel<NFCAExtensionsDMO> NFCAFeatures { get; set; } = new BaseFeatureModel<NFCAExtensionsDMO>();
+
+        public BaseFeatureModel<NFCBExtensionsDMO> NFCBFeatures { get; set; } = new BaseFeatureModel<NFCBExtensionsDMO>();
+
 
         /// <summary>
         /// Builds one DataModel per extension row by copying the shared columns from the products
-        /// row with the same product_id. Extension rows whose product_id has no matching product
+        /// row with the same gtin. Extension rows whose gtin has no matching product
         /// are dropped silently, so the result can be shorter than values. If several products
-        /// share a product_id, only the first in list order is used.
+        /// share a gtin, only the first in list order is used.
         /// </summary>
         private List<BaseProductModel.DataModel<T>> _Parse<T>(List<ProductsDMO> products, List<T> values)
         {
-            List<BaseProductModel.DataModel<T>> data = new List<DataModel<T>>();
-
-            values.ForEach((value) =>
-            {
-                // The cast assumes every T derives from BaseDMO; for any other T the cast yields
-                // null and the lambda throws on product_id.
-                ProductsDMO product = products.Find((x) => x.product_id == (value as BaseDMO).product_id);
-
-                if (product != null)
-                {
-                    DataModel<T> modelValue = new DataModel<T>();
-
-                    modelValue.cuid = product.cuid;
-                    modelValue.gtin = product.gtin;
-                    modelValue.product_name = product.product_name;
-                    modelValue.product_description = product.product_description;
-                    modelValue.laboratory_no = product.laboratory_no;
-                    modelValue.serial_number = product.serial_number;
-                    modelValue.birsiniti = product.birsiniti;
-                    modelValue.version = product.version;
-                    modelValue.driver_type = product.driver_type;
-                    modelValue.driver_subtype = product.driver_subtype;
-                    modelValue.is_enable = product.is_enable;
-                    modelValue.values = value;
-
-                    data.Add(modelValue);
-                }
-
-            });
-
-            return data;
+            var collector = new ProductDataCollector<T> { products = products, data = new List<DataModel<T>>() };
+            values.ForEach(collector.AddProductData);
+            return collector.data;
         }
 
         [DynamicDependency(DynamicallyAccessedMemberTypes.PublicProperties, typeof(FeatureJsonIdent))]
@@ -153,12 +137,12 @@ namespace NORMEMEX.Common.Products
             // The file holds several encrypted JSON documents; each decoded plain text is one
             // family catalogue tagged by its type field.
             byte[] bytes = System.IO.File.ReadAllBytes(path);
-            EmfJsonIdent json = EmfHandler.Decode(bytes, EmfFileKeys.GetKey(), EmfFileKeys.GetIV());
+            EmfHandler.EmfObject json = EmfHandler.Decode(bytes, EmfFileKeys.GetKey(), EmfFileKeys.GetIV());
             json.plainContents.ForEach(plainText =>
             {
                 // Only the type field is read here to pick the model to deserialize into; the same
                 // text is then parsed a second time into the full model.
-                FeatureJsonIdent? ident = JsonSerializer.Deserialize(plainText, ProductFeatures.Default.FeatureJsonIdent);
+                FeatureJsonIdent ident = JsonSerializer.Deserialize(plainText, ProductFeatures.Default.FeatureJsonIdent);
 
                 // A null ident or a type matching none of these branches skips that document
                 // without logging, and the family keeps its previous value.
@@ -216,23 +200,23 @@ namespace NORMEMEX.Common.Products
 
             // GetHashCode on an enum value returns its underlying integer, so these branches
             // compare driverType against the numeric enum values.
-            if (driverType == DriverType.FLOOR_LAMP.GetHashCode())
+            if (driverType == ProductDriverType.NFC_FLOOR_LAMP.GetHashCode())
             {
                 return FLFeatures.data.Exists((x) => x.driver_type == driverType && x.driver_subtype == driverSubType);
             }
-            else if (driverType == DriverType.DMX.GetHashCode())
+            else if (driverType == ProductDriverType.NFC_DMX.GetHashCode())
             {
                 return DMXFeatures.data.Exists((x) => x.driver_type == driverType && x.driver_subtype == driverSubType);
             }
-            else if (driverType == DriverType.DALI.GetHashCode())
+            else if (driverType == ProductDriverType.NFC_DALI.GetHashCode())
             {
                 return DALIFeatures.data.Exists((x) => x.driver_type == driverType && x.driver_subtype == driverSubType);
             }
-            else if (driverType == DriverType.NFCA.GetHashCode())
+            else if (driverType == ProductDriverType.NFC_A.GetHashCode())
             {
                 return NFCAFeatures.data.Exists((x) => x.driver_type == driverType && x.driver_subtype == driverSubType);
             }
-            else if (driverType == DriverType.NFCB.GetHashCode())
+            else if (driverType == ProductDriverType.NFC_B.GetHashCode())
             {
                 return NFCBFeatures.data.Exists((x) => x.driver_type == driverType && x.driver_subtype == driverSubType);
             }
@@ -303,6 +287,48 @@ namespace NORMEMEX.Common.Products
             }
 
             return default;
+        }
+
+        /// <summary>
+        /// Pairs feature items of one extension type with the product records that share their
+        /// trade item number, filling data with merged entries.
+        /// </summary>
+        private sealed class ProductDataCollector<T>
+        {
+            public List<ProductsDMO> products;
+
+            public List<BaseProductModel.DataModel<T>> data;
+
+            internal void AddProductData(T item)
+            {
+            	// The GTIN is read by reflection from a property named exactly "gtin"; a null
+            	// item, a missing property or a non-string value gives null here.
+            	string gtinFromT = item?.GetType().GetProperty("gtin")?.GetValue(item) as string;
+            	// Only the first product with an equal gtin is used, so duplicate records after it
+            	// are ignored.
+            	ProductsDMO product = products.Find((ProductsDMO x) => x.gtin == gtinFromT);
+            	// Items with no matching product are dropped without error, so data can end up
+            	// shorter than the item list.
+            	if (product != null)
+            	{
+            		// products and data must be set before this call, or it throws.
+            		data.Add(new BaseProductModel.DataModel<T>
+            		{
+            			gtin              = product.gtin,
+            			driver_type       = product.driver_type,
+            			driver_subtype    = product.driver_subtype,
+            			chip_model        = product.chip_model,
+            			product_model     = product.product_model,
+            			current_unit      = product.current_unit,
+            			voltage_unit      = product.voltage_unit,
+            			min_current       = product.min_current,
+            			max_current       = product.max_current,
+            			min_voltage       = product.min_voltage,
+            			max_voltage       = product.max_voltage,
+            			extensions        = item
+            		});
+            	}
+            }
         }
     }
 }

@@ -86,7 +86,7 @@ namespace NORMEMEX.Common.Programs
             }
             nint pReader = NativeReader.Init(NativeReader.HwPortType.USB_PORT);
             NativeReader.ConnectStatusCode connectRet = NativeReader.Connect(pReader, deviceID);
-            if (connectRet != NativeReader.ConnectStatusCode.SUCCESS)
+            if (connectRet != NativeReader.ConnectStatusCode.CONNECTED)
             {
                 Console.ForegroundColor = ConsoleColor.DarkRed;
                 Console.WriteLine("Connect to {0} failure!", deviceID);

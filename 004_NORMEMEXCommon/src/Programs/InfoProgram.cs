@@ -76,7 +76,7 @@ namespace NORMEMEX.Common.Programs
 
 
 			var connectRet = Connect(pReader, deviceID);
-			if (connectRet != ConnectStatusCode.OK)
+			if (connectRet != ConnectStatusCode.CONNECTED)
 			{
 				Console.ForegroundColor = ConsoleColor.DarkRed;
 				Console.WriteLine("Connect to {0} failure!", deviceID);

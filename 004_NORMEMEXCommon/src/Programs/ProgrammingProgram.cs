@@ -371,7 +371,7 @@ public class ProgrammingProgram: IProgram
 
 				#endregion
 
-				if (connectRet != ConnectStatusCode.Ok)
+				if (connectRet != ConnectStatusCode.CONNECTED)
 				{
 					this.AddLog($"[Channel A({this._TaskID.ToString().Substring(0, 8)})] Connect to {this._DeviceID} failure!");
 				
@@ -402,7 +402,7 @@ public class ProgrammingProgram: IProgram
 					AddLog($"[Channel B({this._TaskID2.ToString().Substring(0, 8)})] Write Functions: {string.Join(",", _FuncNames)}");
 				#endregion
 
-				if (connectRet != ConnectStatusCode.Ok)
+				if (connectRet != ConnectStatusCode.CONNECTED)
 				{
 					this.AddLog($"[Channel B({this._TaskID2.ToString().Substring(0, 8)})] Connect to {this._DeviceID2} failure!");
 					
@@ -1171,7 +1171,7 @@ public class ProgrammingProgram: IProgram
 		{
 			var result = new CapabilityValidationResult { IsValid = true };
 			// The block name doubles as the label at the start of every error message.
-			const string addrErr = NFCDataNames.NFC_DATA_ADDR_FUNC_DALI_ADDRESSING_NAME;
+			string addrErr = NFCDataNames.NFC_DATA_ADDR_FUNC_DALI_ADDRESSING_NAME;
 			ParamItemType? p = cfg.Params.parameters.FirstOrDefault(x =>
 				x.enabled && !IsExcludedParam(x.name) && x.name == NFCDataNames.NFC_DATA_ADDR_FUNC_DALI_ADDRESSING_NAME);
 			if (p?.props == null || p.props.Count == 0)
@@ -1653,7 +1653,7 @@ public class ProgrammingProgram: IProgram
 		private CapabilityValidationResult ValidateCorridorParameters(NFCConfig cfg)
 		{
 			var result = new CapabilityValidationResult { IsValid = true };
-			const string corrErr = NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME;
+			string corrErr = NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME;
 			ParamItemType? p = cfg.Params.parameters.FirstOrDefault(x =>
 				x.enabled && !IsExcludedParam(x.name) && x.name == NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME);
 			if (p?.props == null || p.props.Count == 0)

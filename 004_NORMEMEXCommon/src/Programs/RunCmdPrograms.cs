@@ -1,4 +1,3 @@
-using NORMEMEX.Common.Descriptions;
 using NORMEMEX.Common.Reader;
 using System;
 using System.Linq;

@@ -106,7 +106,7 @@ namespace NORMEMEX.Common.Programs
             //  if connect failure. Return.
             //
             var connectRet = NativeReader.Connect(pReader, deviceID);
-            if (connectRet != NativeReader.ConnectStatusCode.SUCCESS)
+            if (connectRet != NativeReader.ConnectStatusCode.CONNECTED)
             {
                 Console.ForegroundColor = ConsoleColor.DarkRed;
                 Console.WriteLine("Connect to {0} failure!", deviceID);

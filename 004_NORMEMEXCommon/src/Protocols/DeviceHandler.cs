@@ -64,6 +64,10 @@ namespace NORMEMEX.Common.Protocols
         public event Action<string> LogEvent;
         public event Action CheckForUpdateEvent;
         public event Action NoDevicesConnectEvent;
+        /// <summary>
+        /// Raised by a scan whose list of matching device paths differs from the previous one.
+        /// </summary>
+        public event Action DeviceChanged;
 
         private static HIDDeviceHandler _instance;
         /// <summary>
@@ -116,12 +120,17 @@ namespace NORMEMEX.Common.Protocols
             // Dropping the handle makes the next access reopen from the new list.
             CurrentDevice = null;
 
+            bool changed = !DeviceList.Select(x => x.DevicePath).SequenceEqual(devices.Select(x => x.DevicePath));
             DeviceList.Clear();
             DeviceList.AddRange([.. devices]);
 
             if (updateCheck)
             {
                 CheckForUpdateEvent?.Invoke();
+            }
+            if (changed)
+            {
+                DeviceChanged?.Invoke();
             }
         }
 

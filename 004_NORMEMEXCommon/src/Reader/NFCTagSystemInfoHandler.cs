@@ -1,6 +1,6 @@
 namespace NORMEMEX.Common.Reader
 {
-    using NativeReader;
+    using static NativeReader;
 
     using System.Text.Json;
     using System.Text.Json.Serialization;

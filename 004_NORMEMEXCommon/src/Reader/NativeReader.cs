@@ -4,8 +4,7 @@ using MP02Iso15693;
 using MP02Iso15693.Models;
 using System.Text.Json;
 using NORMEMEX.Common.Protocols.TwoWire;
-using NORMEMEX.Common.Protocols.Requests;
-using static NORMEMEX.Common.Protocols.TwoWire.TwoWireProtocol;
+using TwoWireProtocol = NORMEMEX.Common.Protocols.TwoWire.NFCProtocol;
 using static System.Collections.Specialized.BitVector32;
 
 namespace NORMEMEX.Common.Reader

@@ -7,7 +7,7 @@ using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.NFC;
 using NORMEMEX.Common.Mapping;
-using NORMEMEX.Common.Protocols.HIDCommand;
+using static NORMEMEX.Common.Protocols.HIDCommand;
 using NORMEMEX.Common.Traces;
 using NORMEMEX.Common.Utils;
 
@@ -17,7 +17,7 @@ namespace NORMEMEX.Common.Reader
     [JsonSerializable(typeof(PropInfoJsonType))]
     [JsonSerializable(typeof(List<PropInfoJsonType>))]
     [JsonSerializable(typeof(List<PropJsonType>))]
-    public partial class ReaderModule : JsonSerializerContext, NFCReader.IReader
+    public partial class ReaderModule : JsonSerializerContext, Devices.NFC.NFCReader.IReader
     {
         /// <summary>
         /// Decodes the mapping's JSON values. It returns an empty list when the JSON is null or

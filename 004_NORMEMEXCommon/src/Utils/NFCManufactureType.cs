@@ -1,7 +1,7 @@
 namespace NORMEMEX.Common.Utils
 {
     /// <summary>
-    /// UNKNOWN is last and holds the value 6; the default value 0 is MOTOROLA, not UNKNOWN.
+    /// UNKNOWN holds the value 6; the default value 0 is MOTOROLA, not UNKNOWN.
     /// </summary>
     public enum NFCManufactureType
     {
@@ -11,6 +11,7 @@ namespace NORMEMEX.Common.Utils
         NXP,
         INFINEON,
         FUDANM,
-        UNKNOWN
+        UNKNOWN,
+        NTAG
     }
 }

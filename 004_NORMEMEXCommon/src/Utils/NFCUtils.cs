@@ -6,17 +6,6 @@ using static NORMEMEX.Common.Protocols.HIDDeviceHandler;
 
 namespace NORMEMEX.Common.Utils
 {
-    /// <summary>
-    /// NFC manufacture type refered from NFC EDT project
-    /// </summary>
-    public enum NFCManufactureType
-    {
-        UNKNOWN = 0,
-        STM,
-        INFINEON,
-        FUDANM,
-    }
-
     public class NFCUtils
     {
 

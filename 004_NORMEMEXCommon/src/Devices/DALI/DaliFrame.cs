@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NORMEMEX.Common.Interface;
 using static NORMEMEX.Common.Devices.DALI.DaliFrame;
 
 namespace NORMEMEX.Common.Devices.DALI

@@ -48,7 +48,7 @@ public class Bit24InterferenceChecker : IDiagnosticChecker
             // Step 1: Get current actual level
             var levelBefore = await context.SendWithRetryAsync(
                 (byte)addr, QueryActualLevelCmd, DaliAddressType.SHORT_ADDRESS,
-                maxRetries: 3, delayMs: 100);
+                retries: 3, delayMs: 100);
 
             // Without a starting level there is nothing to compare, so the device is skipped after
             // a Critical result.
@@ -84,7 +84,7 @@ public class Bit24InterferenceChecker : IDiagnosticChecker
             // Step 5: Query actual level again
             var levelAfter = await context.SendWithRetryAsync(
                 (byte)addr, QueryActualLevelCmd, DaliAddressType.SHORT_ADDRESS,
-                maxRetries: 3, delayMs: 100);
+                retries: 3, delayMs: 100);
 
             // Silence after the frame is reported as Critical, because the device answered before
             // the frame was sent.

@@ -125,7 +125,7 @@ public class BitErrorRateChecker : IDiagnosticChecker
                     // silence counts once as an error.
                     var response = await context.SendWithRetryAsync(
                         (byte)device.ShortAddress, QueryDtr0Cmd,
-                        DaliAddressType.SHORT_ADDRESS, maxRetries: 1, delayMs: 50);
+                        DaliAddressType.SHORT_ADDRESS, retries: 1, delayMs: 50);
 
                     if (!response.HasValue)
                     {

@@ -20,7 +20,7 @@ public class BusFaultChecker : IDiagnosticChecker
     {
         context.Progress?.Report(("FR-001: Checking bus fault...", 0.05));
 
-        var addr = DaliAddress.GetDaliAddressByType(255, DaliAddressType.ALL, isSetCmd: false);
+        var addr = DaliAddress.GetDaliAddressByType(255, DaliAddressType.ALL, isDACP: false);
         var cmdData = new byte[]
         {
             (byte)addr, 0x90

@@ -46,7 +46,7 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 if (!response.HasValue || response.Value == 0xFF)
                 {
                     string desc = $"A{addr:D2}{groupStr}: No response to QUERY COLOUR STATUS";
-                    context.Logger.LogResult(desc, isProblem: true);
+                    context.Logger.LogResult(desc, isFault: true);
                     continue;
                 }
 
@@ -65,7 +65,7 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 if (activeCount > 1)
                 {
                     string desc = $"A{addr:D2}{groupStr}: Multiple colour types active simultaneously (bits=0x{activeBits:X1})";
-                    context.Logger.LogResult(desc, isProblem: true);
+                    context.Logger.LogResult(desc, isFault: true);
                     results.Add(new DiagnosticResult
                     {
                         CheckerName = Name,
@@ -83,7 +83,7 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 if ((status & 0x01) != 0)
                 {
                     string desc = $"A{addr:D2}{groupStr}: xy-coordinate colour point out of range";
-                    context.Logger.LogResult(desc, isProblem: true);
+                    context.Logger.LogResult(desc, isFault: true);
                     results.Add(new DiagnosticResult
                     {
                         CheckerName = Name,
@@ -101,7 +101,7 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 if ((status & 0x02) != 0)
                 {
                     string desc = $"A{addr:D2}{groupStr}: Colour temperature TC out of range";
-                    context.Logger.LogResult(desc, isProblem: true);
+                    context.Logger.LogResult(desc, isFault: true);
                     results.Add(new DiagnosticResult
                     {
                         CheckerName = Name,
@@ -130,7 +130,7 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                     if (!calibrationRunning && !calibrationSuccessful)
                     {
                         string desc = $"A{addr:D2}{groupStr}: Auto calibration never successful (successful=0, running=0)";
-                        context.Logger.LogResult(desc, isProblem: true);
+                        context.Logger.LogResult(desc, isFault: true);
                         results.Add(new DiagnosticResult
                         {
                             CheckerName = Name,

@@ -1,5 +1,4 @@
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.Diagnostic.DeviceIO;
 using NORMEMEX.Common.Diagnostic.Models;
 
 namespace NORMEMEX.Common.Diagnostic.Checkers;
@@ -117,8 +116,8 @@ public class StatusChecker : IDiagnosticChecker
     };
 
     /// <summary>
-    /// Reads Memory Bank 205 to refine the description. A failed or invalid read still returns an
-    /// Error result, built with mb205Valid false and an empty fault list.
+    /// Reads Memory Bank 205 to refine the description. A failed or invalid read still returns a
+    /// Critical result, built with mb205Valid false and an empty fault list.
     /// </summary>
     private async Task<DiagnosticResult> MakeControlGearFailureResultAsync(
         DaliDeviceSnapshot device, byte status,
@@ -196,7 +195,7 @@ public class StatusChecker : IDiagnosticChecker
     }
 
     /// <summary>
-    /// Control gear and lamp failures are Errors and everything else is a Warning. All results from
+    /// Control gear and lamp failures are Critical and everything else is a Warning. All results from
     /// here share the DeviceInternalFault code, and the status is shown as two hex digits, e.g.
     /// 0x0B.
     /// </summary>
@@ -205,7 +204,7 @@ public class StatusChecker : IDiagnosticChecker
     {
         Severity severity = flag switch
         {
-            nameof(StatusFlags.controlGearFailure) or nameof(StatusFlags.lampFailure) => Severity.Error,
+            nameof(StatusFlags.controlGearFailure) or nameof(StatusFlags.lampFailure) => Severity.Critical,
             _ => Severity.Warning
         };
         return new DiagnosticResult

@@ -14,6 +14,7 @@ namespace NORMEMEX.Common.Diagnostic.Models
         DeviceNotSupported,  // 设备不支持修改的参数
         DeviceInternalFault, // 过温、开路、短路
         CommunicationError,  // 主站写后读回失败
-        BusFault             // 总线电压异常
+        BusFault,            // 总线电压异常
+        DataCorrupted        // reply bits corrupted (bit error rate)
     }
 }

@@ -305,7 +305,7 @@ namespace NORMEMEX.Common.Diagnostic.Report
             foreach (var log in report.Logs)
             {
                 // Any direction other than TX is printed as RX.
-                var direction = log.Direction == NORMEMEX.Common.Diagnostic.Models.DaliDirection.TX ? "TX" : "RX";
+                var direction = log.Direction == NORMEMEX.Common.Diagnostic.Models.DaliLogDirection.Tx ? "TX" : "RX";
                 var hexStr = log.HexString;
                 var timestamp = log.Timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff");
 

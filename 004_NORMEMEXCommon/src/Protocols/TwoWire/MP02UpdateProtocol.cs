@@ -1,4 +1,3 @@
-using NORMEMEX.Common.Devices.MP02Ev;
 using NORMEMEX.Common.Utils;
 using System;
 using System.IO;
@@ -16,6 +15,20 @@ namespace NORMEMEX.Common.Protocols.TwoWire
     /// </summary>
     public class MP02UpdateProtocol : IProtocol
     {
+        /// <summary>
+        /// Request op codes; replies use op + 1 (PING 0x12, INIT 0x14) or the signal 0x1A.
+        /// </summary>
+        public enum OpCode : byte
+        {
+            PING = 0x11,
+            INIT = 0x13,
+            VENDOR_FW_INIT = ProtocolNFCConst.VendorFwUpdateInit,
+            VENDOR_FW_CONFIRM = ProtocolNFCConst.VendorFwUpdateCommit,
+            VENDOR_FW_BLOCK_START_FLAG = ProtocolNFCConst.VendorFwBlockStart,
+            VENDOR_FW_BLOCK_UPLOAD = ProtocolNFCConst.VendorFwBlockPush,
+            VENDOR_FW_FRAGMENT_UPLOAD = ProtocolNFCConst.VendorFwFragment,
+        }
+
         public event Action<string> LogEvent;
 
         private static MP02UpdateProtocol _instance;
@@ -140,6 +153,20 @@ namespace NORMEMEX.Common.Protocols.TwoWire
         // Updater parameters
         public void VendorFwUpdateCommit(byte major, byte minor, ushort totalBlocks, byte[] firmwareData, Action<bool> onComplete)
         {
+            VendorFwUpdateCommit(major, minor, totalBlocks, firmwareData, Array.Empty<byte>(), onComplete);
+        }
+
+        /// <summary>
+        /// A two-wire driver update also names the target device type and subtype; they follow
+        /// the image CRC32 in the parameters.
+        /// </summary>
+        public void VendorFwUpdateCommit(byte major, byte minor, ushort totalBlocks, byte[] firmwareData, byte type, byte subtype, Action<bool> onComplete)
+        {
+            VendorFwUpdateCommit(major, minor, totalBlocks, firmwareData, new[] { type, subtype }, onComplete);
+        }
+
+        private void VendorFwUpdateCommit(byte major, byte minor, ushort totalBlocks, byte[] firmwareData, byte[] target, Action<bool> onComplete)
+        {
             byte[] blockCountBytes = BitConverter.GetBytes(totalBlocks).ToArray();
             int totalLength = firmwareData.Length;
             byte[] totalLengthBytes = BitConverter.GetBytes(totalLength).ToArray();
@@ -155,17 +182,17 @@ namespace NORMEMEX.Common.Protocols.TwoWire
 
             // Pseudo header 15, 0, opcode, then major, minor, block count (2), total length (4),
             // image CRC32 (4); the sent parameters repeat those 12 bytes plus the 8-bit check.
-            byte[] preCrcData = { 15, 0, (byte)OpCode.VENDOR_FW_CONFIRM, major, minor, blockCountBytes[0], blockCountBytes[1],
+            byte[] preCrcData = new byte[] { (byte)(15 + target.Length), 0, (byte)OpCode.VENDOR_FW_CONFIRM, major, minor, blockCountBytes[0], blockCountBytes[1],
                                   totalLengthBytes[0], totalLengthBytes[1], totalLengthBytes[2], totalLengthBytes[3],
-                                  crcBytes[0], crcBytes[1], crcBytes[2], crcBytes[3]  };
+                                  crcBytes[0], crcBytes[1], crcBytes[2], crcBytes[3]  }.Concat(target).ToArray();
 
             byte preCrc = CRCUtil.GetCrc32Low8(0, preCrcData, 0, preCrcData.Length);
 
             int len = firmwareData.Length;
 
-            byte[] pars = { major, minor, blockCountBytes[0], blockCountBytes[1],
+            byte[] pars = new byte[] { major, minor, blockCountBytes[0], blockCountBytes[1],
                             totalLengthBytes[0], totalLengthBytes[1], totalLengthBytes[2], totalLengthBytes[3],
-                            crcBytes[0],crcBytes[1], crcBytes[2], crcBytes[3], preCrc };
+                            crcBytes[0],crcBytes[1], crcBytes[2], crcBytes[3] }.Concat(target).Append(preCrc).ToArray();
 
             Frame frame = new Frame { Flags = 0, OpCode = (byte)OpCode.VENDOR_FW_CONFIRM, Parameter = pars };
             byte[] packet = BuildPacket(frame);
@@ -237,7 +264,7 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             }, 200, false);
         }
 
-        public async Task<bool> VendorFwFragment(byte[] fragmentData, CancellationToken ct)
+        public async Task<bool> VendorFwFragment(byte[] fragmentData, CancellationToken ct = default)
         {
             // Check fragment Length.
             if (fragmentData.Length > 48)
