@@ -180,8 +180,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             }
             byte[] crcBytes = BitConverter.GetBytes(crc32);
 
-            // Pseudo header 15, 0, opcode, then major, minor, block count (2), total length (4),
-            // image CRC32 (4); the sent parameters repeat those 12 bytes plus the 8-bit check.
+            // Pseudo header 15 (+ target length), 0, opcode, then major, minor, block count (2),
+            // total length (4), image CRC32 (4) and the target bytes if any; the sent parameters
+            // repeat those bytes plus the 8-bit check.
             byte[] preCrcData = new byte[] { (byte)(15 + target.Length), 0, (byte)OpCode.VENDOR_FW_CONFIRM, major, minor, blockCountBytes[0], blockCountBytes[1],
                                   totalLengthBytes[0], totalLengthBytes[1], totalLengthBytes[2], totalLengthBytes[3],
                                   crcBytes[0], crcBytes[1], crcBytes[2], crcBytes[3]  }.Concat(target).ToArray();
