@@ -14,12 +14,10 @@ using Avalonia.Markup.Xaml;
 using NORMEMEX.Common.Core;
 using NORMEMEX.ViewModels;
 using NORMEMEX.Views;
-using Svg.Controls.Skia;
 using MsBox.Avalonia;
 using MsBox.Avalonia.Enums;
 
 using NORMEMEX.Common.Devices;
-using L10N = NORMEMEX.Localization.Strings;
 using NORMEMEX.Configs;
 using NORMEMEX.Settings;
 
@@ -36,7 +34,6 @@ using System.Windows;
 using NORMEMEX.Common.Programs;
 using NORMEMEX.Views.IDALI;
 using NORMEMEX.Helpers;
-using NORMEMEX.Services;
 using NORMEMEX.Views.Popup;
 using Avalonia.Markup.Xaml.Styling;
 

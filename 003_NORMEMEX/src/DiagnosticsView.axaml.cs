@@ -1,6 +1,4 @@
 using Avalonia.Controls;
-using NORMEMEX.SpcControls;
-using NORMEMEX.ViewModels.CloseControl;
 using NORMEMEX.ViewModels.TwoWire;
 using Microsoft.Extensions.DependencyInjection;
 using SkiaSharp;

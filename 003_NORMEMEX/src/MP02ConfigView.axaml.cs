@@ -3,14 +3,8 @@ using Avalonia;
 using Avalonia.Markup.Xaml;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Platform.Storage;
-using NORMEMEX.Common.Managers;
-using NORMEMEX.Common.Services;
-using NORMEMEX.Common.Logging;
-using NORMEMEX.Common.Navigation;
 using NORMEMEX.Common.Utils;
-using NORMEMEX.Common.Events;
 using NORMEMEX.Common;
-using NORMEMEX.UcBoard.Parts;
 using System.Diagnostics.CodeAnalysis;
 
 namespace NORMEMEX;

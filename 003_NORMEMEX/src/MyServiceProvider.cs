@@ -43,7 +43,7 @@ namespace NORMEMEX
     [Singleton<FailureCountViewModel>]
     [Singleton<DiagnosticsViewModel>]
     [Singleton<LampOnTimeViewModel>]
-    [Singleton<DirtyBytes>]
+    [Singleton<NORMEMEX.ViewModels.TwoWire.DirtyBytes>]
 
 
     public partial class MyServiceProvider

@@ -8,7 +8,6 @@ using NORMEMEX.Configs;
 using NORMEMEX.Common.Protocols;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Helpers;
-using NORMEMEX.Hosts;
 using MsBox.Avalonia;
 using MsBox.Avalonia.Enums;
 using ReactiveUI;

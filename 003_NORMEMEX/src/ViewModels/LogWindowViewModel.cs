@@ -2,8 +2,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Design.Serialization;
 using Avalonia.Controls;
 using NORMEMEX.Common.Protocols;
-using NORMEMEX.Common.Protocols.ISO15693;
-using NORMEMEX.Common.Protocols.ISO15693.Commands;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Settings;
 using DynamicData;

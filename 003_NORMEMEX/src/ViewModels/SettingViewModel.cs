@@ -17,7 +17,6 @@ using NORMEMEX.Helpers;
 using NORMEMEX.Settings;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Common.Devices;
-using NORMEMEX.CustomContainers;
 using Avalonia.Media.Imaging;
 using NORMEMEX.ViewModels.Settings;
 

@@ -6,18 +6,10 @@ using Avalonia.Markup.Xaml;
 
 namespace NORMEMEX.Views;
 
-public class StartupTipsControlView : UserControl
+public partial class StartupTipsControlView : UserControl
 {
     public StartupTipsControlView()
     {
         InitializeComponent();
-    }
-
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.5.0"), ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml) {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

@@ -11,23 +11,16 @@ using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Products;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Programs;
-using NORMEMEX.Common.Profiles.Controls;
-using NORMEMEX.Common.Profiles.LogicMappings;
-using NORMEMEX.Common.Products.BaseProductModel;
+using static NORMEMEX.Common.Products.BaseProductModel;
 using NORMEMEX.Common.DMOs;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Common.Utils;
-using NORMEMEX.Services.Interfaces;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Interfaces;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
-using TreeDataGridItemModel = NORMEMEX.ViewModels.Controls.Models.TreeDataGridItemModel;
 using NORMEMEX.Common.Helpers;
-using NORMEMEX.ViewModels.Models;
-using NORMEMEX.Exceptions;
-using NORMEMEX.Common.Models;
 using DynamicData.Binding;
 
 namespace NORMEMEX.ViewModels.Controls;
@@ -44,7 +37,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
     private ParametersType? _parametersType;
 
     private ReaderModule _ReaderModule;
-    private Settings.GlobalSetting _GlobalSetting;
+    private NORMEMEX.Settings.GlobalSetting _GlobalSetting;
     private MemoryLayoutMapping _ProductMappings;
     private ProductFeatures _ProductFeatures;
 
@@ -393,7 +386,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
     /// 7000 K. Every CCT bound goes through a mirek round trip, so it equals a value the device can
     /// actually store.
     /// </summary>
-    public DMXControlViewModel(ProgramInitializer initializer, ReaderModule module, Settings.GlobalSetting setting)
+    public DMXControlViewModel(ProgramInitializer initializer, ReaderModule module, NORMEMEX.Settings.GlobalSetting setting)
     {
         this.ProductInfoSubpageViewModel = new Configs.ProductInfoSubpageViewModel(initializer);
         _ReaderModule = module;

@@ -16,7 +16,6 @@ using NORMEMEX.ViewModels.Interfaces;
 using NORMEMEX.ViewModels.Controls.Configs;
 using static NORMEMEX.Common.Constants.SectionNames;
 using static NORMEMEX.Common.Constants.NFCDataNames;
-using static NORMEMEX.Common.Programs.CommandsDefinition;
 using Avalonia.Threading;
 
 namespace NORMEMEX.ViewModels.Controls
@@ -608,7 +607,7 @@ namespace NORMEMEX.ViewModels.Controls
             NewProduct = new Product();
         }
 
-        public Common.Product.BasicInfo GetBasicInfo()
+        public NORMEMEX.Common.Product.BasicInfo GetBasicInfo()
         {
             return ProductInfoSubpageViewModel.GetBasicInfo();
         }

@@ -3,12 +3,10 @@ using NORMEMEX.Common;
 using NORMEMEX.Common.Products;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Programs;
-using NORMEMEX.Common.Comm.Protocol;
 using static NORMEMEX.Common.Products.BaseProductModel;
 using NORMEMEX.Common.DMOs;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Controls.Models;
-using NORMEMEX.Common.Products.Helpers;
 using NORMEMEX.ViewModels.Interfaces;
 using NORMEMEX.Settings;
 using ReactiveUI;
@@ -18,12 +16,9 @@ using System.Collections.Generic;
 using NORMEMEX.Common.Mapping;
 using System.Reactive.Linq;
 using NORMEMEX.Common.Constants;
-using NORMEMEX.Common.Comm.Usb.Handler;
-using NORMEMEX.Common.Mapping.Helpers;
 using NORMEMEX.Common.Config;
 using static NORMEMEX.Common.Config.Parameters;
 using NORMEMEX.Common.Reader;
-using NORMEMEX.Common.Proxies;
 using NORMEMEX.Common.Helpers;
 
 namespace NORMEMEX.ViewModels.Controls

@@ -1,5 +1,4 @@
 using NORMEMEX.Common;
-using NORMEMEX.Common.Base;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Mapping;
@@ -20,6 +19,13 @@ namespace NORMEMEX.ViewModels.FloorLamp
         /// MapAddress.
         /// </summary>
         public FunctionNames FunctionName => FunctionNames.ALS;
+
+        public byte? Bit => 0;
+
+        public string CheckAfterCompleting()
+        {
+            return string.Empty;
+        }
 
         public string MapAddress { get; set; }
 

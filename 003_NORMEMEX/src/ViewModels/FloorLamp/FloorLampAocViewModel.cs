@@ -2,7 +2,6 @@ using ReactiveUI.Fody.Helpers;
 using ReactiveUI;
 using System.Collections.Generic;
 using NORMEMEX.Interfaces;
-using NORMEMEX.Common.Base;
 using NORMEMEX.Common.Products;
 using NORMEMEX.Common.Reader;
 using DynamicData;

@@ -20,6 +20,13 @@ namespace NORMEMEX.ViewModels.FloorLamp
     public partial class FloorLampPIRSensorViewModel : ViewModelBase, IFunction
     {
         public FunctionNames FunctionName => FunctionNames.PIRSensor;
+
+        public byte? Bit => 0;
+
+        public string CheckAfterCompleting()
+        {
+            return string.Empty;
+        }
         public string MapAddress { get; set; }
 
         [Reactive]

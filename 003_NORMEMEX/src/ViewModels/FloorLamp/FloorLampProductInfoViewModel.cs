@@ -26,6 +26,11 @@ namespace NORMEMEX.ViewModels.FloorLamp
         public bool IsSupport { get; set; } = true;
         public byte? Bit => 0x00;
 
+        public string CheckAfterCompleting()
+        {
+            return string.Empty;
+        }
+
         [Reactive]
         /// <summary>
         /// Gets or sets the device family identifier.

@@ -21,6 +21,13 @@ namespace NORMEMEX.ViewModels.FloorLamp
         /// </summary>
         public FunctionNames FunctionName => FunctionNames.Swarm;
 
+        public byte? Bit => 0;
+
+        public string CheckAfterCompleting()
+        {
+            return string.Empty;
+        }
+
         /// <summary>
         /// Map key used for both the read and the write, so both go to the same NFC memory area.
         /// </summary>

@@ -1,4 +1,3 @@
-using NORMEMEX.Common.Commands;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.ViewModels.Controls.Models;

@@ -6,7 +6,6 @@ using Avalonia.Logging;
 using Avalonia.Media.Imaging;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Settings;
-using NORMEMEX.Utils;
 using DynamicData;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

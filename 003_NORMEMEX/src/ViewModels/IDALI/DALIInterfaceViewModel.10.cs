@@ -1,5 +1,4 @@
 using Avalonia.Threading;
-using CmdHelper;
 using LiveChartsCore;
 using LiveChartsCore.Defaults;
 using LiveChartsCore.Kernel;
@@ -13,19 +12,10 @@ using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.DMOs;
-using NORMEMEX.Common.Physical;
 using NORMEMEX.Common.Product.Items;
-using NORMEMEX.Command;
 using NORMEMEX.Helpers;
-using NORMEMEX.Models;
-using NORMEMEX.Services;
-using NORMEMEX.Services.Pages;
-using NORMEMEX.Services.Pages.IDALI;
 using NORMEMEX.ViewModels.Controls;
-using NORMEMEX.ViewModels.Controls.DataGrid;
 using NORMEMEX.ViewModels.Controls.Models;
-using NORMEMEX.ViewModels.Controls.Views;
-using NORMEMEX.ViewModels.Extentions;
 using NORMEMEX.Views.Controls;
 using NORMEMEX.Views.IDALI;
 using System;
@@ -151,7 +141,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     /// Builds the export item list by probing the device over the bus, shows the selection dialog,
     /// then runs the export. Nothing is exported if the dialog returns false.
     /// </summary>
-    private async Task ExportCommand()
+    private async Task ExportCommandAsync()
     {
         var vm = new DALIExportConfigWindowViewModel();
 

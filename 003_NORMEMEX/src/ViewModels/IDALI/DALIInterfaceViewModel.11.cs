@@ -3,12 +3,7 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.Models;
-using NORMEMEX.Dialogs;
 using NORMEMEX.Helpers;
-using NORMEMEX.Mathematics;
-using NORMEMEX.Models.Configs;
-using NORMEMEX.Services.Communication;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.IDALI;
 using LiveChartsCore;
@@ -32,8 +27,6 @@ using System.Linq;
 using System.Reactive;
 using System.Text.Json;
 using System.Threading.Tasks;
-using Untils;
-using ApplicationContext = NORMEMEX.Common.Models.ApplicationContext;
 using Convert = System.Convert;
 
 namespace NORMEMEX.ViewModels.IDALI

@@ -1,21 +1,13 @@
 using Avalonia.Controls;
 using Avalonia.Threading;
 using NORMEMEX.Common;
-using NORMEMEX.Common.CAN;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
-using NORMEMEX.Common.DbModels;
-using NORMEMEX.Common.DbModels.DALIBluePrint;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.Helper;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Utils;
-using NORMEMEX.Core;
-using NORMEMEX.Core.DALIBluePrint;
 using NORMEMEX.Helpers;
-using NORMEMEX.Services;
-using NORMEMEX.Services.Skins;
 using NORMEMEX.ViewModels.Common;
 using NORMEMEX.ViewModels.Controls.Configs;
 using DynamicData;
@@ -33,9 +25,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
-using static NORMEMEX.Common.CAN.Helper;
 using static NORMEMEX.Common.Config.ParamItemType;
-using static NORMEMEX.Common.Constants.Timeout;
 
 namespace NORMEMEX.ViewModels.IDALI
 {

@@ -3,7 +3,6 @@ using NORMEMEX.Common;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.Log;
 using NORMEMEX.Helpers;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Controls.Models;

@@ -14,7 +14,6 @@ using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Products;
-using NORMEMEX.Errors;
 using NORMEMEX.Helpers;
 using NORMEMEX.Views;
 using NORMEMEX.Views.Configs;
@@ -27,7 +26,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.Models.TreeDataGrid;
 using Avalonia.Controls.Primitives;
 using Avalonia.Media;
-using NORMEMEX.Common.CodeIt;
 using ReactiveUI;
 using FileMode = System.IO.FileMode;
 using Path = System.IO.Path;
@@ -344,6 +342,35 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         DALIQuickTestSubpageViewModel.SetWindow(_MainWindow);
         SceneSubpageViewModel.SetWindow(_MainWindow);
         DALICommandsViewModel.SetWindow(_MainWindow);
+    }
+
+    /// <summary>
+    /// The tab contract (IInterfaceView): read, save and write act on the function tab shown.
+    /// </summary>
+    public Task OnWrite() => OnWrite(null);
+
+    public void OnRead() => OnReadFunctionAsync((DALIFunctionIndexEnums)FunctionTabIndex);
+
+    public void OnSave() => OnSaveFunctionAsycn((DALIFunctionIndexEnums)FunctionTabIndex);
+
+    /// <summary>
+    /// The DALI tab loads no configuration file.
+    /// </summary>
+    public void OnLoad()
+    {
+        throw new NotSupportedException();
+    }
+
+    public NORMEMEX.Common.Product.BasicInfo GetBasicInfo()
+    {
+        return new NORMEMEX.Common.Product.BasicInfo
+        {
+            ProductModel = DALIBasicInfoSubpageViewModel.ModelName,
+            FirmwareVersion = DALIBasicInfoSubpageViewModel.FirmwareVersion,
+            DeviceTypeName = DALIBasicInfoSubpageViewModel.DeviceType,
+            MinCurrent = DALIBasicInfoSubpageViewModel.MinCurrent,
+            MaxCurrent = DALIBasicInfoSubpageViewModel.MaxCurrent
+        };
     }
 
     public void SetAddressingWindow(Window hostWnd)

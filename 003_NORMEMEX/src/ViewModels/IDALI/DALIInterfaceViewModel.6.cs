@@ -1,19 +1,11 @@
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
-using DALI.Services.Event;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Utils;
-using NORMEMEX.Event;
 using NORMEMEX.Helpers;
-using NORMEMEX.Models;
-using NORMEMEX.Popups;
-using NORMEMEX.Resources.Languages;
-using NORMEMEX.Utils;
-using NORMEMEX.ViewModels.DialogViews;
 using NORMEMEX.Views;
-using NORMEMEX.Views.DALI;
 using LiveChartsCore;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Painting;
@@ -28,7 +20,6 @@ using System.Reactive.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using SkiaSharp;
-using Point = OxyPlot.Point;
 
 namespace NORMEMEX.ViewModels.IDALI;
 

@@ -6,6 +6,7 @@ using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Products.Interface;
 using NORMEMEX.Common.Product.Items;
 using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Utils;

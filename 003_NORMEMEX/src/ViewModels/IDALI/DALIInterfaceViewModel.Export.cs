@@ -5,7 +5,7 @@ using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Mapping;
-using NORMEMEX.Common.Products.MemoryLayoutMapping;
+using static NORMEMEX.Common.Products.MemoryLayoutMapping;
 using NORMEMEX.Common.Utils;
 using DynamicData;
 using static NORMEMEX.Common.Utils.ColorUtil;

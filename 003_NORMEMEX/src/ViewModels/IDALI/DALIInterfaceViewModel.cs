@@ -10,17 +10,10 @@ using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Products;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Helpers;
-using NORMEMEX.Models;
-using NORMEMEX.Services;
 using NORMEMEX.Settings;
-using NORMEMEX.Themes.Controls;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Controls.Models;
-using NORMEMEX.ViewModels.Controls.Windows.Import;
 using NORMEMEX.Views;
-using NORMEMEX.Views.Controls.Tips;
-using NORMEMEX.Views.Controls.Windows.Common;
-using NORMEMEX.Views.Controls.Windows.DALIBus;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System;
@@ -31,7 +24,6 @@ using System.Runtime.CompilerServices;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading.Tasks;
-using CommoditizationWarehouse;
 using static NORMEMEX.Common.Product.ProductDALIGears;
 using Productmodels = NORMEMEX.Common.Product.ProductDALIGears;
 
@@ -67,7 +59,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
         #endregion public(公开变量)
         #region Observable (计划任务)
-        public Common.Core.Subscriber<int> DeviceStateSubscriber;
+        public NORMEMEX.Common.Core.Subscriber<int> DeviceStateSubscriber;
         #endregion Observable (计划任务)
         //ReactiveUI模式
         #region 子界面

@@ -3,14 +3,9 @@ using Avalonia.Controls;
 using Avalonia.Threading;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.DIDataModel;
 using NORMEMEX.Common.Utils;
-using NORMEMEX.Core;
-using NORMEMEX.Utils;
 using NORMEMEX.ViewModels.Common;
 using NORMEMEX.ViewModels.Controls.Models;
-using NORMEMEX.ViewModels.Controls.WindowParams;
-using NORMEMEX.Views.AppWin;
 using NORMEMEX.Views.IDALI;
 using DynamicData;
 using MsBox.Avalonia;
@@ -26,7 +21,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using static NORMEMEX.Common.Devices.DALI.DaliCommand;
-using static NORMEMEX.Common.Devices.DALI.DaliGreenPower;
 
 namespace NORMEMEX.ViewModels.IDALI
 {

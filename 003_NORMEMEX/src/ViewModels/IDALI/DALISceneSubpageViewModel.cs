@@ -1,8 +1,6 @@
 using Avalonia.Controls;
 using NORMEMEX.Common.Config;
-using NORMEMEX.Common.Debugger;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Common.Devices.xBLEDevice;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Views.IDALI;
 using Microsoft.Extensions.Configuration;

@@ -2,7 +2,6 @@ using Avalonia.Controls;
 using Avalonia.Platform.Storage;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
-using NORMEMEX.Definitions;
 using NORMEMEX.Helpers;
 using NORMEMEX.Views.IDALI;
 using MsBox.Avalonia.Enums;

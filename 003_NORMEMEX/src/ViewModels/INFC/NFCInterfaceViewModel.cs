@@ -5,11 +5,10 @@ using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Common.Traces;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Products.Interface;
 using NORMEMEX.Helpers;
-using NORMEMEX.Indication.DataGridIndication.StatusManager;
 using NORMEMEX.Interfaces;
 using NORMEMEX.Settings;
-using NORMEMEX.Views.NFC;
 using MsBox.Avalonia;
 using MsBox.Avalonia.Enums;
 using ReactiveUI.Fody.Helpers;
@@ -23,9 +22,7 @@ using NORMEMEX.Common.Programs;
 using NORMEMEX.Configs;
 using NORMEMEX.Common.Config;
 using System.Net.Http;
-using NORMEMEX.Common.Config.Parameters;
-using NORMEMEX.Configs.Api;
-using NORMEMEX.Common.Common.Helpers;
+using static NORMEMEX.Common.Config.Parameters;
 using NORMEMEX.Common.Helpers;
 using NORMEMEX.ViewModels.Interfaces;
 using NORMEMEX.ViewModels.Controls;
@@ -39,13 +36,9 @@ using System.Data.Common;
 using ReactiveUI;
 using MsBox.Avalonia.Base;
 using Microsoft.Extensions.DependencyInjection;
-using NORMEMEX.Common.Config.Parameters.ValueType.NFCControllerType;
-using NORMEMEX.Common.Config.Parameters.ValueType.DeviceType;
-using NORMEMEX.Common.Config.Parameters.ValueType.ParameterKeyType;
 using NORMEMEX.Views.Tools;
 using NORMEMEX.ViewModels.Tools;
 using NORMEMEX.Common.Mapping;
-using NORMEMEX.Common.Common;
 using NORMEMEX.Common.DMOs;
 
 namespace NORMEMEX.ViewModels.INFC
@@ -1385,7 +1378,7 @@ namespace NORMEMEX.ViewModels.INFC
         /// only — avoid blocking MsBox dialogs: this method runs from OnLoad after <c>await files[0].OpenReadAsync()</c>
         /// on the UI thread, and synchronous <c>ShowDialogAsync(owner)</c> there often never completes and freezes the UI.
         /// </summary>
-        private static void RecordDaliAddressingDuplicateAssignedShortWarningIfAny(Common.Config.ParametersType parameters)
+        private static void RecordDaliAddressingDuplicateAssignedShortWarningIfAny(NORMEMEX.Common.Config.ParametersType parameters)
         {
             var warn = NFCConfigHelper.GetDaliAddressingDuplicateAssignedShortAddressWarning(parameters);
             if (string.IsNullOrEmpty(warn))
@@ -1399,7 +1392,7 @@ namespace NORMEMEX.ViewModels.INFC
         /// <summary>
         /// 校验 XML 导入参数能力，不通过时弹窗
         /// </summary>
-        private async Task<bool> ValidateImportedXmlCapabilitiesAsync(Common.Config.ParametersType parameters, ConfigType configType)
+        private async Task<bool> ValidateImportedXmlCapabilitiesAsync(NORMEMEX.Common.Config.ParametersType parameters, ConfigType configType)
         {
             // 只做一次原子性能力检查（按需开启）
             if (configType != ConfigType.CONFIG_DALI && configType != ConfigType.CONFIG_NFC)

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Reactive.Disposables;
 using Avalonia.Collections;
 using NORMEMEX.Common.Config;
-using NORMEMEX.Common.Config.Models;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Interfaces;
 using NORMEMEX.ViewModels.Interfaces;

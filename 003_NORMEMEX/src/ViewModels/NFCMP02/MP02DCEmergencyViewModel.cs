@@ -1,12 +1,10 @@
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Protocols.TwoWire;
-using NORMEMEX.DataBase.Repository;
 using NORMEMEX.Interfaces;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Interfaces;
 using Avalonia.Controls;
 using Avalonia.Threading;
-using LoadingIndicators.Avalonia;
 using ReactiveUI.Fody.Helpers;
 using System.Collections.Generic;
 using System.Formats.Asn1;

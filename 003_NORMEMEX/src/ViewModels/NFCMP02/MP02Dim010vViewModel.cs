@@ -2,7 +2,6 @@ using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Helpers;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Interfaces;
-using NORMEMEX.Models.NFCMP02;
 using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.Interfaces;
 using DynamicData;

@@ -2,7 +2,6 @@ using Avalonia.Controls;
 using MsBox.Avalonia;
 using MsBox.Avalonia.Enums;
 using NORMEMEX.Common.Product;
-using NORMEMEX.Service;
 using System;
 using System.IO;
 using System.Reactive;

@@ -1,5 +1,9 @@
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Common.Utils;
+using NORMEMEX.Common.Config;
+using NORMEMEX.Interfaces;
+using NORMEMEX.ViewModels.Interfaces;
+using ReactiveUI.Fody.Helpers;
 
 namespace NORMEMEX.ViewModels.NFCMP02;
 

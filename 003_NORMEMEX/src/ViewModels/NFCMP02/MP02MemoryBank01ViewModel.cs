@@ -1,4 +1,8 @@
 using NORMEMEX.Common.Protocols.TwoWire;
+using NORMEMEX.Common.Config;
+using NORMEMEX.Interfaces;
+using NORMEMEX.ViewModels.Interfaces;
+using ReactiveUI.Fody.Helpers;
 
 namespace NORMEMEX.ViewModels.NFCMP02;
 

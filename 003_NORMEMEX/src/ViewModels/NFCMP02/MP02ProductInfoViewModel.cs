@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using NORMEMEX.Common;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Products.Interface;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Product.Items;
 using NORMEMEX.Interfaces;

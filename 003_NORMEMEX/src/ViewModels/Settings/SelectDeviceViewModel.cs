@@ -1,5 +1,4 @@
 using Avalonia.Media.Imaging;
-using NORMEMEX.Common.Protocols.USB;
 using ReactiveUI.Fody.Helpers;
 
 namespace NORMEMEX.ViewModels.Settings

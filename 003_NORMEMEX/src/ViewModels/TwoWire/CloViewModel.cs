@@ -7,8 +7,6 @@ using Avalonia.Threading;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Interfaces;
-using NORMEMEX.Models.Entity;
-using NORMEMEX.Messages;
 using NORMEMEX.ViewModels.Interfaces;
 using SkiaSharp;
 using System.Collections.ObjectModel;

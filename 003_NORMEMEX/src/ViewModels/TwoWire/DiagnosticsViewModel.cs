@@ -3,7 +3,6 @@ using NORMEMEX.Common.Protocols.TwoWire;
 using System.Collections.Generic;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Interfaces;
-using NORMEMEX.Resources.Languages;
 using NORMEMEX.ViewModels.Interfaces;
 using ReactiveUI.Fody.Helpers;
 

@@ -2,6 +2,7 @@ using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Product.Items;
 using NORMEMEX.Common.Protocols.TwoWire;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Products.Interface;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Interfaces;
 using NORMEMEX.ViewModels.Interfaces;

@@ -4,21 +4,11 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace NORMEMEX.Views.Configs
 {
-    public class ACAmplitudeDimmingSubpage : UserControl
+    public partial class ACAmplitudeDimmingSubpage : UserControl
     {
         public ACAmplitudeDimmingSubpage()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.5.0")]
-        [ExcludeFromCodeCoverage]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-			{
-				global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-			}return;
         }
     }
 }

@@ -6,9 +6,7 @@ using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Media;
 using Avalonia.Threading;
-using NORMEMEX.Common.Utilities;
 using NORMEMEX.ViewModels.Common;
-using NORMEMEX.ViewModels.Configs;
 
 namespace NORMEMEX.Views.Configs;
 

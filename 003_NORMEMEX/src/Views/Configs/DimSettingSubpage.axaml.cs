@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using NORMEMEX.ViewModels;
-using NORMEMEX.ViewModels.Configs;
 
 namespace NORMEMEX.Views.Configs;
 

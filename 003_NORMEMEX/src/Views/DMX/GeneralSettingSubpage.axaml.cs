@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using NORMEMEX.ViewModels.DMX;
 
 namespace NORMEMEX.Views.DMX;
 

@@ -6,7 +6,6 @@ using Avalonia.Media;
 using NORMEMEX.Common;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.ViewModels.Common;
-using NORMEMEX.ViewModels.DMX;
 
 namespace NORMEMEX.Views.DMX;
 

@@ -2,7 +2,6 @@ using System.Text.Json;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using NORMEMEX.Views.Main;
 using DynamicData;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

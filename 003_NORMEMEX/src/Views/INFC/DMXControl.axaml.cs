@@ -7,7 +7,7 @@ namespace NORMEMEX.Views.INFC;
 /// <summary>
 /// View model type comes from ReactiveUserControl; XAML x:TypeArguments must match it.
 /// </summary>
-public class DMXControl : ReactiveUserControl<DMXControlViewModel>
+public partial class DMXControl : ReactiveUserControl<DMXControlViewModel>
 {
     public DMXControl()
     {

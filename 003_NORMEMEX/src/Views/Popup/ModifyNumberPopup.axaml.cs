@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Data;
-using NORMEMEX.ViewModels.Popup;
 using Avalonia.ReactiveUI;
 
 namespace NORMEMEX.Views.Popup;

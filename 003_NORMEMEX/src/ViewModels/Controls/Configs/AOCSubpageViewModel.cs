@@ -6,6 +6,8 @@ using NORMEMEX.ViewModels.Interfaces;
 
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using Config = NORMEMEX.Common.Config;
+using Mapping = NORMEMEX.Common.Mapping;
 
 namespace NORMEMEX.ViewModels.Controls.Configs;
 

@@ -14,6 +14,8 @@ using LiveChartsCore.SkiaSharpView.VisualElements;
 
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using Config = NORMEMEX.Common.Config;
+using Mapping = NORMEMEX.Common.Mapping;
 
 using SkiaSharp;
 

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using ReactiveUI.Fody.Helpers;
-using static NORMEMEX.ViewModels.Common;
+using NORMEMEX.ViewModels.Common;
 using NORMEMEX.ViewModels.Controls.Configs.DataModels;
 
 namespace NORMEMEX.ViewModels.Controls.Configs;

@@ -1,8 +1,6 @@
-using NORMEMEX.Commands.ToolHelpers;
 using NORMEMEX.Common.Config;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Interfaces;
-using NORMEMEX.ViewModels.MessageBoxs.Models;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System.Collections.Generic;

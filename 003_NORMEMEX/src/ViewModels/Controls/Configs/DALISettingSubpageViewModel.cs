@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using NORMEMEX.Common.Certification;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Helpers;
 using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Products;
-using NORMEMEX.Services;
 using NORMEMEX.ViewModels.Common;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Interfaces;

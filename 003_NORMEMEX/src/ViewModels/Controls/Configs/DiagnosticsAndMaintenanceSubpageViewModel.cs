@@ -8,8 +8,6 @@ using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Mapping;
 
 using NORMEMEX.Common.Helpers;
-using NORMEMEX.Common.Certification;
-using NORMEMEX.Services;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Controls.Configs.DataModels;
 using NORMEMEX.ViewModels.Common;
@@ -41,5 +39,18 @@ public class DiagnosticsAndMaintenanceSubpageViewModel : ViewModelBase, ISubpage
         DiagnosticDriverDataViewModel = new DiagnosticDriverDataViewModel();
         DiagnosticLightSourceDataViewModel = new DiagnosticLightSourceDataViewModel(); 
         DiagnosticLuminaireDataViewModel = new DiagnosticLuminaireDataViewModel();
+    }
+
+    /// <summary>
+    /// The diagnostics are read from the device's memory banks, not from parameters.
+    /// </summary>
+    public void Update(ParamItemType item, bool? isChannel2 = false)
+    {
+    }
+
+    public List<ParamItemType> GetParams()
+    {
+        // Read-only data: nothing to write.
+        return [];
     }
 }

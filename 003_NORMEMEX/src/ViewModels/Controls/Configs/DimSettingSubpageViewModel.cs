@@ -1,16 +1,10 @@
 using AvaloniaEdit.Utils;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
-using NORMEMEX.Common.Events;
-using NORMEMEX.Common.Logging;
 using NORMEMEX.Common.Mapping;
-using NORMEMEX.Common.Models;
-using NORMEMEX.Common.Models.Files;
-using NORMEMEX.Core;
 using NORMEMEX.Settings;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Interfaces;
-using NORMEMEX.ViewModels.Services;
 using NORMEMEX.ViewModels.Settings.DataModels;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

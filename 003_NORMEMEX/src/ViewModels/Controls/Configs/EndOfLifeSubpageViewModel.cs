@@ -1,13 +1,8 @@
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
-using NORMEMEX.Common.Events;
 using NORMEMEX.Common.Mapping;
-using NORMEMEX.Common.Models;
-using NORMEMEX.Common.Models.Files;
-using NORMEMEX.Core;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.Interfaces;
-using NORMEMEX.ViewModels.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System;

@@ -1,11 +1,6 @@
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
-using NORMEMEX.Common.Events;
-using NORMEMEX.Common.Models;
-using NORMEMEX.Common.Models.Files;
-using NORMEMEX.Core;
 using NORMEMEX.ViewModels.Controls.Models;
-using NORMEMEX.ViewModels.Services;
 using ReactiveUI.Fody.Helpers;
 using System.Collections.Generic;
 

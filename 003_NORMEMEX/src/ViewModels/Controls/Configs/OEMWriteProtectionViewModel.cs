@@ -11,7 +11,6 @@ using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Helpers;
-using NORMEMEX.Resources.Lang;
 using NORMEMEX.ViewModels.Controls.Models;
 using NORMEMEX.ViewModels.INFC;
 using Microsoft.Extensions.DependencyInjection;
@@ -32,7 +31,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
     /// </summary>
     public class OEMWriteProtectionViewModel : ViewModelBase, ViewModels.Controls.Models.ISubpageViewModel
     {
-        private Common.Products.Product NewProduct;
+        private NORMEMEX.Common.Products.Product NewProduct;
 
         [Reactive] public bool IsBLEProduct { get; set; } = false;
         private bool _EnableOWP;
@@ -185,7 +184,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             return pTag;
         }
 
-        public void Update(Common.Products.Product product)
+        public void Update(NORMEMEX.Common.Products.Product product)
         {
             NewProduct = product;
             IsBLEProduct = BLEProductList.IsBLEProduct(NewProduct.IdentModel.DeviceType, NewProduct.IdentModel.DeviceSubType);

@@ -1,5 +1,4 @@
 #nullable enable
-using NORMEMEX.ViewModels.Controls.Common;
 using ReactiveUI;
 
 namespace NORMEMEX.ViewModels.Controls.Models;

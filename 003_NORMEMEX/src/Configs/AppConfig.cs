@@ -1,0 +1,87 @@
+// The desktop program's settings: run-time switches, and the values kept between runs in a small JSON file.
+using System.Reflection;
+using System.Text.Json;
+
+namespace NORMEMEX.Configs
+{
+    public static class AppConfig
+    {
+        public const string APP_Name = "NORMEMEX";
+
+        public static readonly string APP_VERSION =
+            Assembly.GetExecutingAssembly().GetName().Version?.ToString(3) ?? "1.0.0";
+
+        public static string Version => APP_VERSION;
+
+        /// <summary>
+        /// The NFC reader in use is the MP02-USB; IsMP02TopMode picks its top antenna over the front one.
+        /// </summary>
+        public static bool IsMP02Selected { get; set; }
+
+        public static bool IsMP02TopMode { get; set; }
+
+        public static bool IsWriting { get; set; }
+
+        /// <summary>
+        /// Set while the MP02 firmware update is under way (and left set when it failed part way).
+        /// </summary>
+        public static bool IsFirmwareUpdateInit { get; set; }
+
+        /// <summary>
+        /// A beta firmware was loaded by hand: the update check stays quiet.
+        /// </summary>
+        public static bool IsTestFirmwareUpdate { get; set; }
+
+        public static bool HideDALIInterface => Stored.HideDALIInterface;
+
+        public static bool HideCOMInterface => Stored.HideCOMInterface;
+
+        public static bool HideHelp => Stored.HideHelp;
+
+        public static bool HideLog => Stored.HideLog;
+
+        public static bool ShowBurnFunction => Stored.ShowBurnFunction;
+
+        /// <summary>
+        /// Records the MP02 firmware version the user installed or chose to skip.
+        /// </summary>
+        public static void WriteAppVersion(string version)
+        {
+            Stored.IgnoredVersion = version;
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Stored));
+        }
+
+        public static string GetIngoredVersion() => Stored.IgnoredVersion;
+
+        class Data
+        {
+            public string IgnoredVersion { get; set; } = string.Empty;
+            public bool HideDALIInterface { get; set; }
+            public bool HideCOMInterface { get; set; }
+            public bool HideHelp { get; set; }
+            public bool HideLog { get; set; }
+            public bool ShowBurnFunction { get; set; } = true;
+        }
+
+        static readonly string FilePath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), APP_Name, "appconfig.json");
+
+        static Data? _stored;
+
+        static Data Stored => _stored ??= Load();
+
+        static Data Load()
+        {
+            try
+            {
+                if (File.Exists(FilePath))
+                    return JsonSerializer.Deserialize<Data>(File.ReadAllText(FilePath)) ?? new Data();
+            }
+            catch (JsonException)
+            {
+            }
+            return new Data();
+        }
+    }
+}

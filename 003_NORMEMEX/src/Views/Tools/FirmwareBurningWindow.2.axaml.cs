@@ -1,7 +1,0 @@
-using Avalonia.Controls;
-
-namespace NORMEMEX.Views.Tools;
-
-public partial class FirmwareBurningWindow : Window
-{
-}
