@@ -58,7 +58,7 @@ namespace NORMEMEX.Common.Traces
             return string.Join("    ",logs);
         }   
         
-        public static void Record(string id, LogLevel level, LogType type, string title, string message, byte[]? rawData) {
+        public static void Record(string id, LogLevel level, LogType type, string title, string message, byte[]? rawData = null) {
             LogItem item  = new LogItem();
             item.operateId = id;
             item.type = type;

@@ -10,7 +10,7 @@ namespace NORMEMEX.Common.Utils
     {
 
         /// <summary>
-        /// Checks only the first four hex characters of the ID, ignoring case.
+        /// Checks only the first four hex characters of the ID (two for NTAG), ignoring case.
         /// </summary>
         public static NFCManufactureType getNFCTagManufactureType(string tagId)
         {
@@ -22,6 +22,9 @@ namespace NORMEMEX.Common.Utils
                 return NFCManufactureType.FUDANM;
             }else if(tagId.ToUpper().StartsWith("E005")){
                 return NFCManufactureType.INFINEON;
+            }else if(tagId.StartsWith("04")){
+                // ISO14443-A UID whose first byte is NXP's code 0x04: an NTAG chip.
+                return NFCManufactureType.NTAG;
             }
 
             return NFCManufactureType.UNKNOWN;

@@ -95,6 +95,31 @@ public class ExportConfigWindowViewModel : ViewModelBase
         }
     }
 
+    /// <summary>
+    /// isReadOnly views a config (only enabled items, OEM password hidden, OK instead of export);
+    /// SetNFCConfigContent then replaces the new ID and timestamp given here with the file's.
+    /// </summary>
+    public ExportConfigWindowViewModel(ProgramInitializer programInitializer, bool isReadOnly)
+    {
+        _ProgramInitializer = programInitializer;
+        IsReadOnly = isReadOnly;
+
+        ID = Guid.NewGuid();
+        IDString = ID.ToString().ToUpper();
+        Timestamp = DateTime.Now;
+        TimestampString = Timestamp.ToString();
+        VersionName = Timestamp.ToString();
+
+        var encFileFilter = new FilePickerFileType("NFC Config File") { Patterns = [$"*{FileExtensions.ENCRYPETED_NFC_CONFIG_FILE_EXT}"] };
+        var xmlFileFilter = new FilePickerFileType("NFC Config XML") { Patterns = ["*.xml"] };
+
+        ExportActionCommand = ReactiveCommand.CreateFromTask(() => SelectExportConfigAction(encFileFilter));
+        ExportXmlActionCommand = ReactiveCommand.CreateFromTask(() => SelectExportXmlAction(xmlFileFilter));
+        ReportActionCommand = ReactiveCommand.CreateFromTask(SelectExportAction);
+        OKActionCommand = ReactiveCommand.CreateFromTask(ReportAction);
+        SelectAllCommand = ReactiveCommand.Create(SelectAllMethod);
+    }
+
     public void SetWindow(Window? window)
     {
         _Window = window;

@@ -106,6 +106,36 @@ namespace NORMEMEX.ViewModels.INFC
         // MainWindowView
         public Window MainWindow { get; set; } = null;
 
+        public NFCInterfaceViewModel(ProgramInitializer programInitializer, GlobalSetting globalSetting, ReaderModule readerModule)
+        {
+            _ProgramInitializer = programInitializer;
+            _GlobalSetting = globalSetting;
+            _ReaderModule = readerModule;
+            _ProductFeatures = programInitializer.ProductFeatures;
+            _ProductMappings = programInitializer.MemLayoutMappingInstance;
+
+            ReadConfigAllFileFilter = new FilePickerFileType("NFC Config/Binary File")
+            {
+                Patterns = [$"*{FileExtensions.ENCRYPETED_NFC_CONFIG_FILE_EXT}", $"*{FileExtensions.BIN_FILE_EXT.ToLower()}", "*.xml"]
+            };
+
+            // The DALI/NFC page reports its checked pages back, which OnRead and OnWrite check.
+            ConfigControlViewModel = new ConfigControlViewModel();
+            ConfigControlViewModel.CallBackManualUpdateAllDelegate = CallbackAllDelegate;
+            ConfigControlViewModel.CallBackAutoUpdateAllDelegate = CallbackUpdateAllDelegate;
+            DMXControlViewModel = new DMXControlViewModel(programInitializer, readerModule, globalSetting);
+            NFCBControlViewModel = new NFCBControlViewModel(programInitializer, globalSetting, readerModule);
+
+            ShowBurnFunction = AppConfig.ShowBurnFunction;
+
+            ReadConfigCommand = ReactiveCommand.Create(OnRead);
+            WriteConfigCommand = ReactiveCommand.CreateFromTask(OnWrite);
+            ImportConfigCommand = ReactiveCommand.Create(OnLoad);
+            ImportXmlConfigCommand = ReactiveCommand.Create(OnLoadXml);
+            ExportConfigCommand = ReactiveCommand.Create(OnSave);
+            ProgrammingCommand = ReactiveCommand.CreateFromTask<string>(OnBurning);
+        }
+
         // Tab Index
         private enum TabIndexEnum : int
         {
@@ -210,7 +240,7 @@ namespace NORMEMEX.ViewModels.INFC
         [Reactive] public BasicInfo ProductBasicInfo { get; set; } = null;
 
         // Read New Product Ident
-        private ProductIdentModel? _ReadNewProduct(IntPtr pInTag)
+        private ProductIdentModel _ReadNewProduct(IntPtr pInTag)
         {
             // In local mode a zero tag handle is passed, so identity is read from loaded data
             // rather than a scanned tag. Fields are matched by name, and any name missing from the
@@ -264,7 +294,7 @@ namespace NORMEMEX.ViewModels.INFC
             var reader = _ReaderModule;
 
             // Select Common Register Mapping for Read Operation
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.COMMON_TYPE);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.IDENT);
 
             // Progress takes percentages. 1 marks the start so the window leaves its idle state
             // before the tag scan, which may take a while.
@@ -284,52 +314,52 @@ namespace NORMEMEX.ViewModels.INFC
                 }
 
                 pInTag = NativeReader.GetTag(NFCDevice.Instance.CurrentReaderPtr, tags[0]);
-                LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE, "[0] Scan Tag", tags[0]);
+                LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT, "[0] Scan Tag", tags[0]);
                 // NTAG chips use a different memory layout, so the common mapping is replaced
                 // before the identity read.
                 var manufactureType = NFCUtils.getNFCTagManufactureType(tags[0]);
                 if (manufactureType == NFCManufactureType.NTAG)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                 }
             }
             // A loaded NFCB config forces the NTAG layout even in local mode, where no tag type
             // can be detected.
-            if (_ConfigType == ConfigType.CONFIG_NFCB)
+            if (_ConfigType == ConfigType.NFCB)
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
             }
 
             // Get Product Common Info
-            ProductIdentModel? newProduct = _ReadNewProduct(pInTag);
+            ProductIdentModel newProduct = _ReadNewProduct(pInTag);
 
             // Get New Device Type and Subtype
             byte[] referenceId = [Convert.ToByte(newProduct.DeviceType), Convert.ToByte(newProduct.DeviceSubType)];
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
             "[1] Found New Device", string.Format("{0}:{1}", newProduct.DeviceType, newProduct.DeviceSubType), referenceId);
 
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
             "[2] New Device Type", ((ProductTypes.ProductDriverType)newProduct.DeviceType).ToString(), referenceId);
 
             // Get Product Features
             bool bFound = _ProductFeatures.Exists((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
             "[3] Query New Device In Database", bFound.ToString(), referenceId);
 
             // Each branch first switches to the device's own mapping and only then reads, so
             // parameter addresses resolve against the right layout.
             if (bFound)
             {
-                if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.FLOORLAMP_TYPE)
+                if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_FLOOR_LAMP)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOORLAMP_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOOR_LAMP);
 
                     var prodFeatures = _ProductFeatures.Find<FloorlampExtensionsDMO>((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
 
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[4] New Device Name", prodFeatures.Value.product_model);
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[5] New Device GTIN", prodFeatures.Value.gtin);
 
                     // The floor lamp page checks its own selection, because this path does not use
@@ -355,7 +385,7 @@ namespace NORMEMEX.ViewModels.INFC
                             System.Threading.Thread.Sleep(20);
                         }
 
-                        LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                        LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.READ_DATA_OPT,
                         "[6] Read Result", "Read Completed!");
 
                         ProductBasicInfo = FloorLampViewModel.GetBasicInfo();
@@ -369,16 +399,16 @@ namespace NORMEMEX.ViewModels.INFC
                         });
                     }
                 }
-                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.DMX512_RDM_TYPE)
+                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_DMX)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX);
 
                     var prodFeatures = _ProductFeatures.Find<DMXExtensionsDMO>((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
 
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[4] New Device Name", prodFeatures.Value.product_model);
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[5] New Device GTIN", prodFeatures.Value.gtin);
 
                     Dispatcher.UIThread.Invoke(() =>
@@ -392,7 +422,7 @@ namespace NORMEMEX.ViewModels.INFC
                     if (ret.status == OptStatusEnum.OPT_SUCCESS)
                     {
 
-                        LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                        LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.READ_DATA_OPT,
                         "[6] Read Result", "Read Completed!");
 
                         ProductBasicInfo = DMXControlViewModel.GetBasicInfo();
@@ -403,15 +433,15 @@ namespace NORMEMEX.ViewModels.INFC
                         });
                     }
                 }
-                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.DALI_TYPE)
+                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_DALI)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI);
 
                     var prodFeatures = _ProductFeatures.Find<DALIExtensionsDMO>((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[4] New Device Name", prodFeatures.Value.product_model);
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[5] New Device GTIN", prodFeatures.Value.gtin);
 
                     Dispatcher.UIThread.Invoke(() =>
@@ -423,7 +453,7 @@ namespace NORMEMEX.ViewModels.INFC
                     ret = ConfigControlViewModel.Read(pInTag, progress);
                     if (ret.status == OptStatusEnum.OPT_SUCCESS)
                     {
-                        LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                        LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.READ_DATA_OPT,
                         "[6] Read Result", "Read Completed!");
 
                         ProductBasicInfo = ConfigControlViewModel.GetBasicInfo();
@@ -435,16 +465,16 @@ namespace NORMEMEX.ViewModels.INFC
                     }
 
                 }
-                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_TYPE)
+                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_A)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFCA_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_A);
 
                     var prodFeatures = _ProductFeatures.Find<NFCAExtensionsDMO>((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
 
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[4] New Device Name", prodFeatures.Value.product_model);
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[5] New Device GTIN", prodFeatures.Value.gtin);
 
                     Dispatcher.UIThread.Invoke(() =>
@@ -456,7 +486,7 @@ namespace NORMEMEX.ViewModels.INFC
                     ret = ConfigControlViewModel.Read(pInTag, progress);
                     if (ret.status == OptStatusEnum.OPT_SUCCESS)
                     {
-                        LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                        LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.READ_DATA_OPT,
                         "[6] Read Result", "Read Completed!");
 
                         ProductBasicInfo = ConfigControlViewModel.GetBasicInfo();
@@ -467,16 +497,16 @@ namespace NORMEMEX.ViewModels.INFC
                         });
                     }
                 }
-                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFCB_TYPE)
+                else if (newProduct.DeviceType == (int)ProductTypes.ProductDriverType.NFC_B)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
 
                     var prodFeatures = _ProductFeatures.Find<NFCBExtensionsDMO>((int)newProduct.DeviceType, (int)newProduct.DeviceSubType);
 
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[4] New Device Name", prodFeatures.Value.product_model);
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.READ_DATA_OPT,
                     "[5] New Device GTIN", prodFeatures.Value.gtin);
 
 
@@ -488,7 +518,7 @@ namespace NORMEMEX.ViewModels.INFC
                     ret = NFCBControlViewModel.Read(pInTag, progress);
                     if (ret.status == OptStatusEnum.OPT_SUCCESS)
                     {
-                        LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                        LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.READ_DATA_OPT,
                         "[6] Read Result", "Read Completed!");
 
                         ProductBasicInfo = NFCBControlViewModel.GetBasicInfo();
@@ -505,7 +535,7 @@ namespace NORMEMEX.ViewModels.INFC
                 ret.status = OptStatusEnum.OPT_FAILURE;
                 ret.message = "Unsupported Device!";
 
-                LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_WARNING, LogService.LogType.DEVICE_TYPE,
+                LogService.Record(callUniqueId, LogService.LogLevel.WARNING, LogService.LogType.READ_DATA_OPT,
                 "[Error] Detected Device", "UNKNOWN DEVICE");
             }
 
@@ -540,7 +570,7 @@ namespace NORMEMEX.ViewModels.INFC
             string callUniqueId = Guid.NewGuid().ToString("N").ToUpper();
 
             // First we need to check the product type and reload the corresponding profile
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.COMMON_TYPE);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.IDENT);
 
             IntPtr pInTag = IntPtr.Zero;
             if (!_GlobalSetting.LocalMode)
@@ -554,42 +584,42 @@ namespace NORMEMEX.ViewModels.INFC
 
                 pInTag = NativeReader.GetTag(NFCDevice.Instance.CurrentReaderPtr, tags[0]);
 
-                LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+                LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.WRITE_DATA_OPT,
                 "Scan Tag", tags[0]);
 
                 var manufactureType = NFCUtils.getNFCTagManufactureType(tags[0]);
                 if (manufactureType == NFCManufactureType.NTAG)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                 }
             }
             else
             {
                 // In local mode the NTAG layout is only chosen from the loaded config type,
                 // because there is no tag to inspect.
-                if (_ConfigType == ConfigType.CONFIG_NFCB)
+                if (_ConfigType == ConfigType.NFCB)
                 {
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                 }
             }
 
             // Get Product Common Info
-            ProductIdentModel? newProduct = _ReadNewProduct(pInTag);
+            ProductIdentModel newProduct = _ReadNewProduct(pInTag);
 
             // Same byte conversion as the read path, which throws OverflowException for values
             // outside 0..255.
             byte[] referenceId = [Convert.ToByte(newProduct.DeviceType), Convert.ToByte(newProduct.DeviceSubType)];
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.WRITE_DATA_OPT,
             "Found new Device", string.Format("{0}:{1}", newProduct.DeviceType, newProduct.DeviceSubType), referenceId);
 
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_INFO, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.INFO, LogService.LogType.WRITE_DATA_OPT,
             "New device Type", ((ProductTypes.ProductDriverType)newProduct.DeviceType).ToString(), referenceId);
 
             // The target sub-page comes from the active tab, not from the scanned device. The
             // identity check below stops a write of one device's settings into a different device.
             if (TabIndex == (int)TabIndexEnum.TAB_FLOOR_LAMP_NFC)
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOORLAMP_TYPE);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOOR_LAMP);
 
                 var VM = FloorLampViewModel;
 
@@ -622,7 +652,7 @@ namespace NORMEMEX.ViewModels.INFC
                 else
                 {
 
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_WARNING, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.WARNING, LogService.LogType.WRITE_DATA_OPT,
                     "No match device", newProduct.DeviceSubType.ToString(), referenceId);
 
                     return new OptStatus
@@ -634,7 +664,7 @@ namespace NORMEMEX.ViewModels.INFC
             }
             else if (TabIndex == (int)TabIndexEnum.TAB_DMX_NFC)
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX_NFC_TYPE);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX);
 
                 var VM = DMXControlViewModel;
                 // Both type and subtype must equal what the page was last read or imported with. A
@@ -646,7 +676,7 @@ namespace NORMEMEX.ViewModels.INFC
                 }
                 else
                 {
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_WARNING, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.WARNING, LogService.LogType.WRITE_DATA_OPT,
                     "No match device", newProduct.DeviceSubType.ToString(), referenceId);
 
                     return new OptStatus
@@ -659,7 +689,7 @@ namespace NORMEMEX.ViewModels.INFC
             }
             else if (TabIndex == (int)TabIndexEnum.TAB_DALI_NFC)
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_NFC_TYPE);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI);
 
                 var VM = ConfigControlViewModel;
                 if (newProduct.DeviceType == VM.NewProduct.IdentModel.DeviceType && newProduct.DeviceSubType == VM.NewProduct.IdentModel.DeviceSubType)
@@ -669,7 +699,7 @@ namespace NORMEMEX.ViewModels.INFC
                 }
                 else
                 {
-                    LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_WARNING, LogService.LogType.DEVICE_TYPE,
+                    LogService.Record(callUniqueId, LogService.LogLevel.WARNING, LogService.LogType.WRITE_DATA_OPT,
                     "No match device", newProduct.DeviceSubType.ToString(), referenceId);
 
                     return new OptStatus
@@ -682,7 +712,7 @@ namespace NORMEMEX.ViewModels.INFC
             }
             else if (TabIndex == (int)TabIndexEnum.TAB_NFCB_NFC)
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
 
                 var VM = NFCBControlViewModel;
                 if (newProduct.DeviceType == VM.NewProduct.IdentModel.DeviceType && newProduct.DeviceSubType == VM.NewProduct.IdentModel.DeviceSubType)
@@ -695,8 +725,8 @@ namespace NORMEMEX.ViewModels.INFC
                     AppConfig.IsWriting = false;
                     LogService.Record(
                         callUniqueId,
-                        LogService.LogLevel.LEVEL_WARNING,
-                        LogService.LogType.DEVICE_TYPE,
+                        LogService.LogLevel.WARNING,
+                        LogService.LogType.WRITE_DATA_OPT,
                         "No match device",
                         newProduct.DeviceSubType.ToString(),
                         referenceId
@@ -712,12 +742,12 @@ namespace NORMEMEX.ViewModels.INFC
             if (ret.status == OptStatusEnum.OPT_SUCCESS)
             {
 
-                LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_DEBUG, LogService.LogType.DEVICE_TYPE,
+                LogService.Record(callUniqueId, LogService.LogLevel.SUCCESS, LogService.LogType.WRITE_DATA_OPT,
                 "Write result", "Write completed!", referenceId);
             }
             else
             {
-                LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_WARNING, LogService.LogType.DEVICE_TYPE,
+                LogService.Record(callUniqueId, LogService.LogLevel.WARNING, LogService.LogType.WRITE_DATA_OPT,
                 "Unsupported Operation", newProduct.DeviceSubType.ToString(), referenceId);
             }
 
@@ -729,8 +759,8 @@ namespace NORMEMEX.ViewModels.INFC
         // Write Config Registers Data
         public async Task OnWrite()
         {
-            // Check If selected
-            if (SelectedItemsCount == 0)
+            // Check If selected: only the DALI/NFC page reports its selection count
+            if (SelectedItemsCount == 0 && TabIndex == (int)TabIndexEnum.TAB_DALI_NFC)
             {
                 AppConfig.IsWriting = false;
                 var box11 = MessageBoxManager.GetMessageBoxStandard("Warning", "Please select config item(s) to save!",
@@ -879,8 +909,9 @@ namespace NORMEMEX.ViewModels.INFC
         // Read Config Registers Data
         public async void OnRead()
         {
-            // Check If Selection
-            if (SelectedItemsCount == 0)
+            // Check If Selection: only the DALI/NFC page reports its selection count, and the
+            // start page has none
+            if (SelectedItemsCount == 0 && !ShowStartUpPage && TabIndex == (int)TabIndexEnum.TAB_DALI_NFC)
             {
                 var box11 = MessageBoxManager.GetMessageBoxStandard("Warning", "Please select config item(s) to read!",
                                            MsBox.Avalonia.Enums.ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Warning, WindowStartupLocation.CenterOwner);
@@ -1048,7 +1079,7 @@ namespace NORMEMEX.ViewModels.INFC
             }
             catch (Exception ex)
             {
-                await UIHelper.ShowDialogAsyncInUI("Error", "Export config file failed!", MainWindow);
+                await UIHelper.ShowDialogAsyncInUI("Error", "Export config file failed!", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
             }
 
         } // end of OnSave
@@ -1122,35 +1153,35 @@ namespace NORMEMEX.ViewModels.INFC
                                 // _ConfigType is kept so later reads and writes can force the NTAG
                                 // layout for NFCB in local mode.
                                 _ConfigType = config.Type;
-                                if (config.Type == ConfigType.CONFIG_DMX)
+                                if (config.Type == ConfigType.DMX)
                                 {
-                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX_NFC_TYPE);
+                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX);
                                     DMXControlViewModel.ImportConfig(config);
                                     // OnRead is not awaited, so this method continues while the
                                     // progress dialog is open.
                                     OnRead();
                                 }
-                                else if (config.Type == ConfigType.CONFIG_DALI)
+                                else if (config.Type == ConfigType.DALI)
                                 {
-                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_NFC_TYPE);
+                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI);
                                     ConfigControlViewModel.ImportConfig(config);
                                     OnRead();
                                 }
-                                else if (config.Type == ConfigType.CONFIG_FLOORLAMP)
+                                else if (config.Type == ConfigType.FLOORLAMP)
                                 {
-                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOORLAMP_TYPE);
+                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOOR_LAMP);
                                     FloorLampViewModel.ImportConfig(config);
                                     OnRead();
                                 }
-                                else if (config.Type == ConfigType.CONFIG_NFCB)
+                                else if (config.Type == ConfigType.NFCB)
                                 {
-                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                                     NFCBControlViewModel.ImportConfig(config);
                                     OnRead();
                                 }
-                                else if (config.Type == ConfigType.CONFIG_NFC)
+                                else if (config.Type == ConfigType.NFCA)
                                 {
-                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFCA_NFC_TYPE);
+                                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_A);
                                     // NFC configs use the DALI page, matching the read path where
                                     // NFC devices land on the DALI tab.
                                     ConfigControlViewModel.ImportConfig(config);
@@ -1191,7 +1222,7 @@ namespace NORMEMEX.ViewModels.INFC
 
                             if (parameters == null)
                             {
-                                await UIHelper.ShowDialogAsyncInUI("Error", "Failed to parse XML file", MainWindow);
+                                await UIHelper.ShowDialogAsyncInUI("Error", "Failed to parse XML file", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                                 return;
                             }
 
@@ -1201,7 +1232,7 @@ namespace NORMEMEX.ViewModels.INFC
                             retLoadFile = config.Load(ParametersTypeJsonHelper.ToJsonString(parameters));
                             if (!retLoadFile)
                             {
-                                await UIHelper.ShowDialogAsyncInUI("Error", "Invalid XML config format", MainWindow);
+                                await UIHelper.ShowDialogAsyncInUI("Error", "Invalid XML config format", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                                 return;
                             }
 
@@ -1216,39 +1247,39 @@ namespace NORMEMEX.ViewModels.INFC
                             // path.
                             _GlobalSetting.LocalMode = true;
 
-                            if (config.Type == ConfigType.CONFIG_DMX)
+                            if (config.Type == ConfigType.DMX)
                             {
-                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX_NFC_TYPE);
+                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX);
                                 DMXControlViewModel.ImportConfig(config);
                                 OnRead();
                             }
-                            else if (config.Type == ConfigType.CONFIG_DALI)
+                            else if (config.Type == ConfigType.DALI)
                             {
-                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_NFC_TYPE);
+                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI);
                                 ConfigControlViewModel.ImportConfig(config);
                                 OnRead();
                             }
-                            else if (config.Type == ConfigType.CONFIG_FLOORLAMP)
+                            else if (config.Type == ConfigType.FLOORLAMP)
                             {
-                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOORLAMP_TYPE);
+                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOOR_LAMP);
                                 FloorLampViewModel.ImportConfig(config);
                                 OnRead();
                             }
-                            else if (config.Type == ConfigType.CONFIG_NFCB)
+                            else if (config.Type == ConfigType.NFCB)
                             {
-                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                                 NFCBControlViewModel.ImportConfig(config);
                                 OnRead();
                             }
-                            else if (config.Type == ConfigType.CONFIG_NFC)
+                            else if (config.Type == ConfigType.NFCA)
                             {
-                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFCA_NFC_TYPE);
+                                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_A);
                                 ConfigControlViewModel.ImportConfig(config);
                                 OnRead();
                             }
                             else
                             {
-                                await UIHelper.ShowDialogAsyncInUI("Error", "Unknown config type in XML", MainWindow);
+                                await UIHelper.ShowDialogAsyncInUI("Error", "Unknown config type in XML", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                             }
                         }
                     }
@@ -1257,7 +1288,7 @@ namespace NORMEMEX.ViewModels.INFC
                     // still false then.
                     if (!retLoadFile)
                     {
-                        await UIHelper.ShowDialogAsyncInUI("Error", "Import config file failed", MainWindow);
+                        await UIHelper.ShowDialogAsyncInUI("Error", "Import config file failed", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                     }
                 }
                 catch (Exception ex)
@@ -1265,7 +1296,7 @@ namespace NORMEMEX.ViewModels.INFC
                     // An InvalidOperationException shows its own message to the user. Any other
                     // exception shows a generic text.
                     var errorMsg = ex is InvalidOperationException ? ex.Message : "Import config file failed";
-                    await UIHelper.ShowDialogAsyncInUI("Error", errorMsg, MainWindow);
+                    await UIHelper.ShowDialogAsyncInUI("Error", errorMsg, MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                 }
             }
         }
@@ -1304,7 +1335,7 @@ namespace NORMEMEX.ViewModels.INFC
 
                         if (parameters == null)
                         {
-                            await UIHelper.ShowDialogAsyncInUI("Error", "Failed to parse XML file", MainWindow);
+                            await UIHelper.ShowDialogAsyncInUI("Error", "Failed to parse XML file", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                             return;
                         }
 
@@ -1315,7 +1346,7 @@ namespace NORMEMEX.ViewModels.INFC
                         bool retLoadFile = config.Load(ParametersTypeJsonHelper.ToJsonString(parameters));
                         if (!retLoadFile)
                         {
-                            await UIHelper.ShowDialogAsyncInUI("Error", "Invalid XML config format", MainWindow);
+                            await UIHelper.ShowDialogAsyncInUI("Error", "Invalid XML config format", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                             return;
                         }
 
@@ -1328,46 +1359,46 @@ namespace NORMEMEX.ViewModels.INFC
                         _ConfigType = config.Type;
                         _GlobalSetting.LocalMode = true;
 
-                        if (config.Type == ConfigType.CONFIG_DMX)
+                        if (config.Type == ConfigType.DMX)
                         {
-                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX_NFC_TYPE);
+                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DMX);
                             DMXControlViewModel.ImportConfig(config);
                             OnRead();
                         }
-                        else if (config.Type == ConfigType.CONFIG_DALI)
+                        else if (config.Type == ConfigType.DALI)
                         {
-                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_NFC_TYPE);
+                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI);
                             ConfigControlViewModel.ImportConfig(config);
                             OnRead();
                         }
-                        else if (config.Type == ConfigType.CONFIG_FLOORLAMP)
+                        else if (config.Type == ConfigType.FLOORLAMP)
                         {
-                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOORLAMP_TYPE);
+                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.FLOOR_LAMP);
                             FloorLampViewModel.ImportConfig(config);
                             OnRead();
                         }
-                        else if (config.Type == ConfigType.CONFIG_NFCB)
+                        else if (config.Type == ConfigType.NFCB)
                         {
-                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NTAG_NFC_TYPE);
+                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_B);
                             NFCBControlViewModel.ImportConfig(config);
                             OnRead();
                         }
-                        else if (config.Type == ConfigType.CONFIG_NFC)
+                        else if (config.Type == ConfigType.NFCA)
                         {
-                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFCA_NFC_TYPE);
+                            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.NFC_A);
                             ConfigControlViewModel.ImportConfig(config);
                             OnRead();
                         }
                         else
                         {
-                            await UIHelper.ShowDialogAsyncInUI("Error", "Unknown config type in XML", MainWindow);
+                            await UIHelper.ShowDialogAsyncInUI("Error", "Unknown config type in XML", MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     var errorMsg = ex is InvalidOperationException ? ex.Message : "Import XML config file failed";
-                    await UIHelper.ShowDialogAsyncInUI("Error", errorMsg, MainWindow);
+                    await UIHelper.ShowDialogAsyncInUI("Error", errorMsg, MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                 }
             }
         }
@@ -1385,7 +1416,7 @@ namespace NORMEMEX.ViewModels.INFC
                 return;
 
             var callUniqueId = Guid.NewGuid().ToString("N").ToUpper();
-            LogService.Record(callUniqueId, LogService.LogLevel.LEVEL_ERROR, LogService.LogType.DEVICE_TYPE,
+            LogService.Record(callUniqueId, LogService.LogLevel.ERROR, LogService.LogType.OPREATING_OPT,
                 "Config import — DALI Addressing", warn);
         }
 
@@ -1395,7 +1426,7 @@ namespace NORMEMEX.ViewModels.INFC
         private async Task<bool> ValidateImportedXmlCapabilitiesAsync(NORMEMEX.Common.Config.ParametersType parameters, ConfigType configType)
         {
             // 只做一次原子性能力检查（按需开启）
-            if (configType != ConfigType.CONFIG_DALI && configType != ConfigType.CONFIG_NFC)
+            if (configType != ConfigType.DALI && configType != ConfigType.NFCA)
                 return true;
 
             // With no product identity loaded there is nothing to check against, and the import
@@ -1404,13 +1435,13 @@ namespace NORMEMEX.ViewModels.INFC
                 return true;
 
             var caps = ViewModels.Controls.NfcDeviceCapabilitiesMapper.FromBasicDeviceCapInfo(ConfigControlViewModel.BasicDeviceCapInfo);
-            var check = Common.Config.NfcXmlCapabilityChecker.Validate(parameters.parameters, caps);
+            var check = NORMEMEX.Common.Config.NfcXmlCapabilityChecker.Validate(parameters.parameters, caps);
 
             // Errors block the import. Warnings are only shown, and the import goes on after the
             // dialog.
             if (check.HasErrors)
             {
-                await UIHelper.ShowDialogAsyncInUI("Import Error", string.Join("\n", check.Errors), MainWindow);
+                await UIHelper.ShowDialogAsyncInUI("Import Error", string.Join("\n", check.Errors), MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                 return false;
             }
 
@@ -1452,7 +1483,7 @@ namespace NORMEMEX.ViewModels.INFC
                     var validMsg = DMXControlViewModel.Validate();
                     if (!validMsg.IsValid)
                     {
-                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow);
+                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                         return;
                     }
                 }
@@ -1461,7 +1492,7 @@ namespace NORMEMEX.ViewModels.INFC
                     var validMsg = NFCBControlViewModel.Validate();
                     if (!validMsg.IsValid)
                     {
-                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow);
+                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                         return;
                     }
                 }
@@ -1470,7 +1501,7 @@ namespace NORMEMEX.ViewModels.INFC
                     var validMsg = FloorLampViewModel.Validate();
                     if (validMsg.IsValid == false)
                     {
-                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow);
+                        await UIHelper.ShowDialogAsyncInUI("Error", "Validate profile failed!", this.MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                         return;
                     }
                 }
@@ -1489,7 +1520,7 @@ namespace NORMEMEX.ViewModels.INFC
                             Console.WriteLine(x);
                             Console.ResetColor();
                         });
-                        await UIHelper.ShowDialogAsyncInUI("Error", $"Validate the profile failed: \n{msg}", this.MainWindow);
+                        await UIHelper.ShowDialogAsyncInUI("Error", $"Validate the profile failed: \n{msg}", this.MainWindow, MsBox.Avalonia.Enums.Icon.Error);
                         return;
                     }
                 }
@@ -1508,8 +1539,8 @@ namespace NORMEMEX.ViewModels.INFC
             // The dialog's subscriber is given the reader's current state before subscribing,
             // because it would otherwise only learn of the next state change.
             fbVM.NFCControllerStateSubscriber.OnEventHappened(NFCDevice.Instance.IsConnected
-                                        ? NFCControllerType.CONNECT_NFC_CONTROLLER
-                                        : NFCControllerType.DISCONECT_NFC_CONTROLLER);
+                                        ? (int)NativeReader.ConnectStatusCode.CONNECTED
+                                        : (int)NativeReader.ConnectStatusCode.DISCONNECTED);
 
             // Every close is cancelled first, since the confirmation is asynchronous and cannot
             // decide in time. Once the user confirms, confirmed is set and wnd.Close() runs again,

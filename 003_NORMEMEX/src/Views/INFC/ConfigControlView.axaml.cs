@@ -18,6 +18,7 @@ public partial class ConfigControlView : UserControl
     public ConfigControlView()
     {
         InitializeComponent();
+        FunctionTabs.Template = TabTemplate;
     }
 
     /// <summary>
