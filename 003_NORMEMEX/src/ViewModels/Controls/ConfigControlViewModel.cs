@@ -12,6 +12,7 @@ using NORMEMEX.Common.Mapping;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Product.Items;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Settings;
 using NORMEMEX.ViewModels.Common;
@@ -354,6 +355,49 @@ public class ConfigControlViewModel : ViewModelBase, IFuncControl, IIOControl, I
     }
 
     public bool IsTwoWire { get; set; }
+
+    /// <summary>
+    /// Services come from the application provider; the password page is its shared instance.
+    /// </summary>
+    public ConfigControlViewModel()
+    {
+        var initializer = App.ServiceProvider.GetService<ProgramInitializer>();
+        mGlobalSetting = App.ServiceProvider.GetService<GlobalSetting>();
+        mReaderModule = App.ServiceProvider.GetService<ReaderModule>();
+        mProductFeatures = initializer.ProductFeatures;
+        mProductMappings = initializer.MemLayoutMappingInstance;
+
+        NewProduct = new Product();
+        BasicDeviceCapInfo = new DeviceCapabilitiesInfoData();
+        _DriverBasicProperty = new DriverBasicProperty();
+        mSupportFunctionPages = new List<FuncPageNameEnums>();
+        mCheckedFunctionPages = new List<FuncPageNameEnums>();
+
+        ProductInfoSubpageViewModel = new ProductInfoSubpageViewModel(initializer);
+        ConfigAccessControlSubpageViewModel = new ConfigAccessControlSubpageViewModel();
+        AOCSubpageViewModel = new AOCSubpageViewModel(IsTwoWire);
+        CLOSubpageViewModel = new CLOSubpageViewModel();
+        DALISettingSubpageViewModel = new DALISettingSubpageViewModel();
+        DALIAddressingSubpageViewModel = new DALIAddressingSubpageViewModel();
+        DimmingLimitSubpageViewModel = new DimmingLimitSubpageViewModel();
+        DCEmergencySubpageViewModel = new DCEmergencySubpageViewModel();
+        DiagnosticsSubpageViewModel = new DiagnosticsSubpageViewModel();
+        LampOnTimeSubpageViewModel = new LampOnTimeSubpageViewModel();
+        CorridorSubpageViewModel = new CorridorSubpageViewModel();
+        StartUpTimeViewModel = new StartUpTimeViewModel();
+        MemoryBank01SubpageViewModel = new MemoryBank01SubpageViewModel();
+        MemoryBank207SubpageViewModel = new MemoryBank207SubpageViewModel();
+        TunableWhiteSubpageViewModel = new TunableWhiteSubpageViewModel();
+        DimSettingSubpageViewModel = new DimSettingSubpageViewModel(mGlobalSetting);
+        DimSettingFor010VSubpageViewModel = new DimSettingFor010VSubpageViewModel();
+        PasswordProtectionViewModel = App.ServiceProvider.GetService<PasswordProtectionViewModel>();
+        LuminaireTemperatureProtectionSubpageViewModel = new LuminaireTemperatureProtectionSubpageViewModel();
+        ACAmplitudeDimmingSubpageViewModel = new ACAmplitudeDimmingSubpageViewModel();
+        EndOfLifeSubpageViewModel = new EndOfLifeSubpageViewModel();
+        NightEnergySavingModeSubpageViewModel = new NightEnergySavingModeSubpageViewModel();
+        IntegratedDALIPowerSupplySubpageViewModel = new IntegratedDALIPowerSupplySubpageViewModel();
+        IntelligentCLOSubpageViewModel = new IntelligentCLOSubpageViewModel();
+    }
     
     public BasicInfo GetBasicInfo()
     {
@@ -1035,7 +1079,7 @@ public class ConfigControlViewModel : ViewModelBase, IFuncControl, IIOControl, I
 
         return
             Config.Parameters.WritePropsToParamItem(NFCDataNames.NFC_DATA_ADDR_COMMON_DIRTY_BYTES_CHECK_NAME, "", "",
-                props);
+                props, new List<PropReportItemType>());
     }
 
     public void Summary()

@@ -346,9 +346,9 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
             {
                 if (_LightSourceTime == 0)
                 {
-                    this.RaiseAndSetIfChanged(ref _LightSourceTime, 1);
+                    this.RaiseAndSetIfChanged(ref _LightSourceTime, (UInt32?)1);
                 }
-                this.RaiseAndSetIfChanged(ref _LightSourceTime, 0);
+                this.RaiseAndSetIfChanged(ref _LightSourceTime, (UInt32?)0);
             }
             else
             {
@@ -1622,7 +1622,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         deviceLabelProps.Add(new PropJsonType(){
             propName = "device_label",
             value = 0,
-            arrayValue = DeviceLabel.ConvertStringToCharCodesWithFixedSize(64)
+            arrayValue = DataHelper.ConvertStringToCharCodesWithFixedSize(DeviceLabel, 64)
         });
 
         return deviceLabelProps;

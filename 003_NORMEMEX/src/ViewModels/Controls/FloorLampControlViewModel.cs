@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using NORMEMEX.Common;
 using NORMEMEX.Common.Config;
@@ -861,7 +862,7 @@ namespace NORMEMEX.ViewModels.Controls
 
             // CCT support comes from the product's extension data. When there is no entry, it
             // counts as unsupported.
-            Nullable<Common.Products.BaseProductModel.DataModel<FloorlampExtensionsDMO>> findExtensionResult = _ProductFeatures.Find<FloorlampExtensionsDMO>(NewProduct.IdentModel.DeviceType, NewProduct.IdentModel.DeviceSubType);
+            Nullable<BaseProductModel.DataModel<FloorlampExtensionsDMO>> findExtensionResult = _ProductFeatures.Find<FloorlampExtensionsDMO>(NewProduct.IdentModel.DeviceType, NewProduct.IdentModel.DeviceSubType);
             Nullable<bool> supportCCT = findExtensionResult?.extensions.support_cct;
 
             Dispatcher.UIThread.Invoke(() =>
@@ -939,7 +940,7 @@ namespace NORMEMEX.ViewModels.Controls
         public void Update(Product product)
         {
             NewProduct = product;
-            Common.Products.BaseProductModel.DataModel<FloorlampExtensionsDMO>? extensions = _ProductFeatures.Find<FloorlampExtensionsDMO>(product.IdentModel.DeviceType, product.IdentModel.DeviceSubType);
+            BaseProductModel.DataModel<FloorlampExtensionsDMO>? extensions = _ProductFeatures.Find<FloorlampExtensionsDMO>(product.IdentModel.DeviceType, product.IdentModel.DeviceSubType);
             MinCurrent = extensions.Value.min_current;
             MaxCurrent = extensions.Value.max_current;
         }
@@ -961,7 +962,7 @@ namespace NORMEMEX.ViewModels.Controls
             ParametersType parameters = new ParametersType();
             parameters.type = Parameters.ConfigTypeName.FLOORLAMP_NAME;
 
-            Nullable<Common.Products.BaseProductModel.DataModel<FloorlampExtensionsDMO>> findExtensionResult = _ProductFeatures.Find<FloorlampExtensionsDMO>(NewProduct.IdentModel.DeviceType, NewProduct.IdentModel.DeviceSubType);
+            Nullable<BaseProductModel.DataModel<FloorlampExtensionsDMO>> findExtensionResult = _ProductFeatures.Find<FloorlampExtensionsDMO>(NewProduct.IdentModel.DeviceType, NewProduct.IdentModel.DeviceSubType);
             string? productModelName = findExtensionResult?.product_model;
 
             parameters.version = string.Format("[{0}]-[{1}]-[{2}]", productModelName, Parameters.ConfigTypeName.FLOORLAMP_NAME.ToUpper(), DateTime.Now.ToString("MM/dd/yyyy HH:mm"));

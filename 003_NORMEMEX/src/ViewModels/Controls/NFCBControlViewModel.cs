@@ -573,9 +573,9 @@ namespace NORMEMEX.ViewModels.Controls
                 SupportNightEnergySavingMode = info.support_night_energy_saving_mode,
                 SupportIntegratedDaliPowerSupply = info.support_integrated_dali_power_supply,
                 // 配置文件单一模式字段优先级：0-10v > dim > dali
-                ActiveDimMode = info.support_010v_setting ? NfcExclusiveDimMode.___010V :
-                                info.support_dim_setting ? NfcExclusiveDimMode.Dim :
-                                info.support_dali_setting ? NfcExclusiveDimMode.Dali :
+                ActiveDimMode = info.support_010v_setting ? NfcExclusiveDimMode.ZeroToTenV :
+                                info.support_dim_setting ? NfcExclusiveDimMode.DimSetting :
+                                info.support_dali_setting ? NfcExclusiveDimMode.DaliSetting :
                                 NfcExclusiveDimMode.None
             };
         }

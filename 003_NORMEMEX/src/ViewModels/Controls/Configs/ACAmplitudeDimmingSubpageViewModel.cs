@@ -176,7 +176,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// isChannel2 is not used. Minimum is set before maximum so the raise-maximum rule runs
         /// first and the stored maximum is kept.
         /// </summary>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             item.props.ForEach(prop =>
             {

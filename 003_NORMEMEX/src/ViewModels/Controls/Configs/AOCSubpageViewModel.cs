@@ -124,6 +124,11 @@ public class AOCSubpageViewModel : ViewModelBase, ISubpageViewModel, IValidation
 
     public bool IsTwoWire { get; set; }
 
+    public AOCSubpageViewModel(bool isTwoWire)
+    {
+        IsTwoWire = isTwoWire;
+    }
+
     [Reactive]
     public bool Only700mA { get; set; }
 
@@ -162,7 +167,7 @@ public class AOCSubpageViewModel : ViewModelBase, ISubpageViewModel, IValidation
         }
     }
 
-    public void Update(Config.ParamItemType item, bool? isChannel2)
+    public void Update(Config.ParamItemType item, bool? isChannel2 = false)
     {
         // Starts from the current values, so a property missing from the item leaves the current
         // value as it was. A null current becomes 0 here.
@@ -221,7 +226,7 @@ public class AOCSubpageViewModel : ViewModelBase, ISubpageViewModel, IValidation
             {
              propName = "aoc_current",
              value = Convert.ToInt32(AOCCurrentValue),
-             InterfaceType = IsTwoWire ? HIDCommand.InterfaceType.SPII2C_two_wire : HIDCommand.InterfaceType.SPII2C_three_wire,
+             InterfaceType = IsTwoWire ? HIDCommand.InterfaceType.TwoWire : HIDCommand.InterfaceType.NFC,
             }
         };
 

@@ -1,5 +1,6 @@
 using NORMEMEX.Common.Constants;
 using NORMEMEX.Common.Product;
+using NORMEMEX.ViewModels.Controls.Models;
 
 using ReactiveUI.Fody.Helpers;
 
@@ -46,7 +47,7 @@ public class BasicInfoSubpageViewModel : ViewModelBase
         DeviceType = 0;
         DeviceSubtype = 0;
         DisplayMeshPartner = false;
-        MeshPartner = MeshPartners.GetMeshPartnerName((byte)MeshPartners.MeshPartnerCode.UnknownProduct);
+        MeshPartner = MeshPartners.GetMeshPartnerName(0xFF);
 
         ProductModel = CommonText.CE_UNKNOWNCONTENTS;
         FirmwareVersion = CommonText.CE_UNKNOWNCONTENTS;

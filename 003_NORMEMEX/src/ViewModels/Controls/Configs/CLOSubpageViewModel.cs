@@ -25,9 +25,20 @@ namespace NORMEMEX.ViewModels.Controls.Configs;
 /// Edits one channel's light output over operating hours as time and percentage points. isChannel2
 /// picks the section, the data address and the message prefix.
 /// </summary>
-public class CLOChannelViewModel(bool isChannel2) : ViewModelBase, IChannelViewModel, IValidation
+public class CLOChannelViewModel : ViewModelBase, IChannelViewModel, IValidation
 {
-    private bool isChannel2 = isChannel2;
+    private bool isChannel2;
+
+    /// <summary>
+    /// Creates the 16 points Update and GetParams address by index, point i at time i and 100 %.
+    /// Point 0 is the fixed start of the curve.
+    /// </summary>
+    public CLOChannelViewModel(bool isChannel2)
+    {
+        this.isChannel2 = isChannel2;
+        for (var i = 0; i < 16; i++)
+            CLOItems.Add(new CLOItem(i, i, 100) { IsDisabled = i == 0, CheckDelagate = ValidateCLODelgate });
+    }
 
     [Reactive]
     public bool Enabled { get; set; }
@@ -245,7 +256,7 @@ public class CLOSubpageViewModel : ViewModelBase, ISubpageViewModel, IValidation
         Channel02VM = new CLOChannelViewModel(true);
     }
 
-    public void Update(Config.ParamItemType item, bool? isChannel2)
+    public void Update(Config.ParamItemType item, bool? isChannel2 = false)
     {
         // A null flag counts as channel 1. Channel 2 data also sets HasChannel2, which adds
         // channel 2 to GetParams.

@@ -226,7 +226,7 @@ public class CorridorSubpageViewModel : ViewModelBase, ISubpageViewModel, IValid
     /// isChannel2 is not used here. Names that are not listed are ignored, and a name missing from
     /// the record leaves its current value as it was.
     /// </summary>
-    public void Update(ParamItemType item, bool? isChannel2)
+    public void Update(ParamItemType item, bool? isChannel2 = false)
     {
         item.props.ForEach(prop =>
         {

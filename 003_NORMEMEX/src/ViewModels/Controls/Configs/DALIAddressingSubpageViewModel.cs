@@ -57,7 +57,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// </summary>
         /// <param name="item"></param>
         /// <param name="isChannel2"></param>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             // Only an explicit true goes to channel 2; false and null both go to channel 1.
             if (isChannel2 == true)

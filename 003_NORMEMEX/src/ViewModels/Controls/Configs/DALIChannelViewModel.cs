@@ -616,6 +616,13 @@ namespace NORMEMEX.ViewModels.Controls.Configs
 
         bool isChannel2;
 
+        public DALIChannelViewModel(bool isChannel2)
+        {
+            this.isChannel2 = isChannel2;
+            FadeRateList = new ObservableCollection<FadeRateItem>(FadeRateItem.GetList());
+            FadeTimeOnlyFadeRate = FadeRateList.First();
+        }
+
         /// <summary>
         /// A level is an error when it is above 0 but below the minimum, or above the maximum. 0
         /// (off) is always accepted, and a null level or bound compares false, so it never raises

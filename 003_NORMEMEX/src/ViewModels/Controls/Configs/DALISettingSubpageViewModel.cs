@@ -96,7 +96,7 @@ public class DALISettingSubpageViewModel : ViewModelBase, ISubpageViewModel, IVa
     /// A null channel flag counts as channel 1; loading any channel 2 item marks the page as having
     /// a second channel.
     /// </summary>
-    public void Update(ParamItemType item, bool? isChannel2)
+    public void Update(ParamItemType item, bool? isChannel2 = false)
     {
         if (isChannel2 ?? false)
         {

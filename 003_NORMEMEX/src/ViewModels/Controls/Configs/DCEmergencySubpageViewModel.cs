@@ -67,7 +67,7 @@ public class DCEmergencyChannelViewModel : ViewModelBase, IChannelViewModel, IVa
         this.isChannel2 = isChannel2;
         // Level runs 1 to 100 percent; colour temperature defaults to 2700 K within 1500 to 6666 K
         // and can be masked.
-        EmergencyLevelVM = new SliderViewModel(min: 1, def: 1, max: 100);
+        EmergencyLevelVM = new SliderViewModel(min: 1, initValue: 1, max: 100);
         EmergencyLevelVM.Unit = "%";
 
         EmergencyColorTemperatureVM = new SliderViewModel(2700, 1500, 6666);
@@ -285,7 +285,7 @@ public class DCEmergencySubpageViewModel : ViewModelBase, ISubpageViewModel, IVa
     }
 
 
-    public void Update(ParamItemType item, bool? isChannel2)
+    public void Update(ParamItemType item, bool? isChannel2 = false)
     {
         if(isChannel2 ?? false)
         {

@@ -176,7 +176,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             else return new List<ParamItemType>() { Channel01VM.GetParams() };
         }
 
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             // A null isChannel2 counts as channel 1.
             if (isChannel2.GetValueOrDefault())

@@ -638,7 +638,7 @@ public class DimSettingFor010VSubpageViewModel : ViewModelBase, ISubpageViewMode
     /// and the LampOnVol setter resets LampOffVol to 0.5. A lamp_off_vol arriving after lamp_on_vol
     /// keeps its loaded value; one arriving before it is overwritten.
     /// </summary>
-    public void Update(ParamItemType item, bool? channel)
+    public void Update(ParamItemType item, bool? channel = false)
     {
         item.props.ForEach(a =>
         {

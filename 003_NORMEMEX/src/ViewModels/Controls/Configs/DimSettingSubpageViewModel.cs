@@ -252,7 +252,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// パラメータから更新する
         /// </summary>
         /// <param name="item">パラメータ</param>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
 
             // Properties are matched by name in any order; unknown names are ignored and a

@@ -219,7 +219,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// <summary>
         /// Applies a new slider range to one channel only, chosen by isChannel2.
         /// </summary>
-        public void UpdateEx(int min, int max, bool isChannel2)
+        public void UpdateEx(int min, int max, bool isChannel2 = false)
         {
             if (isChannel2)
             {
@@ -234,7 +234,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// The first update for channel 2 sets HasChannel2, which brings channel 2 into GetParams
         /// from then on.
         /// </summary>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             if (isChannel2.GetValueOrDefault())
             {

@@ -107,7 +107,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// パラメータから更新する
         /// </summary>
         /// <param name="item">パラメータ</param>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             item.props.ForEach(prop =>
             {

@@ -41,6 +41,16 @@ public class IntelligentCLOSubpageViewModel : ViewModelBase, IValidation, ISubpa
     public LabelVisual Title { get; set; }
 
     /// <summary>
+    /// Creates the seven steps, Index 1 to 7, that Update and GetParams look up.
+    /// </summary>
+    public IntelligentCLOSubpageViewModel()
+    {
+        CLOItems = new ObservableCollection<CLOItem>();
+        for (var i = 1; i < 8; i++)
+            CLOItems.Add(new CLOItem(i, i, 0) { Maximun = 150, CheckDelagate = ValidateCLODelgate });
+    }
+
+    /// <summary>
     /// Sets HasRangeError on every step, and HasError on each step whose Percentage is above the
     /// next one's; the last step's HasError is never touched here. The item argument is not used,
     /// and a null CLOItems throws.
@@ -133,7 +143,7 @@ public class IntelligentCLOSubpageViewModel : ViewModelBase, IValidation, ISubpa
     /// Fills the page from a read item. isChannel2 is not used because the page has no per-channel
     /// data.
     /// </summary>
-    public void Update(ParamItemType item, bool? isChannel2)
+    public void Update(ParamItemType item, bool? isChannel2 = false)
     {
         item.props.ForEach(x =>
         {

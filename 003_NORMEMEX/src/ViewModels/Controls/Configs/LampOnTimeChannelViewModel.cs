@@ -362,8 +362,8 @@ public class LampOnTimeChannelViewModel : ViewModelBase, IChannelViewModel
             // goes to the other area. If the counts are equal, A is read and B is written next.
             if (lampTimeFlag0 == 0xaa && lampTimeFlag1 == 0xaa)
             {
-                var _timeA = CommonUtils.BytesToLong(_lamptimeInSecondsA);
-                var _timeB = CommonUtils.BytesToLong(_lamptimeInSecondsB);
+                var _timeA = CommonUtils.BytesToLong(_lamptimeInSecondsA, false);
+                var _timeB = CommonUtils.BytesToLong(_lamptimeInSecondsB, false);
                 var _max = Math.Max(_timeA, _timeB);
                 WRITE_LAMPTIME_A = _max == _timeB;
                 lamptimeInSeconds = _max == _timeA ? _lamptimeInSecondsA : _lamptimeInSecondsB;
@@ -385,8 +385,8 @@ public class LampOnTimeChannelViewModel : ViewModelBase, IChannelViewModel
 
             if (lifetimeFlag0 == 0xaa && lifetimeFlag1 == 0xaa)
             {
-                var _timeA = CommonUtils.BytesToLong(_lifetimeInSecondsA);
-                var _timeB = CommonUtils.BytesToLong(_lifetimeInSecondsB);
+                var _timeA = CommonUtils.BytesToLong(_lifetimeInSecondsA, false);
+                var _timeB = CommonUtils.BytesToLong(_lifetimeInSecondsB, false);
                 var _max = Math.Max(_timeA, _timeB);
                 // This flag records the area that was read, which is the opposite sense from
                 // WRITE_LAMPTIME_A. If the counts are equal, A is chosen.
@@ -452,9 +452,9 @@ public class LampOnTimeChannelViewModel : ViewModelBase, IChannelViewModel
         // The hours are rounded to two places through a string; 5400 s gives 1.50. The setter then
         // rounds the seconds from those hours, so up to about 18 s can be lost. The string parse
         // uses the current culture both ways.
-        LampOnTimeInSeconds = CommonUtils.BytesToLong(lamptimeInSeconds);
+        LampOnTimeInSeconds = CommonUtils.BytesToLong(lamptimeInSeconds, false);
         LampOnTimeInHours = double.Parse((LampOnTimeInSeconds / 3600.0).ToString("0.00"));
-        LifeTimeInSeconds = CommonUtils.BytesToLong(lifetimeInSeconds);
+        LifeTimeInSeconds = CommonUtils.BytesToLong(lifetimeInSeconds, false);
         LifeTimeInInHours = double.Parse((LifeTimeInSeconds / 3600.0).ToString("0.00"));
     }
 }

@@ -65,7 +65,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// <summary>
         /// Only an explicit true routes to channel 2; null and false both update channel 1.
         /// </summary>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             if (isChannel2 == true)
             {

@@ -149,7 +149,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             return [Parameters.WritePropsToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_LUMINAIRE_TEMPERATURE_PROTECTION_NAME, "Luminaire Temperature Protection", SectionNames.SECTION_DEFAULT, paramJsonList, propItemList)];
         }
 
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             item.props.ForEach(prop =>
             {

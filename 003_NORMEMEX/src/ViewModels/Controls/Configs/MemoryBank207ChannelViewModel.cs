@@ -207,8 +207,8 @@ public class MemoryBank207ChannelViewModel : ViewModelBase, IChannelViewModel, I
 
         // Only the group label depends on the product type. The data address and the section are
         // the same either way.
-        string groupName = BLEProductList.IsBLEProduct(deviceType: NewProduct.IdentModel.DeviceType,
-                deviceSubType: NewProduct.IdentModel.DeviceSubType) ?
+        string groupName = BLEProductList.IsBLEProduct(DriverType: NewProduct.IdentModel.DeviceType,
+                DriverSubtype: NewProduct.IdentModel.DeviceSubType) ?
             "Luminaire Maintenance" : "Memory Bank 207";
         result = Parameters.WritePropsToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_MEMORY_BANK_207_NAME, groupName, sectionName, list, list2);
         return result;

@@ -153,7 +153,7 @@ public class MemoryBank207SubpageViewModel : ViewModelBase, ISubpageViewModel, I
     /// The isChannel2 argument is ignored. The same item goes to both channels, and each one picks
     /// out the entries named for itself. HasChannel2 is set on any load.
     /// </summary>
-    public void Update(ParamItemType item, bool? isChannel2)
+    public void Update(ParamItemType item, bool? isChannel2 = false)
     {
         HasChannel2 = true;
 

@@ -128,13 +128,13 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             // address, so Update expects to receive them together in a single item.
             return new List<ParamItemType>()
             {
-                Common.Config.Parameters.WritePropsToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME, "Night Energy Saving Mode", SectionNames.SECTION_DEFAULT,jsonProps,reportProps)
+                Parameters.WritePropsToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME, "Night Energy Saving Mode", SectionNames.SECTION_DEFAULT,jsonProps,reportProps)
             };
         }
         /// <summary>
         /// isChannel2 is not used here; this page has one shared set of values.
         /// </summary>
-        public void Update(ParamItemType item,bool? isChannel2)
+        public void Update(ParamItemType item,bool? isChannel2 = false)
         {
             // Matching is by exact name, so a prop whose name is not listed is ignored and a
             // segment field with no matching prop keeps its current value. If a name appears

@@ -137,6 +137,20 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         private ReaderModule _ReaderModule;
         private ProgramInitializer _ProgInitializer;
 
+        public OEMWriteProtectionViewModel(ProgramInitializer initializer, ReaderModule module)
+        {
+            _ProgInitializer = initializer;
+            _ReaderModule = module;
+            LockBits = new OEMLockBits();
+            ResetPassword = ReactiveCommand.CreateFromTask<string>(HandleResetPasswordCommand);
+            LockFuncsCommand = ReactiveCommand.CreateFromTask(HandleLockFuncTasksCommand);
+            UnlockFuncsCommand = ReactiveCommand.CreateFromTask(HandleUnlockFuncTasksCommand);
+            LockAOCLimitationCommand = ReactiveCommand.CreateFromTask(HandleLockAOCLimitationCommand);
+            UnlockAOCLimitationCommand = ReactiveCommand.CreateFromTask(HandleUnlockAOCLimitationCommand);
+            ReadCommand = ReactiveCommand.CreateFromTask(HandleReadCommand);
+            UpdateCommand = ReactiveCommand.CreateFromTask(HandleUpdateCommand);
+        }
+
         public void SetWindow(Window window) => _MainWnd = window;
         
         private async Task<IntPtr> TestScanDevice()

@@ -309,6 +309,12 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         public ReactiveCommand<Unit, Unit> ChangePasswordCommand { get; set; }
 
         public bool IsBlueTooth { get; set; }
+
+        public PasswordProtectionViewModel()
+        {
+            CreateFullNFCFunctionList();
+            SelectAllCommand = ReactiveCommand.Create(LockAll);
+        }
         public bool IsConfirmed { get; set; }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         /// </summary>
         public void Update(Product selectedProduct)
         {
-            if (selectedProduct.IdentModel.DeviceType == (int)ProductDriverType.FLOORLAMP)
+            if (selectedProduct.IdentModel.DeviceType == (int)ProductDriverType.NFC_FLOOR_LAMP)
             {
                 // Find is dereferenced with !.Value, so the feature table must hold an entry for
                 // this type and subtype pair, or this line throws.
@@ -106,7 +106,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
                 MinCurrent = floorlampInfoFromJson!.Value.min_current;
                 MaxCurrent = floorlampInfoFromJson!.Value.max_current;
             }
-            else if (selectedProduct.IdentModel.DeviceType == ( int)ProductDriverType.DMX)
+            else if (selectedProduct.IdentModel.DeviceType == ( int)ProductDriverType.NFC_DMX)
             {
                 var dmxInfoFromJson = _ProductFeatures.Find<DMXExtensionsDMO>(selectedProduct.IdentModel.DeviceType, selectedProduct.IdentModel.DeviceSubType);
                 ProductModel = dmxInfoFromJson!.Value.driver_type == 0 ? "---" : dmxInfoFromJson!.Value.product_model;
@@ -114,7 +114,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
                 MinCurrent = dmxInfoFromJson!.Value.min_current;
                 MaxCurrent = dmxInfoFromJson!.Value.max_current;
             }
-            else if (selectedProduct.IdentModel.DeviceType == (int)ProductDriverType.DALI)
+            else if (selectedProduct.IdentModel.DeviceType == (int)ProductDriverType.NFC_DALI)
             {
                 var daliInfoFromJson = _ProductFeatures.Find<DALIExtensionsDMO>(selectedProduct.IdentModel.DeviceType, selectedProduct.IdentModel.DeviceSubType);
                 ProductModel = daliInfoFromJson!.Value.driver_type == 0 ? "---" : daliInfoFromJson!.Value.product_model;

@@ -337,7 +337,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             // All four colour temperature sliders span 1500 K to 6666 K, rounded through Mirek the
             // same way imported values are, so their defaults and limits sit on the same grid.
             PhysicalWarmestVM = new SliderViewModel(
-                value: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
+                initValue: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 min: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 max: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 convertor: ValueConvertor
@@ -348,7 +348,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             PhysicalWarmestVM.CheckDelegate = CheckValues;
 
             PhysicalCoolestVM = new SliderViewModel(
-                value: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
+                initValue: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 min: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 max: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 convertor: ValueConvertor
@@ -359,7 +359,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             PhysicalCoolestVM.CheckDelegate = CheckValues;
           
             TCWarmestVM = new SliderViewModel(
-                value: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
+                initValue: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 min: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 max: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 convertor: ValueConvertor
@@ -370,7 +370,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             TCWarmestVM.CheckDelegate = CheckValues;
 
             TCCoolestVM = new SliderViewModel(
-                value: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
+                initValue: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 min: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(1500)),
                 max: ColorUtil.MirekToColorTemperature(ColorUtil.ColorTemperatureToMirek(6666)),
                 convertor: ValueConvertor
@@ -567,7 +567,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             UpdateCurrentRange?.Invoke(ColdAOCVM.Min, ColdAOCVM.Max);
         }
 
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             var opModeProp = item.props.FirstOrDefault(x => x.name == "dt8_operation_mode");
             if (opModeProp != null)
