@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace NORMEMEX.Views.Configs;
+
+public partial class IntegratedDALIPowerSupplySubpage : UserControl
+{
+    public IntegratedDALIPowerSupplySubpage()
+    {
+        InitializeComponent();
+    }
+}

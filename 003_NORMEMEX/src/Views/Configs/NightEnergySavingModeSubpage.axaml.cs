@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace NORMEMEX.Views.Configs;
+
+public partial class NightEnergySavingModeSubpage : UserControl
+{
+    public NightEnergySavingModeSubpage()
+    {
+        InitializeComponent();
+    }
+}
