@@ -22,6 +22,24 @@ namespace NORMEMEX.ViewModels.IDALI
       
     public class DALIAdministratorSubpageViewModel : ViewModelBase
     {
+        /// <summary>
+        /// The lists are built before the first device type is chosen, because its setter fills
+        /// Commands and selects the first command, which clears DataSentList.
+        /// </summary>
+        public DALIAdministratorSubpageViewModel()
+        {
+            Groups = new ObservableCollection<DALIGroup>(DALIGroup.GetDefaultList());
+            Addresses = new ObservableCollection<int>(Enumerable.Range(0, 64));
+            DevTypes = new ObservableCollection<DaliDevType>(DaliDevType.GetDefaultList());
+            Commands = new ObservableCollection<DaliCommand>();
+            SearchCommands = new ObservableCollection<DaliCommand>();
+            DataSentList = new ObservableCollection<string>();
+            SelectedGroupObject = Groups[0];
+            OperatingObjectType = DaliAddressType.ALL;
+            SelectedDevTypeAdmin = DevTypes.First(x => x.TypeID == DaliDevType.DevTypeEnumeration.LED_LAMP);
+            SendAdministratorCommand = ReactiveCommand.CreateFromTask(SendAdminDataAsync, this.WhenAnyValue(x => x.CanSendCommand));
+        }
+
         public void SetWindow(Window window)
         {
             _MainWindow = window;
@@ -566,8 +584,8 @@ namespace NORMEMEX.ViewModels.IDALI
             {
                 // Only the selector that matches the target type is enabled. Broadcast and Special
                 // use neither.
-                EnableGroup = value == DaliAddressType.Group;
-                EnableShortAddress = value == DaliAddressType.ShortAddress;
+                EnableGroup = value == DaliAddressType.GROUP;
+                EnableShortAddress = value == DaliAddressType.SHORT_ADDRESS;
 
                 this.RaiseAndSetIfChanged(ref _OperatingObjectType, value);
             }
@@ -604,44 +622,44 @@ namespace NORMEMEX.ViewModels.IDALI
             // Stays 255 if the target type matches none of the branches below.
             int shortAddr = 255;
             int cmdAddr = 255;
-            if (OperatingObjectType == DaliAddressType.Broadcast)
+            if (OperatingObjectType == DaliAddressType.ALL)
             {
                 shortAddr = 255;
-                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.Broadcast, false);
+                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.ALL, false);
             }
-            else if (OperatingObjectType == DaliAddressType.Group)
+            else if (OperatingObjectType == DaliAddressType.GROUP)
             {
                 // Requires a selected group when the target is Group.
                 shortAddr = (int)SelectedGroupObject.GroupID;
-                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.Group, false);
+                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.GROUP, false);
             }
-            else if (OperatingObjectType == DaliAddressType.ShortAddress)
+            else if (OperatingObjectType == DaliAddressType.SHORT_ADDRESS)
             {
                 shortAddr = (int)SelectedAddress;
-                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.ShortAddress, false);
+                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.SHORT_ADDRESS, false);
             }
-            else if (OperatingObjectType == DaliAddressType.Special)
+            else if (OperatingObjectType == DaliAddressType.UNADDRESSED)
             {
                 // 253 is: Device Search Address (DALI)
                 shortAddr = 253;
-                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.Special, false);
+                cmdAddr = DaliAddress.GetDaliAddressByType(shortAddr, DaliAddressType.UNADDRESSED, false);
             }
 
             // Set Control Gear Device Type
-            if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.Blasting)
+            if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.LED_LAMP)
             {
                 DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xc1, 6));
-                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.Blasting);
+                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.LED_LAMP);
             }
-            else if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.FluorescentLamps)
+            else if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY)
             {
                 DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xc1, 1));
-                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.FluorescentLamps);
+                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY);
             }
-            else if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.LED)
+            else if (SelectedCommand.GearType == DaliDevType.DevTypeEnumeration.COLOUR)
             {
                 DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xc1, 8));
-                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.LED);
+                await DALIManager.SendEnableDeviceType((byte)DaliDevType.DevTypeEnumeration.COLOUR);
             }
 
             // SendCommand:
@@ -650,7 +668,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 if (IsSendDTR0Admin)
                 {
                     DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xa3, (int)(DTR0Value ?? 0)));
-                    await DALIManager.Send102DTR0Cmd((byte)(DTR0Value ?? 0), DaliCommand.CommandRepeatOptions.None);
+                    await DALIManager.Send102DTR0Cmd((byte)(DTR0Value ?? 0), DaliCommand.CommandRepeatOptions.ONE_TIME);
                 }
             }
             if (SelectedCommand.WithDTR1)
@@ -658,7 +676,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 if (IsSendDTR1Admin)
                 {
                     DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xc3, (int)(DTR1Value ?? 0)));
-                    await DALIManager.Send102DTR1Cmd((byte)(DTR1Value ?? 0), DaliCommand.CommandRepeatOptions.None);
+                    await DALIManager.Send102DTR1Cmd((byte)(DTR1Value ?? 0), DaliCommand.CommandRepeatOptions.ONE_TIME);
                 }
             }
             if (SelectedCommand.WithDTR2)
@@ -666,7 +684,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 if (IsSendDTR2Admin)
                 {
                     DataSentList.Add(string.Format("0x{0:X2}{1:X2}", 0xc5, (int)(DTR2Value ?? 0)));
-                    await DALIManager.Send102DTR2Cmd((byte)(DTR2Value ?? 0), DaliCommand.CommandRepeatOptions.None);
+                    await DALIManager.Send102DTR2Cmd((byte)(DTR2Value ?? 0), DaliCommand.CommandRepeatOptions.ONE_TIME);
                 }
             }
 
@@ -685,12 +703,12 @@ namespace NORMEMEX.ViewModels.IDALI
                 sentData.Add(SelectedCommand.CommandData);
                 DataSentList.Add(string.Format("0x{0:X2}{1:X2}", sentData[0], sentData[1]));
             }
-            DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.None;
+            DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME;
             // Only the send-twice flag affects repetition here. The register frames above are
             // always sent once.
             if (IsRepeatCommandAdmin)
             {
-                repeatOptions = DaliCommand.CommandRepeatOptions.RepeatTwice;
+                repeatOptions = DaliCommand.CommandRepeatOptions.REPEAT;
             }
 
             // Send DALI Data

@@ -109,6 +109,38 @@ namespace NORMEMEX.ViewModels.IDALI
         public List<LogItem> _Logs { get; set; }
         [Reactive] public ObservableCollection<string> LogMessages { get; set; }
 
+        /// <summary>
+        /// The state subscriber is only created here; the opener pushes the current bus state
+        /// into it and hooks it to DALIDevice.DeviceStatePublisher.
+        /// </summary>
+        public DALIBatchProgrammerWindowViewModel(ProgramInitializer programInitializer)
+        {
+            _ProgramInitializer = programInitializer;
+            _LogBuilder = new StringBuilder();
+            _Logs = new List<LogItem>();
+            LogMessages = new ObservableCollection<string>();
+            DALIConfigItems = new ObservableCollection<CheckBoxItem>();
+            BurnDeviceList = new List<DALIDeviceIdent>();
+            BurnDeviceLogList = new List<LogItem>();
+            ModelName = string.Empty;
+            ProgrammerName = string.Empty;
+            ConfigFileSourcePath = string.Empty;
+            ConfigId = string.Empty;
+
+            DALIControllerStateSubscriber = new Subscriber<int>();
+            DALIControllerStateSubscriber.SetAction(ResponseDaliControllerState);
+
+            OpenFileCommand = ReactiveCommand.CreateFromTask(OpenFile);
+            ClearBurnResultsCommand = ReactiveCommand.CreateFromTask(ClearBurnResults);
+            CancelWorkCommand = ReactiveCommand.Create(CancelWork);
+            GoToWorkCommand = ReactiveCommand.CreateFromTask<string>(GoToWork);
+            CleanLogCommand = ReactiveCommand.CreateFromTask(CleanLog);
+            SaveLogCommand = ReactiveCommand.CreateFromTask(SaveLog);
+            ExportResultCommand = ReactiveCommand.CreateFromTask(ExportResult);
+            OpenBusInterfaceWndCommand = ReactiveCommand.CreateFromTask(OpenBusInterfaceWindow);
+            ShowDeleteAddressInfoCommand = ReactiveCommand.CreateFromTask(ShowDeleteAddressInfo);
+        }
+
         public void SetWindow(Window window)
         {
             _window = window;
@@ -477,7 +509,7 @@ namespace NORMEMEX.ViewModels.IDALI
                                     // An already programmed unit gets its address set back to
                                     // 0xFF. This uses the group-type address derived from its
                                     // short address, so it drops out of later searches.
-                                    byte randTempDTAddr = (byte)DaliAddress.GetDaliAddressByType(node.ShortAddress, DaliAddressType.Group, false);
+                                    byte randTempDTAddr = (byte)DaliAddress.GetDaliAddressByType(node.ShortAddress, DaliAddressType.GROUP, false);
                                     await DALIManager.SendGearSetShortAddressWithDTR0Cmd(randTempDTAddr, (byte)0xFF);
                                     continue;
                                 }

@@ -64,10 +64,10 @@ public class DALICheckAddressWindowsViewModel : ViewModelBase
                     // DTR0 must be set before the command that reads it; both results are
                     // combined, so a failed DTR0 send reports failure even if the command went
                     // out.
-                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.NoRepeat)).success;
+                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.ONE_TIME)).success;
                     bool cmdRet =
-                        await DALIManager.SendDataWithoutAnswer((byte)node.GroupID, cmd, DaliAddressType.Group,
-                            DaliCommand.CommandRepeatOptions.SendTwice);
+                        await DALIManager.SendDataWithoutAnswer((byte)node.GroupID, cmd, DaliAddressType.GROUP,
+                            DaliCommand.CommandRepeatOptions.REPEAT);
                     isGroup = true;
 
                     ret = retDtr0 && cmdRet;
@@ -75,28 +75,28 @@ public class DALICheckAddressWindowsViewModel : ViewModelBase
                 }
                 else if ((!node.IsRoot && node.ShortAddress!=-1))
                 {
-                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.NoRepeat)).success;
+                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.ONE_TIME)).success;
                     bool cmdRet =
-                        await DALIManager.SendDataWithoutAnswer((byte)node.ShortAddress, cmd, DaliAddressType.Short,
-                            DaliCommand.CommandRepeatOptions.SendTwice);
+                        await DALIManager.SendDataWithoutAnswer((byte)node.ShortAddress, cmd, DaliAddressType.SHORT_ADDRESS,
+                            DaliCommand.CommandRepeatOptions.REPEAT);
                     isSingle = true;
                     ret = retDtr0 && cmdRet;
                 }
                 else
                 {
                     isBroadcast = true;
-                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.NoRepeat)).success;
-                    bool cmdRet = await DALIManager.SendDataWithoutAnswer(0xFF, cmd, DaliAddressType.Broadcast,
-                        DaliCommand.CommandRepeatOptions.SendTwice);
+                    var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.ONE_TIME)).success;
+                    bool cmdRet = await DALIManager.SendDataWithoutAnswer(0xFF, cmd, DaliAddressType.ALL,
+                        DaliCommand.CommandRepeatOptions.REPEAT);
                     ret = retDtr0 && cmdRet;
                 }
             }
             else
             {
                 isBroadcast = true;
-                var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.NoRepeat)).success;
-                bool cmdRet = await DALIManager.SendDataWithoutAnswer(0xFF, cmd, DaliAddressType.Broadcast,
-                    DaliCommand.CommandRepeatOptions.SendTwice);
+                var retDtr0 = (await DALIManager.Send102DTR0Cmd(targetAddr,DaliCommand.CommandRepeatOptions.ONE_TIME)).success;
+                bool cmdRet = await DALIManager.SendDataWithoutAnswer(0xFF, cmd, DaliAddressType.ALL,
+                    DaliCommand.CommandRepeatOptions.REPEAT);
                 ret = retDtr0 && cmdRet;
             }
 

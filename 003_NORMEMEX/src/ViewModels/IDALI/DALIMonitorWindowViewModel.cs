@@ -1,4 +1,6 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Models.TreeDataGrid;
+using NORMEMEX.Common.Devices;
 using Avalonia.Platform.Storage;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Core;
@@ -72,6 +74,37 @@ namespace NORMEMEX.ViewModels.IDALI
         public Action? ScrollToBottomAction { get; set; }
 
         public Window? OwnerWindow { get; set; }
+
+        /// <summary>
+        /// The columns follow the text export's header. Every frame the DALI master reports is
+        /// fed to the grid through the shared data subscriber.
+        /// </summary>
+        public DALIMonitorWindowViewModel()
+        {
+            DaliDataItemSource = new ObservableCollection<DaliMonitorItem>();
+            Source = new FlatTreeDataGridSource<DaliMonitorItem>(DaliDataItemSource)
+            {
+                Columns =
+                {
+                    new TextColumn<DaliMonitorItem, string>("Index", x => x.DataIndex),
+                    new TextColumn<DaliMonitorItem, string>("Type", x => x.CommandType),
+                    new TextColumn<DaliMonitorItem, string>("Hex Data", x => x.HexData),
+                    new TextColumn<DaliMonitorItem, string>("Address", x => x.Address),
+                    new TextColumn<DaliMonitorItem, string>("Command", x => x.CommandName),
+                    new TextColumn<DaliMonitorItem, string>("Time", x => x.TimeString),
+                    new TextColumn<DaliMonitorItem, string>("Date", x => x.DateString),
+                }
+            };
+            ImportFromFileCommand = ReactiveCommand.CreateFromTask(_ClickedImportFromFile);
+            SaveToLogCommand = ReactiveCommand.CreateFromTask(_ClickedSaveToLog);
+            ResumeRecordCommand = ReactiveCommand.CreateFromTask(_ClickedResumeMonitor);
+            PauseRecordCommand = ReactiveCommand.CreateFromTask(_ClickedPauseMonitor);
+            ClearBufferCommand = ReactiveCommand.CreateFromTask(_ClickedClearBuffer);
+            DALIInterfaceCommand = ReactiveCommand.CreateFromTask(_ClickedDALIInterface);
+
+            _DataSubscriber!.SetAction(_DataCallback);
+            DALIDevice.Instance.SubscribeDataEvent(_DataSubscriber);
+        }
         
         /// <summary>
         /// Pausing highlights the pause button and tints the rows, so the user can see that new
@@ -100,7 +133,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // nor a no-answer response; a framing error also qualifies. Two or more entries after
             // the request leave the reference null, so a reply is matched only to the request
             // directly before it.
-            DaliFrame.FramePackage? exResp = gFramePackages.LastOrDefault(x => x.PayloadType == DaliFrame.FramePayloadType.REQUEST_COMMAND);
+            DaliFrame.FramePackage? exResp = gFramePackages.LastOrDefault(x => x.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_16);
 
             List<byte>? referenceFrame = null;
             var _paused = paused;
@@ -116,9 +149,9 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     // && binds tighter than ||, so a framing error qualifies on its own, whatever
                     // the first two tests say.
-                    if (gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.REQUEST_COMMAND &&
-                             gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_WITH_NO_BACKWARD_FRAME ||
-                             gFramePackages.Last().PayloadType == DaliFrame.FramePayloadType.RESPONSE_WITH_FRAMING_ERROR)
+                    if (gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_16 &&
+                             gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_NO_ANSWER ||
+                             gFramePackages.Last().PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_FRAME_ERROR)
                     {
                         referenceFrame = exResp.DataBytes;
                     }
@@ -133,18 +166,18 @@ namespace NORMEMEX.ViewModels.IDALI
             // reference means the item is built with no request to pair against.
             DaliMonitorItem package = DaliUtils.GetDaliDaliMonitorItem(frame.DataBytes?.ToArray() ?? Array.Empty<byte>(), referenceFrame?.ToArray());
 
-            if (frame.PayloadType == DaliFrame.FramePayloadType.REQUEST_COMMAND ||
-                frame.PayloadType == DaliFrame.FramePayloadType.REQUEST_EXTENDED_COMMAND ||
-                frame.PayloadType == DaliFrame.FramePayloadType.REQUEST_SPECIAL_COMMAND ||
-                frame.PayloadType == DaliFrame.FramePayloadType.REQUEST_EXTENDED_SPECIAL_COMMAND)
+            if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_16 ||
+                frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_24_ED ||
+                frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_24_DA24 ||
+                frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_32)
             {
                 package.Description = "REQUEST COMMAND";
-                if (frame.PayloadType == DaliFrame.FramePayloadType.REQUEST_EXTENDED_COMMAND)
+                if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_24_ED)
                 {
                     package.CommandType = DaliCommand.DALI_COMMAND_TYPE_EXTENDED_DALI;
                 }
             }
-            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_WITH_BACKWARD_FRAME)
+            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_ANSWER)
             {
                 package.Description = "RESPONSE WITH ANSWER";
                 package.CommandType = "ANSWER";
@@ -154,13 +187,13 @@ namespace NORMEMEX.ViewModels.IDALI
                 package.HexData = value.ToString("X2");
                 package.CommandName = $"= {value} (0x{value:X2})";
             }
-            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_WITH_NO_BACKWARD_FRAME)
+            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_NO_ANSWER)
             {
                 package.Description = "RESPONSE WITH NO ANSWER";
                 // A no-answer response is still kept for pairing and saving but gets no row.
                 displayItem = false;
             }
-            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_WITH_FRAMING_ERROR)
+            else if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_FRAME_ERROR)
             {
                 package.Description = "RESPONSE WITH FRAMING ERROR";
                 package.CommandType = "Frame Error";

@@ -138,6 +138,34 @@ namespace NORMEMEX.ViewModels.IDALI
         private DeviceNode SelectedNode { get; set; }
 
         /// <summary>
+        /// Starts in broadcast mode with no node. The colour range is the 1500-6666 K fallback the
+        /// interface page uses until a device's tunable-white limits are read.
+        /// </summary>
+        public DALIQuickTestSubpageViewModel()
+        {
+            MinColorTemperature = 1500;
+            MaxColorTemperature = 6666;
+            ResetShortAddressCommand = ReactiveCommand.CreateFromTask(ResetShortAddressCommandExecute);
+            OFFCommand = ReactiveCommand.CreateFromTask(OFFCommandExecute);
+            MaxmimumLevelommand = ReactiveCommand.CreateFromTask(MaxmimumLevelommandExecute);
+            MinimumLevelCommand = ReactiveCommand.CreateFromTask(MinimumLevelCommandExecute);
+            BrigtenCommand = ReactiveCommand.CreateFromTask(BrigtenCommandExecute);
+            DimCommand = ReactiveCommand.CreateFromTask(DimCommandExecute);
+            RecallSceneCommand = ReactiveCommand.CreateFromTask<string>(RecallSceneCommandExecute);
+            SendBrightnessCommand = ReactiveCommand.CreateFromTask(SendBrightnessCommandExecute);
+            SendColorTemperatureCommand = ReactiveCommand.CreateFromTask(SendColorTemperatureCommandExecute);
+
+            var recallScene = ReactiveCommand.CreateFromTask<string>(RecalSceneButtonCallback);
+            SceneButtons = new ObservableCollection<SimpleButtonItem>(Enumerable.Range(0, 16)
+                .Select(i => new SimpleButtonItem { Text = $"{i}", Index = i, Action = recallScene }));
+            var sendPreset = ReactiveCommand.CreateFromTask<int>(SendQuickColorTemperature);
+            QuickColorTemperatureList = new ObservableCollection<DataItem>(new[] { 2700, 3000, 3500, 4000, 5000, 6500 }
+                .Select(k => new DataItem { Name = $"{k}K", Value = k, ActiveCommand = sendPreset }));
+
+            _ = SetSelectedNode(null);
+        }
+
+        /// <summary>
         /// Owner for the error box and the address dialog. It must be set before any command can
         /// fail.
         /// </summary>
@@ -167,7 +195,7 @@ namespace NORMEMEX.ViewModels.IDALI
             {
                 IsBroadcastMode = false;
 
-                ShowColorTemperature = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.ColorControl;
+                ShowColorTemperature = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
                 ShowBrightness = true;
 
                 // The reads are wrapped between the start and stop commands, so stop must stay
@@ -176,7 +204,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                 // Dim Curve
                 await DALIManager.SendEnableDeviceType(6);
-                byte? dimCurve = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xEE), DaliAddressType.ShortAddress);
+                byte? dimCurve = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xEE), DaliAddressType.SHORT_ADDRESS);
                 // A missing answer keeps the previous value, so values from an earlier node can
                 // remain on display.
                 if (dimCurve != null)
@@ -185,7 +213,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 }
 
                 // Actual Level
-                byte? actualLevel = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xA0), DaliAddressType.ShortAddress);
+                byte? actualLevel = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xA0), DaliAddressType.SHORT_ADDRESS);
                 if (actualLevel != null)
                 {
                     BrightnessDALIValue = (int)actualLevel;
@@ -195,8 +223,8 @@ namespace NORMEMEX.ViewModels.IDALI
                 await DALIManager.Send102DTR0Cmd(2);
                 await DALIManager.SendEnableDeviceType(8);
 
-                byte? colorH = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xfa), DaliAddressType.ShortAddress);
-                byte? colorL = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0x98), DaliAddressType.ShortAddress);
+                byte? colorH = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0xfa), DaliAddressType.SHORT_ADDRESS);
+                byte? colorL = await DALIManager.SendDataWithAnswer(Convert.ToByte(SelectedNode.ShortAddress), Convert.ToByte(0x98), DaliAddressType.SHORT_ADDRESS);
                 if (colorH != null && colorL != null)
                 {
                     // The high and low answers form one 16-bit mirek value. For example, 0x01 and
@@ -324,7 +352,7 @@ namespace NORMEMEX.ViewModels.IDALI
         private async Task MinimumLevelCommandExecute()
         {
             DALISendDataResponse resp = await DeviceNode.SenOneTimeCommandByNode(SelectedNode,
-                Convert.ToByte(DaliGearCommands.MINIMUM_LEVEL));
+                Convert.ToByte(DaliGearCommands.RECALL_MIN_LEVEL));
 
             if (!resp.success)
             {
@@ -335,7 +363,7 @@ namespace NORMEMEX.ViewModels.IDALI
         private async Task MaxmimumLevelommandExecute()
         {
             DALISendDataResponse resp = await DeviceNode.SenOneTimeCommandByNode(SelectedNode,
-                Convert.ToByte(DaliGearCommands.MAXIMUM_LEVEL));
+                Convert.ToByte(DaliGearCommands.RECALL_MAX_LEVEL));
 
             if (!resp.success)
             {

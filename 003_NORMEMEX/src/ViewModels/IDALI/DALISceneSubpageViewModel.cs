@@ -150,7 +150,7 @@ public class DALISceneSubpageViewModel : ViewModelBase, Controls.Models.ISubpage
                 // Recall scene n is sent as command 0x10 + n, e.g. scene 5 becomes 0x15.
                 var sceneObj = (int.Parse(index) > 7 ? this.Scene_8_To_15_Models : this.Scene_0_To_7_Models).Where(x => x.Index == index).First();
                 int RecallSceneBaseAddr = 0x10;
-                await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(RecallSceneBaseAddr + int.Parse(sceneObj.Index)), DaliAddressType.SingleDevShortAddr);
+                await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(RecallSceneBaseAddr + int.Parse(sceneObj.Index)), DaliAddressType.SHORT_ADDRESS);
             });
 
             scene.ConfirmCommand = ReactiveUI.ReactiveCommand.CreateFromTask<string>(async index =>
@@ -187,7 +187,7 @@ public class DALISceneSubpageViewModel : ViewModelBase, Controls.Models.ISubpage
                     var s2 = (await DALIManager.Send102DTR0Cmd((byte)nc_light_dtr0)).success;
                     var s3 = (await DALIManager.SendEnableDeviceType((byte)settingType)).success;
                     // 0x01 | 0xE6 evaluates to 0xE7.
-                    var s4 = await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(0x01 | 0xE6), DaliAddressType.SingleDevShortAddr);
+                    var s4 = await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(0x01 | 0xE6), DaliAddressType.SHORT_ADDRESS);
 
                     success = s1 && s2 && s3 && s4;
                 }
@@ -195,7 +195,7 @@ public class DALISceneSubpageViewModel : ViewModelBase, Controls.Models.ISubpage
                 var s5 = (await DALIManager.Send102DTR0Cmd((byte)(sceneObj.IntensityMask ? 0xFF : sceneObj.IntensityValueModel.Value ?? 0xFF))).success;
                 // Store scene n is command 0x40 + n, taking its level from DTR0, which is why DTR0
                 // is loaded on the line above.
-                var s6 = await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(setSceneBaseAddr + int.Parse(sceneObj.Index)), DaliAddressType.SingleDevShortAddr, DaliCommand.CommandRepeatOptions.Send_Force);
+                var s6 = await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(setSceneBaseAddr + int.Parse(sceneObj.Index)), DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                 // This overwrites the colour-step result, so only s5 and s6 decide success.
                 success = s5 && s6;
                 await DALIManager.SendStopQuieScentModeCmd();

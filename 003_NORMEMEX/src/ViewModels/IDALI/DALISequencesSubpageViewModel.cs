@@ -62,7 +62,7 @@ namespace NORMEMEX.ViewModels.IDALI
         /// Selected Device Type for new commands.
         /// </summary>
         [ReactiveAttribute]
-        public DaliDevTypeItem SelectedDevType { get; set; } = new DaliDevTypeItem { Type = DaliDevType.DevTypeEnumeration.LED_Lamp, Name = "LED Lamp", Index = 6 };
+        public DaliDevTypeItem SelectedDevType { get; set; } = new DaliDevTypeItem { Type = DaliDevType.DevTypeEnumeration.LED_LAMP, Name = "LED Lamp", Index = 6 };
 
         // Commands
         public ReactiveCommand<Unit, Unit> NewCommand { get; set; }
@@ -89,7 +89,7 @@ namespace NORMEMEX.ViewModels.IDALI
             IsRepeat = false;
             CurrentFilePath = string.Empty;
             HasUnsavedChanges = false;
-            SelectedDevType = new DaliDevTypeItem { Type = DaliDevType.DevTypeEnumeration.LED_Lamp, Name = "LED Lamp", Index = 6 };
+            SelectedDevType = new DaliDevTypeItem { Type = DaliDevType.DevTypeEnumeration.LED_LAMP, Name = "LED Lamp", Index = 6 };
 
             // Start needs at least one item and no run in progress. WhenAnyValue on
             // SequenceItems.Count follows the collection's own Count change notification.
@@ -210,7 +210,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                 string suggestName = "sequence.cot";
 
-                string dtHex = NORMEMEX.Common.Devices.DALI.DaliDevType.From(SelectedDevType.Type).Value.ToString("X2");
+                string dtHex = ((byte)SelectedDevType.Type).ToString("X2");
                 string addrHex = GetDaliAddressByte(1).ToString("X2");
                 string instHex = ((byte)64).ToString("X2");
                 // The default ID joins device type, address byte and instance as two-digit hex
@@ -244,7 +244,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             // ToList passes a snapshot of the items to the serializer. A write
                             // failure keeps the old CurrentFilePath and leaves HasUnsavedChanges
                             // as it was.
-                            DaliSequenceSerializer.SaveToCotFile(file.Path.LocalPath, SequenceItems.ToList(), SelectedDevType.Type, dialog.NextInstFormatIdText, bookmark);
+                            DaliSequenceSerializer.SaveToCotFile(file.Path.LocalPath, SequenceItems.ToList(), (byte)SelectedDevType.Type);
                             CurrentFilePath = file.Path.LocalPath;
                             HasUnsavedChanges = false;
                         }
@@ -522,14 +522,14 @@ namespace NORMEMEX.ViewModels.IDALI
                 cmdFrame[0] = Convert.ToByte(hexPart.Substring(0, 2), 16);
                 cmdFrame[1] = Convert.ToByte(hexPart.Substring(2, 2), 16);
 
-                var finalRet = await DALIDevice.Instance.SendData(cmdFrame, DaliCommand.CommandRepeatOptions.None);
+                var finalRet = await DALIDevice.Instance.SendData(cmdFrame, DaliCommand.CommandRepeatOptions.ONE_TIME);
                 if (finalRet.success && finalRet.frames != null && finalRet.frames.Count > 0)
                 {
                     foreach (DaliFrame.FramePackage frame in finalRet.frames)
                     {
                         // Only the first backward frame with data is kept. If no backward frame
                         // arrives, ReadResponse keeps the value from an earlier run.
-                        if (frame.PayloadType == DaliFrame.FramePayloadType.BackwardFrame && frame.DataBytes != null && frame.DataBytes.Count > 0)
+                        if (frame.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_ANSWER && frame.DataBytes != null && frame.DataBytes.Count > 0)
                         {
                             item.ReadResponse = (int)frame.DataBytes[0];
                             break;
@@ -569,9 +569,9 @@ namespace NORMEMEX.ViewModels.IDALI
         {
             // The ranges follow GetDaliAddressByte: 255 is broadcast, 64-79 are groups, and
             // everything else is treated as short.
-            if (address == 255) return DaliAddressType.Broadcast;
-            if (address >= 64 && address <= 79) return DaliAddressType.Group;
-            return DaliAddressType.Short;
+            if (address == 255) return DaliAddressType.ALL;
+            if (address >= 64 && address <= 79) return DaliAddressType.GROUP;
+            return DaliAddressType.SHORT_ADDRESS;
         }
 
         /// <summary>
@@ -585,19 +585,19 @@ namespace NORMEMEX.ViewModels.IDALI
             {
                 1 => new DaliDevTypeItem
                 {
-                    Type = DaliDevType.DevTypeEnumeration.Self_contained_Emergency_Lighting_Functionality_Unit,
+                    Type = DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY,
                     Name = "Emergency Lighting",
                     Index = 1
                 },
                 8 => new DaliDevTypeItem
                 {
-                    Type = DaliDevType.DevTypeEnumeration.Colour,
+                    Type = DaliDevType.DevTypeEnumeration.COLOUR,
                     Name = "Colour",
                     Index = 8
                 },
                 _ => new DaliDevTypeItem
                 {
-                    Type = DaliDevType.DevTypeEnumeration.LED_Lamp,
+                    Type = DaliDevType.DevTypeEnumeration.LED_LAMP,
                     Name = "LED Lamp",
                     Index = 6
                 }

@@ -132,19 +132,19 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
     {
         AvailableDevTypes.Add(new DaliDevTypeItem
         {
-            Type = DaliDevType.DevTypeEnumeration.LEDLamp,
+            Type = DaliDevType.DevTypeEnumeration.LED_LAMP,
             Name = "LED Lamp",
             Index = 6,
         });
         AvailableDevTypes.Add(new DaliDevTypeItem
         {
-            Type = DaliDevType.DevTypeEnumeration.EmergencyLighting,
+            Type = DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY,
             Name = "Emergency Lighting",
             Index = 1,
         });
         AvailableDevTypes.Add(new DaliDevTypeItem
         {
-            Type = DaliDevType.DevTypeEnumeration.Colour,
+            Type = DaliDevType.DevTypeEnumeration.COLOUR,
             Name = "Colour",
             Index = 8,
         });
@@ -176,13 +176,13 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
 
         // When no type is selected or the type is Unknown, the whole command table is shown with
         // no filter.
-        if (SelectedDevType != null && SelectedDevType.Type != DaliDevType.DevTypeEnumeration.Unknown)
+        if (SelectedDevType != null && SelectedDevType.Type != DaliDevType.DevTypeEnumeration.UNKNOWN)
         {
             // 过滤：匹配当前设备类型 或 通用命令(Unknown)
             var targetType = SelectedDevType.Type;
             allCommands = allCommands.Where(c =>
                 c.GearType == targetType ||
-                c.GearType == DaliDevType.DevTypeEnumeration.Unknown).ToList();
+                c.GearType == DaliDevType.DevTypeEnumeration.UNKNOWN).ToList();
         }
 
         foreach (var cmd in allCommands)
@@ -257,7 +257,7 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
     public DaliSequenceItem GetResult()
     {
         byte address = 0x00;
-        AddressMode addressMode = AddressMode.Single;
+        AddressMode addressMode = AddressMode.ShortAddress;
 
         // 确定地址
         if (IsBroadcast)
@@ -276,7 +276,7 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
         else
         {
             address = ShortAddress;  // 单控地址
-            addressMode = AddressMode.Single;
+            addressMode = AddressMode.ShortAddress;
         }
 
         // 特殊命令强制使用Special地址模式
@@ -296,7 +296,7 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
             WithDTR0 = SelectedCommand?.WithDTR0 ?? false,
             WithDTR1 = SelectedCommand?.WithDTR1 ?? false,
             AddressMode = addressMode,
-            GearType = SelectedCommand?.GearType ?? DaliDevType.DevTypeEnumeration.Unknown,
+            GearType = SelectedCommand?.GearType ?? DaliDevType.DevTypeEnumeration.UNKNOWN,
         };
 
         item.UpdateAddressTypeDisplay();

@@ -52,15 +52,15 @@ public class DeviceNode : ViewModelBase, ICloneable
             if ((node.IsRoot == false) && (node.GroupID != -1))
             {
                 // The frame is two bytes, the address byte followed by the command byte.
-                var cmdData = new[] { Convert.ToByte(DaliAddress.GetDaliAddressByType(node.GroupID, DaliAddressType.Group)), cmd };
-                var ret = await DALIDevice.Instance.SendData(cmdData, DaliCommand.CommandRepeatOptions.DontCare);
+                var cmdData = new[] { Convert.ToByte(DaliAddress.GetDaliAddressByType(node.GroupID, DaliAddressType.GROUP)), cmd };
+                var ret = await DALIDevice.Instance.SendData(cmdData, DaliCommand.CommandRepeatOptions.ONE_TIME);
                 return ret;
             }
 
             if ((node.IsRoot == false) && (node.ShortAddress != -1))
             {
                 var cmdData = new[] { Convert.ToByte(DaliAddress.GetDaliAddressByType(node.ShortAddress)), cmd };
-                var ret = await DALIDevice.Instance.SendData(cmdData, DaliCommand.CommandRepeatOptions.DontCare);
+                var ret = await DALIDevice.Instance.SendData(cmdData, DaliCommand.CommandRepeatOptions.ONE_TIME);
                 return ret;
             }
         }

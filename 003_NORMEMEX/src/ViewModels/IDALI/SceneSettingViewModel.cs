@@ -105,6 +105,15 @@ public class SceneSettingViewModel : ViewModelBase, ICloneable
     public SceneSettingWindow SelfWindow { set; get; }
 
     /// <summary>
+    /// The three commands are wired by the scene page that builds each scene; the save button
+    /// starts with the text ConfirmCommand puts back when it finishes.
+    /// </summary>
+    public SceneSettingViewModel()
+    {
+        ConfirmButtonText = "OK";
+    }
+
+    /// <summary>
     /// Only mask state, slider values and texts are copied. The new sliders are built with 0 as the
     /// other two arguments. Name, Index, DimmingCurve, the callbacks and the commands are not
     /// copied, and the mask setters run with the callbacks still null.

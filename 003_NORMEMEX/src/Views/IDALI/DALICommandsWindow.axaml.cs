@@ -3,7 +3,7 @@ using NORMEMEX.ViewModels.IDALI;
 
 namespace NORMEMEX.Views.IDALI;
 
-public partial class DALICommandsWindow : ReactiveWindow<DALIInterfaceViewModel>
+public partial class DALICommandsWindow : ReactiveWindow<DALICommandsViewModel>
 {
     public DALICommandsWindow()
     {

@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using NORMEMEX.ViewModels.IDALI;
 
 namespace NORMEMEX.Views.IDALI;
 
@@ -11,5 +12,7 @@ public partial class DALIExportConfigWindow : Window
     {
         InitializeComponent();
         WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        // The view model closes this window itself, so it is told which window it lives in.
+        DataContextChanged += (_, _) => (DataContext as DALIExportConfigWindowViewModel)?.SetWindow(this);
     }
 }

@@ -23,6 +23,8 @@ namespace NORMEMEX.Views.IDALI
         {
             if (DataContext is DALIMonitorWindowViewModel viewModel)
             {
+                // Dialogs and file pickers of the monitor open over this window.
+                viewModel.OwnerWindow = this;
                 viewModel.ScrollToBottomAction = () =>
                 {
                     // Setting the vertical offset to the full extent height scrolls past the end,

@@ -43,7 +43,7 @@ namespace NORMEMEX.Views.IDALI
                     .GetMessageBoxStandard("Warning",
                                            "Closing the window will cause diagnostic data to be lost. Are you sure you want to close?",
                                            ButtonEnum.YesNo,
-                                           Icon.Warning);
+                                           MsBox.Avalonia.Enums.Icon.Warning);
 
                 var result = await box.ShowWindowDialogAsync(this);
 

@@ -31,7 +31,7 @@ namespace NORMEMEX.Views.IDALI
                 {
                     var box = MessageBoxManager.GetMessageBoxStandard(
                         "Notice", "Please select a command first.",
-                        ButtonEnum.Ok, Icon.Info, WindowStartupLocation.CenterScreen);
+                        ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Info, WindowStartupLocation.CenterScreen);
                     await box.ShowAsync();
                     return;
                 }
