@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using NORMEMEX.Common.Devices.DALI;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace NORMEMEX.Common.Config
 {
@@ -31,5 +33,31 @@ namespace NORMEMEX.Common.Config
     /// Starts as an empty list, though the public setter can still replace it with null.
     /// </summary>
     public List<BatchCommandItem> Commands { get; set; } = new List<BatchCommandItem>();
+  }
+
+  [JsonSerializable(typeof(DALICommandConfig))]
+  public partial class DALICommandConfigHelper : JsonSerializerContext
+  {
+    public static string Serialize(DALICommandConfig config)
+    {
+      return JsonSerializer.Serialize(config, Default.DALICommandConfig);
+    }
+
+    /// <summary>
+    /// Reads an exported DALI config file (.edc: the JSON, encrypted in the EMF format); null when
+    /// the bytes are not such a file.
+    /// </summary>
+    public static DALICommandConfig? ParseConfigFile(byte[] data)
+    {
+      try
+      {
+        var json = EncryptTextHelper.DecryptEncryptedContent(data);
+        return json == null ? null : JsonSerializer.Deserialize(json, Default.DALICommandConfig);
+      }
+      catch (Exception)
+      {
+        return null;
+      }
+    }
   }
 }

@@ -29,6 +29,17 @@ namespace NORMEMEX.Common.DMOs
         public bool support_luminaire_temperature { get; set; }
         public bool support_ac_amplitude_dimming { get; set; }
         public bool support_night_energy_saving_mode { get; set; }
+        /// <summary>
+        /// Scene groups the export dialog probes for on this product.
+        /// </summary>
+        public bool Scene01 { get; set; }
+        public bool Scene23 { get; set; }
+        public bool Scene45 { get; set; }
+        public bool Scene67 { get; set; }
+        public bool Scene89 { get; set; }
+        public bool ScenePQ { get; set; }
+        public bool ScenePQ23 { get; set; }
+        public bool Caesar { get; set; }
         public string channel_01 { get; set; } = "";
         public string channel_02 { get; set; } = "";
     }

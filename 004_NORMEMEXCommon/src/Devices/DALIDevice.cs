@@ -25,6 +25,18 @@ public struct DALISendDataResponse
     public List<NORMEMEX.Common.Devices.DALI.DaliFrame.FramePackage> frames { get; set; }
 }
 
+/// <summary>
+/// The values DALIDevice.DeviceStatePublisher publishes: interface plugged in (list reloaded),
+/// unplugged, opened, closed or failed to open.
+/// </summary>
+public enum DaliConnectionStatus
+{
+    LOAD_DALI_DEVICE_COMPLETED = 1,
+    DISCONNECTED = 2,
+    OPENED = 3,
+    CLOSED = 4
+}
+
 public class DALIDevice : IDevice
 {
     private static DALIDevice? _Instance = null;
@@ -54,6 +66,16 @@ public class DALIDevice : IDevice
     public string CurrentProductName { get; set; }
 
     public string CurrentIdentName { get; set; }
+
+    /// <summary>
+    /// Set while a page read or write runs on the bus, so a second one is refused.
+    /// </summary>
+    public bool isBusy { get; set; }
+
+    /// <summary>
+    /// The progress window of the running read or write (a GUI window; null when none is open).
+    /// </summary>
+    public object? Opration_Wnd_WritingFloat { get; set; }
 
     // Constructors
     public DALIDevice()

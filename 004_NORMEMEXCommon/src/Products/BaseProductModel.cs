@@ -25,6 +25,11 @@ namespace NORMEMEX.Common.Products
             public int min_voltage { get; set; }
             public int max_voltage { get; set; }
             /// <summary>
+            /// The product's logical control gear count in memory bank 0, telling variants of one
+            /// model apart.
+            /// </summary>
+            public long code_for_tests { get; set; }
+            /// <summary>
             /// Model-specific extra data; its shape is set by the type argument T.
             /// </summary>
             public T extensions { get; set; }

@@ -36,6 +36,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     /// </summary>
     private async Task<bool> ExportConfig(DALIExportConfigWindowViewModel vm, DALIExportConfigWindow wnd)
     {
+        int shortAddr = SelectedNode.ShortAddress;
         // Saving is disabled until every checked group has exported successfully.
         vm.CanSave = false;
         bool rv = false;
@@ -144,23 +145,25 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     private async Task ExportCommandAsync()
     {
         var vm = new DALIExportConfigWindowViewModel();
+        int shortAddr = SelectedNode.ShortAddress;
+        var dbUserContext = _ProductFeatures.DALIFeatures;
 
         var obj = new
         {
-            productName = DALIBasicInfoSubpageViewModel.ProductModel,
-            product = ApplicationHelper.DbUserContext.data.FirstOrDefault(x => x.product_model == DALIBasicInfoSubpageViewModel.ProductModel)
+            productName = DALIBasicInfoSubpageViewModel.ModelName,
+            product = dbUserContext.data.FirstOrDefault(x => x.product_model == DALIBasicInfoSubpageViewModel.ModelName)
         };
        
         // Major and minor versions are range-checked independently, not as a combined version. For
         // example, firmware 2.5 against a range of 1.0 to 3.3 is excluded, because minor 5 is
         // greater than 3.
-        var products = MultiDT6CurrentsProductList.Items
+        var products = MultiDT6CurrentsProductList.GetList()
             .Where(x => x.DriverType == obj.product.driver_type && x.DriverSubtype == obj.product.driver_subtype && 
             DALIBasicInfoSubpageViewModel.FirmwareVersionMajor >= x.StartFwMajorVersion && 
             DALIBasicInfoSubpageViewModel.FirmwareVersionMajor <= x.EndFwMajorVersion && 
             DALIBasicInfoSubpageViewModel.FirmwareVersionMinor >= x.StartFwMinorVersion && 
             DALIBasicInfoSubpageViewModel.FirmwareVersionMinor <= x.EndFwMinorVersion)
-            .SelectMany(x => ApplicationHelper.DbUserContext.data
+            .SelectMany(x => dbUserContext.data
             .Where(p => p.product_model == x.ProductName))
             .ToList();
         // When no multi-current entry matches, the export falls back to the single product found
@@ -171,12 +174,12 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         // order, so Setting is always exported first for each product.
         foreach (var pro in products)
         {
-            if (pro == null) continue;
-            vm.DALIExportConfigItems.Add(new CheckBoxItem { Tag = "Setting", Value = 6, Label = pro.product_model, IsChecked = true });
+            if (pro.extensions == null) continue;
+            vm.DALIExportConfigItems.Add(new CheckBoxItem { StringValue = "Setting", Value = 6, Name = pro.product_model, IsChecked = true });
 
-            if (pro.CCT == 0)
+            if (!pro.extensions.support_tunable_white)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 1, Tag = "Group", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 1, StringValue = "Group", Name = pro.product_model, IsChecked = true });
             }
             else
             {
@@ -203,19 +206,19 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     if (groupExists) break;
                 }
                 if (groupExists)
-                    vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 1, Tag = "Group", Label = pro.product_model, IsChecked = true });
+                    vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 1, StringValue = "Group", Name = pro.product_model, IsChecked = true });
             }
 
             // 扫描场景是否存在
             List<byte> allQueryCommands = new List<byte>();
-            if (pro.Scene01) allQueryCommands.Add(0xC5);
-            if (pro.Scene23) allQueryCommands.Add(0xC7);
-            if (pro.Scene45) allQueryCommands.Add(0xC9);
-            if (pro.Scene67) allQueryCommands.Add(0xCB);
-            if (pro.Scene89) allQueryCommands.Add(0xCD);
-            if (pro.ScenePQ) allQueryCommands.Add(0xCF);
-            if (pro.ScenePQ23) allQueryCommands.Add(0xD1);
-            if (pro.Caesar) allQueryCommands.Add(0xD7);
+            if (pro.extensions.Scene01) allQueryCommands.Add(0xC5);
+            if (pro.extensions.Scene23) allQueryCommands.Add(0xC7);
+            if (pro.extensions.Scene45) allQueryCommands.Add(0xC9);
+            if (pro.extensions.Scene67) allQueryCommands.Add(0xCB);
+            if (pro.extensions.Scene89) allQueryCommands.Add(0xCD);
+            if (pro.extensions.ScenePQ) allQueryCommands.Add(0xCF);
+            if (pro.extensions.ScenePQ23) allQueryCommands.Add(0xD1);
+            if (pro.extensions.Caesar) allQueryCommands.Add(0xD7);
             // The list holds one query per scene flag set on the product, so with no flags set, no
             // scene traffic is sent and no Scene item is added.
             int countScene = allQueryCommands.Count;
@@ -260,46 +263,46 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     if (response7.Item2[3] == 0x80) existScene++;
                 }
                 if (existScene > 0)
-                    vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 2, Tag = "Scene", Label = pro.product_model, IsChecked = true });
+                    vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 2, StringValue = "Scene", Name = pro.product_model, IsChecked = true });
             }
 
-            vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 3, Tag = "Dimming", Label = pro.product_model, IsChecked = true });
-            vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 4, Tag = "Colour", Label = pro.product_model, IsChecked = true });
-            if (pro.AOCCommandApply == 1)
+            vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 3, StringValue = "Dimming", Name = pro.product_model, IsChecked = true });
+            vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 4, StringValue = "Colour", Name = pro.product_model, IsChecked = true });
+            if (pro.extensions.support_aoc)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 7, Tag = "AOC", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 7, StringValue = "AOC", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.CLOCommandApply == 1)
+            if (pro.extensions.support_clo)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 8, Tag = "CLO", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 8, StringValue = "CLO", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.DCECommandApply == 1)
+            if (pro.extensions.support_dc_emergency)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 9, Tag = "DCE", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 9, StringValue = "DCE", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.CorridorCommandApply == 1)
+            if (pro.extensions.support_corridor)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 10, Tag = "Corridor", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 10, StringValue = "Corridor", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.IPSCommandApply == 1)
+            if (pro.extensions.support_integrated_dali_power)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 11, Tag = "IPS", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 11, StringValue = "IPS", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.NESMCommandApply == 1)
+            if (pro.extensions.support_night_energy_saving_mode)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 18, Tag = "NESM", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 18, StringValue = "NESM", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.LTPCommandApply == 1)
+            if (pro.extensions.support_luminaire_temperature)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 15, Tag = "LTP", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 15, StringValue = "LTP", Name = pro.product_model, IsChecked = true });
             }
-            if (pro.AMPCommandApply == 1)
+            if (pro.extensions.support_ac_amplitude_dimming)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 16, Tag = "AMP", Label = pro.product_model,  IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 16, StringValue = "AMP", Name = pro.product_model,  IsChecked = true });
             }
-            if (pro.EOLCommandApply == 1)
+            if (pro.extensions.support_end_of_life)
             {
-                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 17, Tag = "EOL", Label = pro.product_model, IsChecked = true });
+                vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 17, StringValue = "EOL", Name = pro.product_model, IsChecked = true });
             }
         }
 
@@ -311,7 +314,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         wnd.DataContext = vm;
         wnd.Width = 600;
         wnd.Height = 600;
-        var rv = await wnd.ShowDialog<bool>(UIHelper.GetMainWindow());
+        var rv = await wnd.ShowDialog<bool>(_MainWindow);
         if (!rv) return;
 
         bool rv3 = await ExportConfig(vm, wnd);
@@ -319,8 +322,8 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
         // The shown path is read from Config/pathadst.txt at this point. A missing file throws
         // here, after the export itself has already succeeded.
-        UIHelper.ShowAlert("Export DALI Config Completed!", "saveADSTPath",
-            $"Save Completed, file was saved at '{File.ReadAllText("Config/pathadst.txt")}'");
+        await UIHelper.ShowDialogAsyncInUI("Export DALI Config Completed!",
+            $"Save Completed, file was saved at '{File.ReadAllText("Config/pathadst.txt")}'", _MainWindow, Icon.Success);
     }
 
     #endregion

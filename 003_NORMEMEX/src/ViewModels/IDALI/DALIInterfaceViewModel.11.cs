@@ -33,7 +33,7 @@ namespace NORMEMEX.ViewModels.IDALI
 {
     public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     {
-        public async Task OnExportConfigCommandClicked()
+        public async Task OnExportConfigCommandClicked(DALIExportConfigWindowViewModel vm, Window wnd)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace NORMEMEX.ViewModels.IDALI
             {
                 // Any failure before the picker, such as serialization, ends here with a log entry
                 // only.
-                this.Log().Error(ex.Message + ex.StackTrace);
+                NORMEMEX.Common.Utils.LogHelper.PrintError(ex.Message + ex.StackTrace);
             }
         }
     }

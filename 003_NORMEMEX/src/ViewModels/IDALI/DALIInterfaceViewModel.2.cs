@@ -141,10 +141,11 @@ namespace NORMEMEX.ViewModels.IDALI
                         await SendOperationFailureAsync();
                         return;
                     }
+                    DALIDevice.Instance.isBusy = true;
 
                     // The progress window is started without being awaited, so the bus work below
                     // begins without waiting for it to open.
-                    Task.Run(() =>
+                    Dispatcher.UIThread.Post(() =>
                     {
                         Wnd_WritingFloat wnd = new Wnd_WritingFloat();
                         wnd.ViewModel.Title = $"{此功能K1}";
@@ -159,23 +160,23 @@ namespace NORMEMEX.ViewModels.IDALI
                     byte shortAddr = Convert.ToByte(SelectedNode.ShortAddress);
                     bool isBlockDA24 = Convert.ToBoolean(DALISettingSubpageViewModel.Channel01VM.BlockDA24Enable);
 
-                    explainText = $"{此功能K2}...";
+                    BusyTips = $"{此功能K2}...";
                     bool ret = false;
                     switch (index)
                     {
-                        case DALIFunctionIndexEnums.DALISetting:
+                        case DALIFunctionIndexEnums.DALI_FUNC_INDEX:
                             {
-                                ret = await _OnWriteDALISetting(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnWriteDALISetting(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
                                 break;
                             }
-                        case DALIFunctionIndexEnums.Scene:
+                        case DALIFunctionIndexEnums.SCENES_FUNC_INDEX:
                             {
-                                ret = await _OnWriteScene(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnWriteScene(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
                                 break;
                             }
-                        case DALIFunctionIndexEnums.Group:
+                        case DALIFunctionIndexEnums.GROUPS_FUNC_INDEX:
                             {
-                                ret = await _OnWriteGroup(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnWriteGroup(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
                                 break;
                             }
                     }
@@ -183,7 +184,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     {
                         // The failure dialog uses the progress window as its owner so it appears
                         // above that window, which is still open at this point.
-                        await SendOperationFailureAsync(DALIDevice.Instance.Opration_Wnd_WritingFloat);
+                        await SendOperationFailureAsync(DALIDevice.Instance.Opration_Wnd_WritingFloat as Window);
                     }
                     else
                     {
@@ -195,7 +196,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 }
                 catch (Exception ex)
                 {
-                    LogHelper.WriteLineWithTime($"OnSaveFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
+                    LogHelper.PrintError($"OnSaveFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
                     await SendOperationFailureAsync();
                 }
                 finally
@@ -216,8 +217,9 @@ namespace NORMEMEX.ViewModels.IDALI
                         await SendOperationFailureAsync();
                         return;
                     }
+                    DALIDevice.Instance.isBusy = true;
 
-                    Task.Run(() =>
+                    Dispatcher.UIThread.Post(() =>
                     {
                         Wnd_WritingFloat wnd = new Wnd_WritingFloat();
                         wnd.ViewModel.Title = $"{此功能K3}";
@@ -230,36 +232,36 @@ namespace NORMEMEX.ViewModels.IDALI
                     byte shortAddr = Convert.ToByte(SelectedNode.ShortAddress);
                     bool isBlockDA24 = Convert.ToBoolean(DALISettingSubpageViewModel.Channel01VM.BlockDA24Enable);
 
-                    explainText = $"{此功能K4}...";
+                    BusyTips = $"{此功能K4}...";
                     bool ret = false;
                     switch (index)
                     {
-                        case DALIFunctionIndexEnums.DALISetting:
+                        case DALIFunctionIndexEnums.DALI_FUNC_INDEX:
                             {
-                                ret = await _OnReadDALISetting(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnReadDALISetting(shortAddr, isBlockDA24, cb: (v) => { SetReadingBusyTips(v); });
                                 break;
                             }
-                        case DALIFunctionIndexEnums.Scene:
+                        case DALIFunctionIndexEnums.SCENES_FUNC_INDEX:
                             {
-                                ret = await _OnReadScene(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnReadScene(shortAddr, isBlockDA24, cb: (v) => { SetReadingBusyTips(v); });
                                 break;
                             }
-                        case DALIFunctionIndexEnums.Group:
+                        case DALIFunctionIndexEnums.GROUPS_FUNC_INDEX:
                             {
-                                ret = await _OnReadGroup(shortAddr, isBlockDA24, cb: (v) => { valueUpdate((double)v); });
+                                ret = await _OnReadGroup(shortAddr, isBlockDA24, cb: (v) => { SetReadingBusyTips(v); });
                                 break;
                             }
                     }
                     if (!ret)
                     {
-                        await SendOperationFailureAsync(DALIDevice.Instance.Opration_Wnd_WritingFloat);
+                        await SendOperationFailureAsync(DALIDevice.Instance.Opration_Wnd_WritingFloat as Window);
                     }
                     
                     await CloseProgressBar();
                 }
                 catch (Exception ex)
                 {
-                    LogHelper.WriteLineWithTime($"OnReadFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
+                    LogHelper.PrintError($"OnReadFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
                     await SendOperationFailureAsync();
                 }
                 finally
@@ -269,12 +271,12 @@ namespace NORMEMEX.ViewModels.IDALI
             });
         }
 
-        private async Task<bool> _OnReadDALISetting(byte shortAddr, bool isBlockDA24, Action<int> cb = null)
+        private async Task<bool> _OnReadDALISetting(byte shortAddr, bool isBlockDA24 = true, Action<int> cb = null)
         {
             if (isBlockDA24)
                 await DALIManager.SendStartQuieScentModeCmd();
 
-            bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8_TC;
+            bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
             // The step count is 6 level queries, plus 8 colour steps (4 each for power-on and
             // failure colour) on DT8, which gives 14. This must match the number of cb calls
@@ -442,7 +444,7 @@ namespace NORMEMEX.ViewModels.IDALI
             if (isBlockDA24)
                 await DALIManager.SendStartQuieScentModeCmd();
 
-            bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8_TC;
+            bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
             int colorCmdCount = isDT8 ? 16 : 0;
             int daliSettingCmdCount = isDT8 ? 16 : 8;

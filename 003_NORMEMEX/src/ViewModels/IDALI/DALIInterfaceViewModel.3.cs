@@ -28,7 +28,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     /// any reply is missing, with nothing handed on to that page. cb receives whole percentages
     /// from 6 up to 100 as the sixteen commands go out.
     /// </summary>
-    private async Task<bool> _OnReadColourRange(Byte shortAddr, Boolean isBlockDA24, Action<int>? cb = null)
+    private async Task<bool> _OnReadColourRange(Byte shortAddr, Boolean isBlockDA24 = true, Action<int>? cb = null)
     {
         // When isBlockDA24 is set, the quiescent mode started here has to be stopped on every
         // return path below; each early exit repeats the stop call for that reason.
@@ -44,15 +44,15 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         // Every limit is read by the same four steps: DTR0 picks the limit, the device type 8
         // command is enabled, then 0xFA and 0x98 return the high and low bytes. Swapping the order
         // means the reply describes a different selection.
-        await DALIManager.Send102DTR0Cmd((Byte)0x80, DaliCommand.CommandRepeatOptions.NoRepeat);
+        await DALIManager.Send102DTR0Cmd((Byte)0x80, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
         await DALIManager.SendEnableDeviceType((Byte)0x08);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
-        Byte? tcCoolestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? tcCoolestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
-        Byte? tcCoolestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? tcCoolestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
         // A null reply means the device did not answer. The read is abandoned rather than
@@ -70,14 +70,14 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
 
         // DTR0 is 0x81 here, so this pair of replies is stored as the physical coolest value.
-        await DALIManager.Send102DTR0Cmd((Byte)0x81, DaliCommand.CommandRepeatOptions.NoRepeat);
+        await DALIManager.Send102DTR0Cmd((Byte)0x81, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         await DALIManager.SendEnableDeviceType((Byte)0x08);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
-        Byte? physicalCoolestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? physicalCoolestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
-        Byte? physicalCoolestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? physicalCoolestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         if (physicalCoolestL == null || physicalCoolestH == null)
         {
@@ -91,14 +91,14 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
 
         // DTR0 is 0x82 here, so this pair of replies is stored as the tc warmest value.
-        await DALIManager.Send102DTR0Cmd((Byte)0x82, DaliCommand.CommandRepeatOptions.NoRepeat);
+        await DALIManager.Send102DTR0Cmd((Byte)0x82, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         await DALIManager.SendEnableDeviceType((Byte)0x08);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
-        Byte? tcWarmestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? tcWarmestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
-        Byte? tcWarmestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? tcWarmestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         if (tcWarmestH == null || tcWarmestL == null)
         {
@@ -111,14 +111,14 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
 
         // DTR0 is 0x83 here, so this pair of replies is stored as the physical warmest value.
-        await DALIManager.Send102DTR0Cmd((Byte)0x83, DaliCommand.CommandRepeatOptions.NoRepeat);
+        await DALIManager.Send102DTR0Cmd((Byte)0x83, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         await DALIManager.SendEnableDeviceType((Byte)0x08);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
 
-        Byte? physicalWarmestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? physicalWarmestH = await DALIManager.SendDataWithAnswer(shortAddr, 0xFA, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
-        Byte? physicalWarmestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+        Byte? physicalWarmestL = await DALIManager.SendDataWithAnswer(shortAddr, 0x98, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount) / cmdCount * 100));
         if (physicalWarmestH == null || physicalWarmestL == null)
         {
@@ -215,7 +215,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         vm.DALIExportConfigItems.Clear();
         vm.DALIExportConfigItems.AddRange(
             DALIExportConfigItems.Select(
-                p => new CheckBoxItem { IsChecked = p.IsChecked, Name = p.Name, IsEnabled = p.IsEnabled }
+                p => new CheckBoxItem { IsChecked = p.IsChecked, Name = p.Name, Disabled = p.Disabled }
                 
                 ));
 
@@ -231,23 +231,23 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             {
                 // Declare pages
 
-                SwitchDimmingPageViewModel switchDimmingPageViewModel, warmDimPageViewModel;
+                DALIChannelViewModel switchDimmingPageViewModel, warmDimPageViewModel;
 
-                PowerOnLevelPageViewModel powerOnLevelPageViewModel, warmDimPoweronPageViewModel;
+                DALIChannelViewModel powerOnLevelPageViewModel, warmDimPoweronPageViewModel;
 
-                SystemFailueLevelViewModel systemFailueLevelViewModel, warmDimSystemFailuerPageViewModel;
+                DALIChannelViewModel systemFailueLevelViewModel, warmDimSystemFailuerPageViewModel;
 
                 LEDIndigationPageViewModel ledIndigationPageViewModel;
 
                 HBPageViewModel hbPageViewModel;
 
-                DALIConfigPageViewModel daliConfigPageViewModel;
+                DALIChannelViewModel daliConfigPageViewModel;
 
                 PowerOnBehaviorPageViewModel powerOnBehaviorPageViewModel;
 
                 DoubleClickDimmingPageViewModel doubleClickDimmingPageViewModel;
 
-                TunablewhitePageViewModel tunablewhitePageViewModel;
+                TunableWhiteSubpageViewModel tunablewhitePageViewModel;
 
                 TempConsistencyEnablePageViewModel tempConsistencyEnablePageViewModel;
 
@@ -261,9 +261,9 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 // Log basic info
                 {
                     vm.Append($"Writing basic info...");
-                    version = (await DALIManager.SendDataWithAnswerForTwiceBytes(shortAddr, 0x99, 0x02, DaliAddressType.Device, DaliCommand.CommandRepeatOptions.NoRepeat, false))["High"];
+                    version = (await DALIManager.SendDataWithAnswerForTwiceBytes(shortAddr, 0x99, 0x02, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME, false))["High"];
                     var hardwareVersion = (version ?? "").Select(c => (byte)c).ToArray();
-                    var serialNumberResult = await DALIManager.SendDataWithAnswer(shortAddr, 0x9C, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+                    var serialNumberResult = await DALIManager.SendDataWithAnswer(shortAddr, 0x9C, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
                     // If the serial-number reads fail, these three zero bytes are written instead
                     // of the four bytes read from the device.
                     var serialNumbers = new byte[]
@@ -271,9 +271,9 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         0x00, 0x00, 0x00
                     };
                     var decimalNumbers = await DALIManager.MixComplexCommands(shortAddr, [
-                        new KeyValuePair<Byte, Byte>(0x9d, (Byte)DaliAddressType.ExtendedCommand),
-                        new KeyValuePair<Byte, Byte>(0x9e, (Byte)DaliAddressType.ExtendedCommand),
-                        new KeyValuePair<Byte, Byte>(0x9f, (Byte)DaliAddressType.ExtendedCommand)
+                        new KeyValuePair<Byte, Byte>(0x9d, (Byte)DaliAddressType.SHORT_ADDRESS),
+                        new KeyValuePair<Byte, Byte>(0x9e, (Byte)DaliAddressType.SHORT_ADDRESS),
+                        new KeyValuePair<Byte, Byte>(0x9f, (Byte)DaliAddressType.SHORT_ADDRESS)
                         ]);
 
                     if (serialNumberResult != null && decimalNumbers != null && decimalNumbers.Length >= 3)
@@ -293,7 +293,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     // adds character 0, so _gtin always has six characters.
                     for (byte i = 0xCF; i >= 0xCA; --i)
                     {
-                        var low = await DALIManager.SendDataWithAnswer(shortAddr, i, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+                        var low = await DALIManager.SendDataWithAnswer(shortAddr, i, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
 
                         _gtin += (char)(low ?? 0);
                     }
@@ -318,7 +318,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
                     // Each block of memory is sent with 0x61 first and then committed by a command
                     // that gives the field and a length. That pairing has to stay in order.
-                    await DALIManager.Send0x61WWriteMemoryLocation(shortAddr, 0xff, 0x11, [.. byteList]);
+                    await DALIManager.Set102MemoryBankData(shortAddr, 0xff, 0x11, [.. byteList]);
                     // The length given here is the full version length, even when only 7 bytes
                     // were placed in the buffer.
                     await DALIManager.SendDataWithAnswerForWriteMemoryLocation(shortAddr, 0xd9, 0x11, 0xff, (byte)hardwareVersion.Length);
@@ -331,20 +331,20 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     // is capped to match.
                     for (var i = 0; i < Math.Min(modelName.Length, 8); ++i) byteList2.Add(modelName[i]);
 
-                    await DALIManager.Send0x61WWriteMemoryLocation(shortAddr, 0xff, 0x11, [.. byteList2]);
+                    await DALIManager.Set102MemoryBankData(shortAddr, 0xff, 0x11, [.. byteList2]);
                     await DALIManager.SendDataWithAnswerForWriteMemoryLocation(shortAddr, 0xdc, 0x11, 0xff, (byte)Math.Min(modelName.Length, 8));
 
 
 
                     // Wrting product family name
-                    await DALIManager.Send0x61WWriteMemoryLocation(shortAddr, 0xff, 0x11, [.. (new byte[] { 0x00, 0x00 })]);
+                    await DALIManager.Set102MemoryBankData(shortAddr, 0xff, 0x11, [.. (new byte[] { 0x00, 0x00 })]);
                     await DALIManager.SendDataWithAnswerForWriteMemoryLocation(shortAddr, 0xe4, 0x11, 0xff, 0x02);
 
                     // Wrting product family name
-                    await DALIManager.Send0x61WWriteMemoryLocation(shortAddr, 0xff, 0x11, [.. (new byte[] { 0x00, 0x00 })]);
+                    await DALIManager.Set102MemoryBankData(shortAddr, 0xff, 0x11, [.. (new byte[] { 0x00, 0x00 })]);
                     await DALIManager.SendDataWithAnswerForWriteMemoryLocation(shortAddr, 0xe5, 0x11, 0xff, 0x02);
 
-                    await DALIManager.Send0x61WWriteMemoryLocation(shortAddr, 0xff, 0x11, prodWeek.Select(c => (byte)c).ToArray());
+                    await DALIManager.Set102MemoryBankData(shortAddr, 0xff, 0x11, prodWeek.Select(c => (byte)c).ToArray());
                     await DALIManager.SendDataWithAnswerForWriteMemoryLocation(shortAddr, 0xd8, 0x11, 0xff, (byte)prodWeek.Length);
 
                     vm.Append($"Write basic info done!");
@@ -359,39 +359,39 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         shortAddr = shortAddr,
                         cb = (p) => vm.IncreaseProgress((int)((float)p / 100.0f * 49.0f))
                     };
-                    // Passing true writes the profile, and an empty error string means success.
-                    // Each page model below is assigned only on that path, which the compiler's
-                    // definite-assignment check relies on before they are used in the generation
-                    // window.
-                    var err = await DALISettingSubpageViewModel.ReadOrWrite(true, param);
+                    // Reads the profile from the device into the DALI setting page; an empty error
+                    // string means success. Each page model below is assigned only on that path,
+                    // which the compiler's definite-assignment check relies on before they are used
+                    // in the generation window.
+                    var err = await _OnReadDALISetting(param.shortAddr, true, param.cb) ? null : "Read DALI setting failure!";
 
                     if (string.IsNullOrEmpty(err))
                     {
                         vm.Append($"Load DALI setting successfully!");
-                        switchDimmingPageViewModel = DALISettingSubpageViewModel.SwitchDimmingPageViewModel;
-                        warmDimPageViewModel = DALISettingSubpageViewModel.WarmDimPageViewModel;
+                        switchDimmingPageViewModel = DALISettingSubpageViewModel.Channel01VM;
+                        warmDimPageViewModel = DALISettingSubpageViewModel.Channel02VM;
 
-                        powerOnLevelPageViewModel = DALISettingSubpageViewModel.PowerOnLevelPageViewModel;
-                        warmDimPoweronPageViewModel = DALISettingSubpageViewModel.WarmDimPowerOnLevelPageViewModel;
+                        powerOnLevelPageViewModel = DALISettingSubpageViewModel.Channel01VM;
+                        warmDimPoweronPageViewModel = DALISettingSubpageViewModel.Channel02VM;
 
-                        systemFailueLevelViewModel = DALISettingSubpageViewModel.SystemFailureLevelPageViewModel;
-                        warmDimSystemFailuerPageViewModel = DALISettingSubpageViewModel.WarmDimSystemFailureLevelPageViewModel;
+                        systemFailueLevelViewModel = DALISettingSubpageViewModel.Channel01VM;
+                        warmDimSystemFailuerPageViewModel = DALISettingSubpageViewModel.Channel02VM;
 
-                        ledIndigationPageViewModel = DALISettingSubpageViewModel.LEDIndigationPageViewModel;
+                        ledIndigationPageViewModel = new LEDIndigationPageViewModel();
 
-                        hbPageViewModel = DALISettingSubpageViewModel.HbPageViewModel;
+                        hbPageViewModel = new HBPageViewModel();
 
-                        daliConfigPageViewModel = DALISettingSubpageViewModel.DALIConfigPageViewModel;
+                        daliConfigPageViewModel = DALISettingSubpageViewModel.Channel01VM;
 
-                        powerOnBehaviorPageViewModel = DALISettingSubpageViewModel.PowerOnBehaviorPageViewModel;
+                        powerOnBehaviorPageViewModel = new PowerOnBehaviorPageViewModel();
 
-                        doubleClickDimmingPageViewModel = DALISettingSubpageViewModel.DoubleClickDimmingPageViewModel;
+                        doubleClickDimmingPageViewModel = new DoubleClickDimmingPageViewModel();
 
-                        tunablewhitePageViewModel = DALISettingSubpageViewModel.TunablewhitePageViewModel;
+                        tunablewhitePageViewModel = TunableWhiteSubpageViewModel;
 
-                        tempConsistencyEnablePageViewModel = DALISettingSubpageViewModel.TempConsistencyEnablePageViewModel;
+                        tempConsistencyEnablePageViewModel = new TempConsistencyEnablePageViewModel();
 
-                        rgbwPageViewModel = DALISettingSubpageViewModel.RGBWPageViewModel;
+                        rgbwPageViewModel = new RGBWPageViewModel();
                     }
                     else
                     {
@@ -411,7 +411,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         shortAddr = shortAddr,
                         cb = (p) => vm.IncreaseProgress((int)(49.0f + (float)p / 100.0f * 49.0f))
                     };
-                    var err = await CLOSubpageViewModel.ReadOrWrite(true, param);
+                    var err = await _OnReadCLO(param.shortAddr, param.cb) ? null : "Read CLO failure!";
 
                     if (string.IsNullOrEmpty(err))
                     {
@@ -433,7 +433,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         shortAddr = shortAddr,
                         cb = (p) => vm.IncreaseProgress((int)(49.0f + (float)p / 100.0f * 49.0f))
                     };
-                    var err = await TunableWhiteSubpageViewModel.ReadOrWrite(true, param);
+                    var err = await _OnReadColourRange(param.shortAddr, true, param.cb) ? null : "Read colour failure!";
 
                     if (string.IsNullOrEmpty(err))
                     {
@@ -452,8 +452,8 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 // return its high and low bytes. Either may be null and is passed on as it is.
                 await DALIManager.Send102DTR0Cmd((Byte)0x00);
                 await DALIManager.SendEnableDeviceType(0x08);
-                var warmDimTimeHigh = await DALIManager.SendDataWithAnswer(shortAddr, 0x50, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
-                var warmDimTimeLow = await DALIManager.SendDataWithAnswer(shortAddr, 0x51, DaliAddressType.ExtendedCommand, DaliCommand.CommandRepeatOptions.NoRepeat);
+                var warmDimTimeHigh = await DALIManager.SendDataWithAnswer(shortAddr, 0x50, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
+                var warmDimTimeLow = await DALIManager.SendDataWithAnswer(shortAddr, 0x51, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
 
                 int? maxTcMirek = null, minTcMirek = null, physicalMinLevel = null, physicalMaxLevel = null;
                 // Read Colour Parameters
@@ -462,12 +462,12 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     // These progress calls pass fixed amounts, 49 and then 98, instead of callback
                     // percentages.
                     vm.IncreaseProgress(49 * 1);
-                    // The list order comes from _OnReadColourRange: index 1 is physical coolest
-                    // and index 2 is tc warmest. These become maxTcMirek and minTcMirek.
-                    var item = TunableWhiteSubpageViewModel._untouched.props;
+                    // _OnReadColourRange has just set the limits: physical coolest and tc warmest
+                    // become maxTcMirek and minTcMirek.
+                    var item = TunableWhiteSubpageViewModel;
 
-                    maxTcMirek = Convert.ToInt32(item[1].value);
-                    minTcMirek = Convert.ToInt32(item[2].value);
+                    maxTcMirek = NORMEMEX.Common.Utils.ColorUtil.ColorTemperatureToMirek(item.PhysicalCoolestVM.Value ?? 0);
+                    minTcMirek = NORMEMEX.Common.Utils.ColorUtil.ColorTemperatureToMirek(item.TCWarmestVM.Value ?? 0);
                     // 0xFA00 is a fixed value used for both levels, not a value read from the
                     // device.
                     physicalMinLevel = 0xfa00;
@@ -483,9 +483,9 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         // Basic cn
                         DALIConfigItems =
                         {
-                            switchDimmingPageViewModel.Fade,             // WRITE_SWITCH_FADE
-                            powerOnLevelPageViewModel.LightLevel,        // WRITE_POWER_ON_LEVEL
-                            systemFailueLevelViewModel.LightLevel,       // WRITE_SYSTEM_FAILURE_LEVEL
+                            switchDimmingPageViewModel.FadeTimeOnlyFadeTime, // WRITE_SWITCH_FADE
+                            powerOnLevelPageViewModel.PowerOnLevelValue, // WRITE_POWER_ON_LEVEL
+                            systemFailueLevelViewModel.SystemFailureLevelValue, // WRITE_SYSTEM_FAILURE_LEVEL
                             hbPageViewModel.Bright,                      // Write Hb set
 
 
@@ -493,11 +493,11 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                             doubleClickDimmingPageViewModel.Flag,
 
 
-                            daliConfigPageViewModel.DALILowLevel,         // WRITE_DALI_LOW_LEVEL
+                            daliConfigPageViewModel.MinimumLevel,         // WRITE_DALI_LOW_LEVEL
                             rgbwPageViewModel.ColourType,
 
 
-                            switchDimmingPageViewModel.PhysicalMinLevel, // WRITE_CLO_LOW_LEVEL
+                            switchDimmingPageViewModel.PhysicalMinimumLevel, // WRITE_CLO_LOW_LEVEL
 
                             tempConsistencyEnablePageViewModel.Enable,      // WRITE_TC_ENABLE
                             tempConsistencyEnablePageViewModel.CCT_High,    // WRITE_CCT_H
@@ -505,10 +505,10 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                             warmDimTimeHigh,                              // WRITE_WARM_DIM_TIME_H
                             warmDimTimeLow,                               // WRITE_WARM_DIM_TIME_L
                             powerOnBehaviorPageViewModel.Behavior,       // WRITE_POWER_ON_BEHAVIOR
-                            daliConfigPageViewModel.MaxOutputLevel,       // WRITE_MAX_OUTPUT_LEVEL
-                            daliConfigPageViewModel.MinOutputLevel,       // WRITE_MIN_OUTPUT_LEVEL
-                            switchDimmingPageViewModel.RECALL_MAX_VALUE, // WRITE_RECALL_MAX_LEVEL
-                            switchDimmingPageViewModel.RECALL_MIN_VALUE, // WRITE_RECALL_MIN_LEVEL
+                            daliConfigPageViewModel.MaximumLevel,         // WRITE_MAX_OUTPUT_LEVEL
+                            daliConfigPageViewModel.MinimumLevel,         // WRITE_MIN_OUTPUT_LEVEL
+                            switchDimmingPageViewModel.MaximumLevel,      // WRITE_RECALL_MAX_LEVEL
+                            switchDimmingPageViewModel.MinimumLevel,      // WRITE_RECALL_MIN_LEVEL
                         },
                         TunableWhiteConfigItems =
                         {
@@ -520,9 +520,9 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         },
                         WarmDimConfigItems =
                         {
-                            warmDimPageViewModel.CLOFade,
-                            warmDimPoweronPageViewModel.LightLevel,
-                            warmDimSystemFailuerPageViewModel.LightLevel
+                            warmDimPageViewModel.FadeTimeOnlyFadeTime,
+                            warmDimPoweronPageViewModel.PowerOnLevelValue,
+                            warmDimSystemFailuerPageViewModel.SystemFailureLevelValue
                         },
                         TestModelConfigItems =
                         {

@@ -47,7 +47,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             // The mapping gets the bank data from byte 3 onward. Each bank uses its own offset (3,
             // 4 or 14), and it must match the layout the mapping for that name expects.
@@ -95,7 +95,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             // Corridor data starts 14 bytes in, unlike the other banks read here.
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME, mbData.Skip(14).ToArray());
@@ -123,7 +123,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(
                 _ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CLO_NAME,
@@ -184,7 +184,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mb18.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_AOC_NAME, mb18.Skip(3).ToArray());
             var memoryData = MappingHelper.ParseMemoryData(jsonData);
@@ -223,7 +223,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         // Type, so this must come directly before the query.
         await DALIManager.SendEnableDeviceType(6);
         cb?.Invoke(Convert.ToInt32((++sentCount / cmdCount) * 100));
-        var dimCurve = await DALIManager.SendDataWithAnswer(shortAddr, 0xEE, DaliAddressType.SPECIAL_COMMAND, DaliCommand.CommandRepeatOptions.CommandNotRepeat);
+        var dimCurve = await DALIManager.SendDataWithAnswer(shortAddr, 0xEE, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount / cmdCount) * 100));
         if (isBlockDA24)
             await DALIManager.SendStopQuieScentModeCmd();
@@ -251,7 +251,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             // Temperature protection, AC amplitude, end of life and night saving banks all skip 4
             // bytes.
@@ -278,7 +278,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             // Here the mapping itself, not only the page update, runs on the UI thread.
             Dispatcher.UIThread.Invoke(() =>
             {
-                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+                _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                 string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_AC_AMPLITUDE_DIMMING_NAME, mbData.Skip(4).ToArray());
                 var memoryData = MappingHelper.ParseMemoryData(jsonData);
                 ACAmplitudeDimmingSubpageViewModel.Update(Parameters.MappingToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_AC_AMPLITUDE_DIMMING_NAME, "", memoryData, new List<PropReportItemType>()));
@@ -297,7 +297,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_END_OF_LIFE_NAME, mbData.Skip(4).ToArray());
             var memoryData = MappingHelper.ParseMemoryData(jsonData);
@@ -316,7 +316,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         });
         if (mbData.Length > 0)
         {
-            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALIMapping);
+            _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
 
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME, mbData.Skip(4).ToArray());
             var memoryData = MappingHelper.ParseMemoryData(jsonData);
@@ -423,7 +423,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         {
             if (SelectedNode.ShortAddress != -1)
             {
-                if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8) // tunable white
+                if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR) // tunable white
                 {
                     DALISettingSubpageViewModel.Channel01VM.MinimumCT = warmCT;
                     DALISettingSubpageViewModel.Channel01VM.MaximumCT = coldCT;

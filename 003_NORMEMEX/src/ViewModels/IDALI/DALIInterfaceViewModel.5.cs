@@ -38,15 +38,15 @@ namespace NORMEMEX.ViewModels.IDALI
                     };
 
                     //icon
-                    if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8)
+                    if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR)
                     {
                         _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_dt8.png"));
                     }
-                    else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT6)
+                    else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.LED_LAMP)
                     {
                         _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_led.png"));
                     }
-                    else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT1)
+                    else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY)
                     {
                         _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_dt1.png"));
                     }
@@ -88,15 +88,15 @@ namespace NORMEMEX.ViewModels.IDALI
                     ParentNode = new DeviceNode() { IsRoot = true }
                 };
                 //icon
-                if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8)
+                if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR)
                 {
                     _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_dt8.png"));
                 }
-                else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT6)
+                else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.LED_LAMP)
                 {
                     _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_led.png"));
                 }
-                else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT1)
+                else if (item.DevType.TypeID == DaliDevType.DevTypeEnumeration.SELF_CONTAINED_EMERGENCY)
                 {
                     _subitem.Icon = AssetsHelper.LoadImageFromResource(new Uri("avares://NORMEMEX/Assets/pngs/ic_dt1.png"));
                 }

@@ -33,21 +33,23 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     {
         // A short address of -1 means the device has no address, so nothing is sent and only the
         // recount runs.
+        var dyr = this;
         if (dyr.SelectedNode != null && dyr.SelectedNode.ShortAddress != -1)
         {
             byte shortAddr = (byte)dyr.SelectedNode.ShortAddress;
             // The command byte is the base command plus the group number. For example, group 3
             // sends AddToGroup + 3. The cast to byte wraps if the sum passes 255.
-            int commandNumber = (int)DALICommandExtendeds.AddToGroup;
-            int commandNumber1 = (int)DALICommandExtendeds.RemoveFromGroup;
+            int commandNumber = (int)DaliGearCommands.ADD_TO_GROUP_0;
+            int commandNumber1 = (int)DaliGearCommands.REMOVE_FROM_GROUP_0;
             int groupId = int.Parse(index);
+            var group = dyr.GroupSubpageViewModel.GroupModels[groupId];
 
             // Selected is the group's current membership, so true means this call removes the
             // device.
             if (group.Selected)
             {
                 // 删除该灯具分组
-                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber1 + groupId), DaliAddressType.Device);
+                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber1 + groupId), DaliAddressType.SHORT_ADDRESS);
                 // On failure the group flag and the tree are left unchanged, and the recount is
                 // skipped.
                 if (!result)
@@ -112,7 +114,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             else
             {
                 var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber + int.Parse(index)),
-                    DaliAddressType.Device);
+                    DaliAddressType.SHORT_ADDRESS);
 
                 if (!result)
                 {

@@ -64,7 +64,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 var isOK = await DALIManager.TestQueryControlGearPresent(shortAddr);
                 // Colour-temperature frames (DTR1/DTR0, enable device type 8, then 0xE7) are sent
                 // only when this is true; other gear types get the level frames alone.
-                var isControlDevice = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.CONTROL_DEVICE;
+                var isControlDevice = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
                 if (!isOK)
                 {
                     await SendFoundDeviceFailureAsync(shortAddr);
@@ -141,7 +141,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             // The store-scene command is sent twice, as the repeat option asks,
                             // because configuration commands are only accepted when received twice
                             // in a row.
-                            bool isOk7 = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(oddIndexCommand + int.Parse(model.Index)), DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                            bool isOk7 = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(oddIndexCommand + int.Parse(model.Index)), DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                             isOk = isOk6 & isOk7;
                             if (!isOk)
                             {
@@ -150,7 +150,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         }
                         else
                         {
-                            bool isOk8 = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(evenIndexCommand + int.Parse(model.Index)), DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                            bool isOk8 = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(evenIndexCommand + int.Parse(model.Index)), DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                             isOk = isOk8;
                             if (!isOk)
                             {
@@ -193,7 +193,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // command reads the curve value just loaded into DTR0.
                     bool isOk2 = (await DALIManager.SendEnableDeviceType(6)).success;
 
-                    bool isOk3 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xE3, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                    bool isOk3 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xE3, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
 
                     _ = await DALIManager.SendStopQuieScentModeCmd();
 
@@ -323,7 +323,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // is what gets checked and assigned.
                     DALIAddressingSubpageViewModel.GetParams()[0].props.ForEach(x =>
                     {
-                        if (x.name == BasicInfoDtaData.DTA_SHORT_ADDR_NAME) _shortAddr = (int)x.value;
+                        if (x.name == "channel_01_short_address") _shortAddr = (int)x.value;
                     });
 
                     bool isRepeated = false;
@@ -365,10 +365,10 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ = await DALIManager.SendStartQuieScentModeCmd();
 
                     //Change Known Hardware Address To DALI Unempty Address
-                    byte knownShortAddr = (byte)DaliAddress.GetDaliAddressByType(SelectedNode.ShortAddress, DaliAddressType.ShortAddress);
+                    byte knownShortAddr = (byte)DaliAddress.GetDaliAddressByType(SelectedNode.ShortAddress, DaliAddressType.SHORT_ADDRESS);
                     // The node's current address and the new one both go through the short-address
                     // encoding. The new address is carried in DTR0 by this call.
-                    bool isOk = (await DALIManager.SendGearSetShortAddressWithDTR0Cmd(knownShortAddr, (byte)DaliAddress.GetDaliAddressByType(_shortAddr, DaliAddressType.ShortAddress))).success;
+                    bool isOk = (await DALIManager.SendGearSetShortAddressWithDTR0Cmd(knownShortAddr, (byte)DaliAddress.GetDaliAddressByType(_shortAddr, DaliAddressType.SHORT_ADDRESS))).success;
 
                     _ = await DALIManager.SendStopQuieScentModeCmd();
 
@@ -384,9 +384,9 @@ namespace NORMEMEX.ViewModels.IDALI
                         // reports success, so the tree never shows an address the gear did not
                         // accept.
                         SelectedNode.ShortAddress = _shortAddr;
-                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.UNIVERSAL_LIGHT_CONTROL_FIXTURE)
+                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.LED_LAMP)
                             SelectedNode.Title = $"LED (A{_shortAddr})";
-                        else if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.UNINITIALIZED || SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.CONTROL_DEVICE)
+                        else if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.UNKNOWN || SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR)
                             SelectedNode.Title = $"Multi (A{_shortAddr})";
 
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Change DALI Short Address Successfully!", _MainWindow, MsBox.Avalonia.Enums.Icon.Success);
@@ -438,7 +438,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // gear may check each new value against the limit already stored, so swapping
                     // them could make a valid pair fail.
                     bool isOk1 = (await DALIManager.Send102DTR0Cmd((byte)minLightValue)).success;
-                    bool isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2B, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                    bool isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2B, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                     isOk = isOk1 & isOk2;
                     if (isOk)
                     {
@@ -446,7 +446,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
 
                         isOk1 = (await DALIManager.Send102DTR0Cmd((byte)maxLightValue)).success;
-                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2A, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         isOk = isOk1 & isOk2;
                     }
                     if (isOk)
@@ -458,9 +458,9 @@ namespace NORMEMEX.ViewModels.IDALI
                         // DTR0 before its own store command, 0x2E for time and 0x2F for rate.
                         var p = DataUtils.SplitFadeTimeRate(fadeTimeRateValue);
                         isOk1 = (await DALIManager.Send102DTR0Cmd(p.time)).success;
-                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2E, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2E, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         bool isOk3 = (await DALIManager.Send102DTR0Cmd(p.rate)).success;
-                        bool isOk4 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2F, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                        bool isOk4 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2F, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         isOk = isOk1 & isOk2 & isOk3 & isOk4;
                     }
                     if (isOk)
@@ -483,7 +483,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         isOk1 = (await DALIManager.Send102DTR0Cmd((byte)powerOnLevelValue)).success;
-                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2D, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2D, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         isOk = isOk1 & isOk2;
                     }
                     if (isOk)
@@ -505,7 +505,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         // The failure-level step marks progress even when it fails. The result
                         // check after the stop command still reports the failure.
                         isOk1 = (await DALIManager.Send102DTR0Cmd((byte)systemFailureLevelValue)).success;
-                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2C, DaliAddressType.ShortAddress, DaliCommand.CommandRepeatOptions.SendTwice);
+                        isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2C, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         isOk = isOk1 & isOk2;
 
                         completedRowCount = completedRowCount + 1;
@@ -538,7 +538,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         return;
                     }
 
-                    System.Collections.Generic.List<PropItem> propsRows = DALIAOCSubpageViewModel.GetParams();
+                    System.Collections.Generic.List<ParamItemType> propsRows = DALIAOCSubpageViewModel.GetParams();
 
                     // The payload is 2 bytes when the operation mode is hidden and 7 bytes
                     // otherwise. Unset bytes stay 0, and byte 6 is never assigned.
@@ -600,7 +600,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // The DALI-based mapping has to be active before ParsePropItems, so that the
                     // property names resolve against the DALI memory layout. The same order
                     // applies to every mapping branch below.
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CLO_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0xE, 0x3, data, (x) => SetWritingBustTips(x), true);
@@ -622,7 +622,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = CorridorSubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x7B, 0xE, data, (x) => SetWritingBustTips(x), true);
@@ -644,7 +644,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = LuminaireTemperatureProtectionSubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_LUMINAIRE_TEMPERATURE_PROTECTION_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x13, 0x4, data, (x) => SetWritingBustTips(x), true);
@@ -666,7 +666,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = ACAmplitudeDimmingSubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_AC_AMPLITUDE_DIMMING_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x14, 0x4, data, (x) => SetWritingBustTips(x), true);
@@ -688,7 +688,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = EndOfLifeSubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_END_OF_LIFE_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x15, 0x4, data, (x) => SetWritingBustTips(x), true);
@@ -710,7 +710,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = NightEnergySavingModeSubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME, props[0].props);
 
                     bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x16, 0x4, data, (x) => SetWritingBustTips(x), true);
@@ -732,7 +732,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = DCEmergencySubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_DC_EMERGENCY_NAME, props[0].props);
                     bool isOk = false;
 
@@ -812,7 +812,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     var props = MemoryBank01SubpageViewModel.GetParams();
 
-                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_BASED);
+                    _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     // The data is copied into a list so the light-distribution block can be
                     // appended directly after the base block when format 4 is supported.
                     var data = new System.Collections.Generic.List<byte>(MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_MEMORY_BANK_01_NAME, props[0].props));

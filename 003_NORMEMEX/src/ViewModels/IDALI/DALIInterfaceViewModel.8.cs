@@ -42,7 +42,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // cannot await it or observe exceptions.
             await Task.Run(async () =>
             {
-                _ = await ReadProduct();
+                var product = await ReadProduct();
                 Thread.Sleep(20);
                 byte[]? dt0bytes = await ReadDTRs(1);
                 Thread.Sleep(20);
@@ -64,7 +64,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     return;
                 }
                 // The shortAddr taken from product is the target of the store command below.
-                byte shortAddr = product.shortAddr;
+                byte shortAddr = (byte)product.ShortAddress;
                 
                 const byte unlock_dt8_code_h = 0xE1;
                 const byte unlock_dt8_code_l = 0xB0;
@@ -84,7 +84,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     bool dtr2Ret = dtr2.success;
                     DALISendDataResponse enable = await DALIManager.SendEnableDeviceType(8);
                     bool enableDT8Ret = enable.success;
-                    bool storeRet = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xF2, DaliAddressType.DeviceShortAddress, DaliCommand.CommandRepeatOptions.Default);
+                    bool storeRet = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xF2, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
 
                     // Non-short-circuit & still evaluates every result, but each send has already
                     // run; a failure in any step makes the whole unlock report failure.
@@ -96,13 +96,13 @@ namespace NORMEMEX.ViewModels.IDALI
                 bool ret = await writeDT8(unlock_dt8_code_h, unlock_dt8_code_l, dt2bytes[0]);
                 if (ret)
                 {
-                    ToastHelper.toast_success.Text = LangResourceHelper.Langauge_TuYa_Module_Unlock_Success;
+                    ToastHelper.toast_success.Text = "Unlock successfully!";
                     toast_success.Message = ToastHelper.toast_success;
                     toast_success.ShowWithProgress();
                 }
                 else
                 {
-                    ToastHelper.toast_err.Text = LangResourceHelper.Langauge_TuYa_Module_Unlock_Fail;
+                    ToastHelper.toast_err.Text = "Unlock failure!";
                     toast_err.Message = ToastHelper.toast_err;
                     toast_err.ShowWithProgress();
                 }
@@ -115,6 +115,8 @@ namespace NORMEMEX.ViewModels.IDALI
         protected async Task WriteAOCSelfSave(byte shortAddr)
         {
             // Without a gear configuration nothing is written to the device.
+            var gearConfig = DALIAOCSubpageViewModel;
+            var jsonLists = gearConfig?.GetParams()[0].props;
             if(gearConfig == null)
             {
                 return;
@@ -122,7 +124,7 @@ namespace NORMEMEX.ViewModels.IDALI
             //dt0
             byte[] aocData = [0,0,0,0,0,0,0];
             // 划分6及6以下和6以上
-            if (gearConfig.DTRNum <= 1)
+            if (gearConfig.GearUnit <= 1)
             {
                 // Configurations with DTRNum up to 1 carry only the cold white value; the other
                 // six bytes stay zero.
@@ -166,7 +168,7 @@ namespace NORMEMEX.ViewModels.IDALI
             await DALIManager.Send102DTR0Cmd(aocData[0]);
             await DALIManager.Send102DTR1Cmd(aocData[1]);
 
-            if (gearConfig.DTRNum > 1)
+            if (gearConfig.GearUnit > 1)
             {
                 await DALIManager.Send102DTR2Cmd(aocData[2]);
                 await DALIManager.Send102DTR(shortAddr, aocData[3], DaliCommand.DeviceTypeCommands.Data_Transfer_Register4);
@@ -177,7 +179,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // Enable device type 8 must directly precede the 0xF2 command so the device treats it
             // as the extended command.
             await DALIManager.SendEnableDeviceType(8);
-            await DALIManager.SendDataWithoutAnswer(shortAddr, 0xF2, DaliAddressType.DeviceShortAddress, DaliCommand.CommandRepeatOptions.Default);
+            await DALIManager.SendDataWithoutAnswer(shortAddr, 0xF2, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         }
 
         /// <summary>
@@ -189,6 +191,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // wins.
             int _shortAddr = 0;
 
+            var jsonLists = DALIAddressingSubpageViewModel.GetParams()[0].props;
             jsonLists.ForEach(x =>
             {
                 if (x.name == "channel_01_short_address")
@@ -215,7 +218,7 @@ namespace NORMEMEX.ViewModels.IDALI
             Thread.Sleep(20);
             SetReadingBusyTips(50);
             // 获取dtr1通道1值
-            DaliResponse1 dtr1Channel1Resp = await DALIManager.Send100DataByte(_shortAddr, 0xA0, DaliAddressType.DeviceShortAddress, DaliCommand.CommandRepeatOptions.Default);
+            DaliResponse1 dtr1Channel1Resp = await DALIManager.Send100DataByte(_shortAddr, 0xA0, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
 
             Thread.Sleep(20);
             SetReadingBusyTips(60);
@@ -228,7 +231,7 @@ namespace NORMEMEX.ViewModels.IDALI
             Thread.Sleep(20);
             SetReadingBusyTips(80);
             // 获取dtr1通道2值
-            DaliResponse1 dtr1Channel2Resp = await DALIManager.Send100DataByte(_shortAddr, 0xA0, DaliAddressType.DeviceShortAddress, DaliCommand.CommandRepeatOptions.Default);
+            DaliResponse1 dtr1Channel2Resp = await DALIManager.Send100DataByte(_shortAddr, 0xA0, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
 
             //退出变温模式
             DALISendDataResponse _dt8Current = await DALIManager.SendSetDT8Current(3);
@@ -244,7 +247,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // mean either no answer or a real zero.
             if (dtr1Channel1Resp.success && !string.IsNullOrEmpty(dtr1Channel1Resp.receiveData))
             {
-                byte[] reveice = StringHelper.ToHexByteArray(dtr1Channel1Resp.receiveData);
+                byte[] reveice = Convert.FromHexString(dtr1Channel1Resp.receiveData);
                 if (reveice != null)
                 {
                     // Only the first byte of the reply is used.
@@ -254,7 +257,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
             if (dtr1Channel2Resp.success && !string.IsNullOrEmpty(dtr1Channel2Resp.receiveData))
             {
-                byte[] reveice = StringHelper.ToHexByteArray(dtr1Channel2Resp.receiveData);
+                byte[] reveice = Convert.FromHexString(dtr1Channel2Resp.receiveData);
                 if (reveice != null)
                 {
                     channel2 = reveice[0];
@@ -282,11 +285,11 @@ namespace NORMEMEX.ViewModels.IDALI
 
             // Removing before adding keeps this same list instance from appearing twice in the
             // shared collection.
-            CU_prodItems.DALIMutilGearProductLists.Remove(productList);
-            CU_prodItems.DALIMutilGearProductLists.Add(productList);
+            DALIMutilGearProductLists.Remove(productList);
+            DALIMutilGearProductLists.Add(productList);
 
             TableSheetModel table_model = new(productList);
-            View_HandleService.ReBind(table_model);
+            MultiDT6CurrentsTable = table_model;
         }
     }
 }

@@ -31,7 +31,7 @@ public partial class DALIInterfaceViewModel :
     /// and every exit path clears it again, so a new early return must also reset IsBusy or the
     /// page stays locked.
     /// </summary>
-    private async Task _OnReload(int index)
+    private async Task _OnReload(DALIFunctionIndexEnums index)
     {
         if (SelectedNode != null)
         {
@@ -52,7 +52,7 @@ public partial class DALIInterfaceViewModel :
 
                 // This flag is computed but not read below; the DT8 checks further down compare
                 // SelectedNode.DevType directly.
-                var isSelectedDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8;
+                var isSelectedDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
                 
                 if (!devicePresented)
                 {
@@ -85,7 +85,7 @@ public partial class DALIInterfaceViewModel :
                         // The default layout is activated first so that the native mapping decodes
                         // the bank with the right field table. The first three bytes are skipped
                         // here as well, matching the id offset.
-                        _ProductMappings.Activate(MemoryLayoutMapping.MappingType.Default);
+                        _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                         var addrJsons = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr,
                             NFCDataNames.NFC_DATA_ADDR_FUNC_MEMORY_BANK_0_NAME, data.Skip(3).ToArray());
                         var values = MappingHelper.ParseMemoryData(addrJsons);                                
@@ -102,7 +102,7 @@ public partial class DALIInterfaceViewModel :
                         // types 6 and 51 give "6,51".
                         values.Add(new JsonDataItemType() { name = "device_type", arrayValue = string.Join(',', vl) });
 
-                        var version_qs = await DALIManager.SendDataWithAnswer(shortAddr, DaliCommand.QUERY_VERSION_NUMBER);
+                        var version_qs = await DALIManager.SendDataWithAnswer(shortAddr, (byte)DaliGearCommands.QUERY_VERSION_NUMBER);
 
                         // Quiescent mode is left before the null check, so the stop command is
                         // still sent when the version query gets no answer.
@@ -170,7 +170,7 @@ public partial class DALIInterfaceViewModel :
                         DALIExportConfigItems.Add(new CheckBoxItem() { Name = "Scenes", Value = 2, IsChecked = true });
                         DALIExportConfigItems.Add(new CheckBoxItem() { Name = "Groups", Value = 1, IsChecked = true });
                         DALIExportConfigItems.Add(new CheckBoxItem() { Name = "Dimming Curve", Value = 3, IsChecked = true });
-                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8)
+                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR)
                         {
                             DALIExportConfigItems.Add(new CheckBoxItem() { Name = "Colour", Value = 4, IsChecked = true });
                         }
@@ -228,7 +228,7 @@ public partial class DALIInterfaceViewModel :
                                     var totalAOC = values.FirstOrDefault(x => x.name == "index_number_of_logical_control_gears");
 
                                     var productName = product.Name;
-                                    var dali_product = App.ServiceProvider.GetService<ProgramInitializer>().ProductFeatures.DALIFeatures.data.FirstOrDefault(x => x.code_for_tests == totalAOC.value && x.product_name == productName);
+                                    var dali_product = App.ServiceProvider.GetService<ProgramInitializer>().ProductFeatures.DALIFeatures.data.FirstOrDefault(x => x.code_for_tests == totalAOC.value && x.product_model == productName);
                                     
                                     var minCurrent = dali_product.min_current;
                                     var maxCurrent = dali_product.max_current;
@@ -247,7 +247,7 @@ public partial class DALIInterfaceViewModel :
                                         dt6TotalAOC = dali_product.extensions.dt6_total_current;
                                     }
 
-                                    var multiAOC = MultiDT6CurrentsProductList.GetList().Where(x => x.ProductCode == dali_product.product_model).LastOrDefault();
+                                    var multiAOC = MultiDT6CurrentsProductList.GetList().Where(x => x.ProductName == dali_product.product_model).LastOrDefault();
                                     if (multiAOC != null)
                                     {
                                         dt6MinCurrent = multiAOC.DT6MinCurrent;
@@ -568,14 +568,14 @@ public partial class DALIInterfaceViewModel :
                         });
                         EnergyDataSubpageViewModel.IsSupport = vl.Contains(51);
                         DiagnosticsAndMaintenanceSubpageViewModel.IsSupport = vl.Contains(52);
-                        TunableWhiteSubpageViewModel.IsSupport = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8;
+                        TunableWhiteSubpageViewModel.IsSupport = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
                         // The tunable-white page always hides its AOC and operation-mode parts
                         // here; those are handled on the AOC page.
                         TunableWhiteSubpageViewModel.HideAOC = true;
                         TunableWhiteSubpageViewModel.HideOptMode = true;
 
-                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.DT8)
+                        if (SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR)
                         {
                             // For DT8 gear the colour range is read before the DALI settings.
                             // Failure aborts the reload before the settings read happens.
@@ -619,7 +619,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.GROUPS_FUNC_INDEX)
                 {
-                    var result = await _OnReadGroup(shortAddr, true, _ProgressReportGroupAction01);
+                    var result = await _OnReadGroup(shortAddr, true, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -631,7 +631,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.SCENES_FUNC_INDEX)
                 {
-                    var result = await _OnReadScene(shortAddr, true, _ProgressReportSceneAction01);
+                    var result = await _OnReadScene(shortAddr, true, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -643,7 +643,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.LED_INDEX)
                 {
-                    var result = await _OnReadDimmingCurve(shortAddr, true, _OnReloadDimmingCurveReport);
+                    var result = await _OnReadDimmingCurve(shortAddr, true, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -655,7 +655,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.TUNABLE_WHITE_INDEX)
                 {
-                    var result = await _OnReadColourRange(shortAddr, true, _OnReloadColourRange);
+                    var result = await _OnReadColourRange(shortAddr, true, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -667,7 +667,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.DALI_FUNC_INDEX)
                 {
-                    var result = await _OnReadDALISetting(shortAddr, true, _OnReloadDALISetting);
+                    var result = await _OnReadDALISetting(shortAddr, true, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -679,7 +679,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.AOC_FUNC_INDEX)
                 {
-                    var result = await _OnReadAOC(shortAddr, _OnReloadAOC);
+                    var result = await _OnReadAOC(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -691,7 +691,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.CLO_FUNC_INDEX)
                 {
-                    var result = await _OnReadCLO(shortAddr, _OnReloadCLO);
+                    var result = await _OnReadCLO(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -703,7 +703,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.DC_EMERGENCY_INDEX)
                 {
-                    var result = await _OnReadDCEmergency(shortAddr, _OnReloadDCEmergency);
+                    var result = await _OnReadDCEmergency(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -715,7 +715,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.CORRIDOR_INDEX)
                 {
-                    var result = await _OnReadCorridor(shortAddr, _OnReloadCorridor);
+                    var result = await _OnReadCorridor(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -727,7 +727,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.LUMINAIRE_TEMPERATURE_PROTECTION_FUNC_INDEX)
                 {
-                    var result = await _OnReadLTP(shortAddr, _OnReloadLTP);
+                    var result = await _OnReadLTP(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -739,7 +739,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.AC_AMPLITUDE_DIMMING_FUNC_INDEX)
                 {
-                    var result = await _OnReadAMP(shortAddr, _OnReloadAMP);
+                    var result = await _OnReadAMP(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -751,7 +751,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.LUMINAIRE_END_OF_LIFE_FUNC_INDEX)
                 {
-                    var result = await _OnReadEOL(shortAddr, _OnReloadEOL);
+                    var result = await _OnReadEOL(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -763,7 +763,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.NIGHT_ENERGY_SAVING_MODE_FUNC_INDEX)
                 {
-                    var result = await _OnReadNESM(shortAddr, _OnReloadNESM);
+                    var result = await _OnReadNESM(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -777,7 +777,7 @@ public partial class DALIInterfaceViewModel :
                 {
                     // Each single-page branch below reads only its own data. A false or short
                     // result shows an operation failure and clears IsBusy.
-                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 1, _OnReload102MemoryBank01);
+                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 1, SetReadingBusyTips);
                     if (data.Length != 0)
                     {
                         // A 144-byte bank is taken as the extended format. The bytes from 120
@@ -786,7 +786,7 @@ public partial class DALIInterfaceViewModel :
 
                         MemoryBank01SubpageViewModel.IsSupportFormat4 = isDT8;
 
-                        _ProductMappings.Activate(MemoryLayoutMapping.MappingType.Default);
+                        _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                         var addrJson = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr,
                             NFCDataNames.NFC_DATA_ADDR_FUNC_MEMORY_BANK_01_NAME, data.Skip(3).ToArray());
                         var values = MappingHelper.ParseMemoryData(addrJson);
@@ -826,7 +826,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.INTEGRATED_POWER_SUPPLY_FUNC_INDEX)
                 {
-                    var result = await _OnReadIPS(shortAddr, _OnReload102MemoryBankIPS);
+                    var result = await _OnReadIPS(shortAddr, SetReadingBusyTips);
                     if (!result)
                     {
                         await SendOperationFailureAsync(null);
@@ -838,9 +838,9 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.ENERGY_POWER_FUNC_INDEX)
                 {
-                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CA, _OnReload102MemoryBankOutputCurrents1Min);
-                    var data2 = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CB, _OnReload102MemoryBankOutputCurrents5Mins);
-                    var data3 = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CC, _OnReload102MemoryBankOutputCurrents30Mins);
+                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CA, SetReadingBusyTips);
+                    var data2 = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CB, SetReadingBusyTips);
+                    var data3 = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CC, SetReadingBusyTips);
                     // All three energy banks must be exactly 16 bytes, or none of the values are
                     // shown. In each bank, bytes 5..10 hold the energy with its scale at byte 4,
                     // and bytes 12..15 hold the power with its scale at byte 11. The energy gets
@@ -908,7 +908,7 @@ public partial class DALIInterfaceViewModel :
                 }
                 else if (index == DALIFunctionIndexEnums.DIAGNOSTICS_DATA_FUNC_INDEX)
                 {
-                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CD, _OnReloadDiagnosticDriver);
+                    var data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CD, SetReadingBusyTips);
                     // Each diagnostics bank must have its exact length: 29 bytes for the driver,
                     // 33 for the light source and 8 for the luminaire. A wrong length stops the
                     // reload, and later tabs keep their old values.
@@ -924,7 +924,7 @@ public partial class DALIInterfaceViewModel :
                         return;
                     }
 
-                    data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CE, _OnReloadDiagnosticLightSource);
+                    data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CE, SetReadingBusyTips);
                     if (data.Length == 33)
                     {
                         // Update individual tab control params
@@ -937,7 +937,7 @@ public partial class DALIInterfaceViewModel :
                         return;
                     }
 
-                    data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CF, _OnReloadDiagnosticLuminaire);
+                    data = await DALIManager.Get102EntireMemoryBankData(shortAddr, 0x00CF, SetReadingBusyTips);
                     if (data.Length == 8)
                     {
                         // Update individual tab control params

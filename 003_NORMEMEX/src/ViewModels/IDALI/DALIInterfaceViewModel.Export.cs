@@ -23,7 +23,7 @@ public partial class DALIInterfaceViewModel
     {
         // Colour-temperature steps are emitted only when the selected node's device type is
         // Type08. The variable name says DALI2, but the check is on that device type alone.
-        var isDALI2 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.Type08_LightingControlDevice;
+        var isDALI2 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
         var cmdsList = new List<BatchCommandItem>();
         // add groups cmds
@@ -44,8 +44,8 @@ public partial class DALIInterfaceViewModel
                 // unselected are actively removed.
                 var groupCmd = group.Selected ? addToGroupCmd + index : removeFromGroupCmd + index;
                 groupsCmds.Add(
-                    DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)groupCmd, DaliAddressType.Short,
-                                                                 DaliCommand.CommandRepeatOptions.Repeat)
+                    DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)groupCmd, DaliAddressType.SHORT_ADDRESS,
+                                                                 DaliCommand.CommandRepeatOptions.REPEAT)
                 );
             });
             groupsCmds.ForEach(x =>
@@ -97,29 +97,29 @@ public partial class DALIInterfaceViewModel
                         // is enabled immediately before the extended command. Per IEC 62386,
                         // enable-device-type applies only to the next command, so nothing may be
                         // inserted between those two.
-                        scenesCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)ctMirek_high, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-                        scenesCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)ctMirek_low, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+                        scenesCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)ctMirek_high, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                        scenesCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)ctMirek_low, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                         scenesCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
-                        scenesCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.NoRepeat));
+                        scenesCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
                     }
                     // 1) Set Level
                     scenesCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(scene.IntensityMask ? 0xFF : (
                                                                           scene.IntensityValueModel.Value ?? 0xFF)),
-                                                                      DaliCommand.CommandRepeatOptions.NoRepeat)
+                                                                      DaliCommand.CommandRepeatOptions.ONE_TIME)
                     ); // DTRx
                     // The scene store command is base plus scene index. For example, scene 5 gives
                     // 64 + 5 = 69, and its removal gives 80 + 5 = 85.
                     scenesCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)(gotoSceneStartIndex +
                                                                                    int.Parse(scene.Index)),
-                                                                               DaliAddressType.Short,
-                                                                               DaliCommand.CommandRepeatOptions.Repeat)
+                                                                               DaliAddressType.SHORT_ADDRESS,
+                                                                               DaliCommand.CommandRepeatOptions.REPEAT)
                     );
                 }
                 else
                     scenesCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)(removeFromSceneStartIndex +
                                                                                    int.Parse(scene.Index)),
-                                                                               DaliAddressType.Short,
-                                                                               DaliCommand.CommandRepeatOptions.Repeat)
+                                                                               DaliAddressType.SHORT_ADDRESS,
+                                                                               DaliCommand.CommandRepeatOptions.REPEAT)
                     );
             }
             scenesCmds.ForEach(x =>
@@ -137,10 +137,10 @@ public partial class DALIInterfaceViewModel
             var alc = (byte)DALILEDSubpageViewModel.AlogrithmCurve;
             // The curve value is cast straight to a byte and loaded into DTR0 before the device
             // type is enabled. The enable must stay directly before the command that follows.
-            ledCmds.Add(DALIManager.GetSend102DTR0BacthCmd(alc, DaliCommand.CommandRepeatOptions.NoRepeat));
+            ledCmds.Add(DALIManager.GetSend102DTR0BacthCmd(alc, DaliCommand.CommandRepeatOptions.ONE_TIME));
             // choose led light
-            ledCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd((byte)DaliDevType.DevTypeEnumeration.Type06_DimmingCurveSelection));
-            ledCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)227, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            ledCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd((byte)DaliDevType.DevTypeEnumeration.LED_LAMP));
+            ledCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)227, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             ledCmds.ForEach(x =>
             {
                 x.SectionIndex = 3;
@@ -199,48 +199,48 @@ public partial class DALIInterfaceViewModel
                 }
             }
             // 2) Set Minimum Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)minimumLevel, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)minimumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             // Minimum level is sent before maximum level, each as a DTR0 load followed by its
             // command. Every store command reads DTR0, so each DTR0 load must directly precede its
             // own command.
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2B, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2B, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 3) Set Maximum Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)maximumLevel, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2A, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)maximumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 4) Set Fade Rate
-            var fadeInfo = fadeTime.SplitFadeTimeRate();
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.time, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2E, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.rate, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2F, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            var fadeInfo = DataUtils.SplitFadeTimeRate(fadeTime);
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.time, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2E, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.rate, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2F, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 5) Set PowerOn CT（if CT module is supported）
             if (isDALI2)
             {
                 // Power-on colour temperature is sent as-is (not converted to mirek), high byte to
                 // DTR1 and low byte to DTR0. The default 0xFFFF gives 0xFF and 0xFF.
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(powerOnCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(powerOnCT & 0xFF), DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(powerOnCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(powerOnCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                 digitalSettingCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
-                digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.NoRepeat));
+                digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
             }
             // 6) Set POWER_ON Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)powerOnLevel, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)powerOnLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             // The power-on level is sent after the power-on colour-temperature block, because that
             // block reuses DTR0.
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2D, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2D, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 7) Set SYSTEM_FAILURE CT（if CT module is supported）
             if (isDALI2)
             {
                 // The system-failure colour-temperature block reuses DTR0/DTR1, so it must finish
                 // before the system-failure level is loaded into DTR0.
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(systemFailureCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(systemFailureCT & 0xFF), DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(systemFailureCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(systemFailureCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                 digitalSettingCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
-                digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.NoRepeat));
+                digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
             }
             // 8) Set SYSTEM_FAILURE Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)systemFailureLevel, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2C, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)systemFailureLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2C, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // assign section name
             digitalSettingCmds.ForEach(x =>
             {
@@ -261,11 +261,11 @@ public partial class DALIInterfaceViewModel
                 Func<byte, byte, byte, List<BatchCommandItem>> fnc = (dtr0, dtr1, dtr2) =>
                 {
                     var x = new List<BatchCommandItem>();
-                    x.Add(DALIManager.GetSend102DTR1Cmd(dtr1, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-                    x.Add(DALIManager.GetSend102DTR0BacthCmd(dtr0, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
-                    x.Add(DALIManager.GetSend102DTR2Cmd(dtr2, DaliCommand.CommandRepeatOptions.NoRepeat)); // DTRx
+                    x.Add(DALIManager.GetSend102DTR1Cmd(dtr1, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                    x.Add(DALIManager.GetSend102DTR0BacthCmd(dtr0, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                    x.Add(DALIManager.GetSend102DTR2Cmd(dtr2, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                     x.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
-                    x.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)242, DaliAddressType.Short, DaliCommand.CommandRepeatOptions.Repeat));
+                    x.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)242, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
                     return x;
                 };
                 var this_cmds = new List<BatchCommandItem>();
@@ -346,7 +346,7 @@ public partial class DALIInterfaceViewModel
                 // The DALI2 mapping must be activated before DALIMappingInstancePtr is used to lay
                 // out the bank bytes. Each block below repeats this activation so it does not
                 // depend on the block before it.
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_CLO_NAME,
                                                             settings![0].props);
@@ -368,7 +368,7 @@ public partial class DALIInterfaceViewModel
             if (DCEmergencySubpageViewModel.IsSupport)
             {
                 var settings = DCEmergencySubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_DC_EMERGENCY_NAME,
                                                             settings![0].props);
@@ -397,7 +397,7 @@ public partial class DALIInterfaceViewModel
             if (CorridorSubpageViewModel.IsSupport)
             {
                 var settings = CorridorSubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME,
                                                             settings![0].props);
@@ -438,7 +438,7 @@ public partial class DALIInterfaceViewModel
             if (LuminaireTemperatureProtectionSubpageViewModel.IsSupport)
             {
                 var settings = LuminaireTemperatureProtectionSubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_LUMINAIRE_TEMPERATURE_PROTECTION_NAME,
                                                             settings![0].props);
@@ -460,7 +460,7 @@ public partial class DALIInterfaceViewModel
             if (ACAmplitudeDimmingSubpageViewModel.IsSupport)
             {
                 var settings = ACAmplitudeDimmingSubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_AC_AMPLITUDE_DIMMING_NAME,
                                                             settings![0].props);
@@ -482,7 +482,7 @@ public partial class DALIInterfaceViewModel
             if (EndOfLifeSubpageViewModel.IsSupport)
             {
                 var settings = EndOfLifeSubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_END_OF_LIFE_NAME,
                                                             settings![0].props);
@@ -504,7 +504,7 @@ public partial class DALIInterfaceViewModel
             if (NightEnergySavingModeSubpageViewModel.IsSupport)
             {
                 var settings = NightEnergySavingModeSubpageViewModel.GetParams();
-                _ProductMappings.Activate(MappingType.DALI2);
+                _ProductMappings.Activate(MappingType.DALI_MB);
                 var bankData = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr,
                                                             NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME,
                                                             settings![0].props);

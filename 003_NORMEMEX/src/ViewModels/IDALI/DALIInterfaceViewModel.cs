@@ -8,6 +8,7 @@ using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Product;
 using NORMEMEX.Common.Products;
+using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Utils;
 using NORMEMEX.Helpers;
 using NORMEMEX.Settings;
@@ -434,6 +435,174 @@ namespace NORMEMEX.ViewModels.IDALI
         /// </summary>
         public ReactiveCommand<Unit, Unit> OpenBusInterfaceWndCommand { get; set; }
         #endregion ReactiveCommand
+
+        // Progress window titles and explanation texts of the page reads and writes.
+        private const string 此功能K1 = "Writing";
+        private const string 此功能K2 = "Writing data";
+        private const string 此功能K3 = "Reading";
+        private const string 此功能K4 = "Reading data";
+
+        /// <summary>
+        /// Channel currents of the last multi-channel DT6 read, per gear, and the table shown of them.
+        /// </summary>
+        private readonly List<MultiDT6CurrentsProduct> productList = new();
+        private readonly List<List<MultiDT6CurrentsProduct>> DALIMutilGearProductLists = new();
+        [Reactive]
+        public TableSheetModel? MultiDT6CurrentsTable { get; set; }
+
+        public DALIInterfaceViewModel(ProgramInitializer programInitializer, GlobalSetting globalSetting)
+        {
+            _ProductFeatures = programInitializer.ProductFeatures;
+            _ProductMappings = programInitializer.MemLayoutMappingInstance;
+            _ProductDALIGears = programInitializer.ProductDALIGears;
+            AppIco = ApplicationInfo.GetCustomizeInfo().AppIco;
+
+            DALICommandsViewModel = new DALICommandsViewModel(globalSetting);
+            DALIQuickTestSubpageViewModel = new DALIQuickTestSubpageViewModel();
+            DALISettingSubpageViewModel = new DALISettingSubpageViewModel();
+            DALIAddressingSubpageViewModel = new DALIAddressingSubpageViewModel();
+            DALILEDSubpageViewModel = new DALILEDSubpageViewModel();
+            TunableWhiteSubpageViewModel = new TunableWhiteSubpageViewModel();
+            DALIBasicInfoSubpageViewModel = new DALIBasicInfoSubpageViewModel();
+            DALIAOCSubpageViewModel = new DALIAOCSubpageViewModel { DALIBasicInfoSubpageViewModel = DALIBasicInfoSubpageViewModel };
+            CLOSubpageViewModel = new CLOSubpageViewModel();
+            DCEmergencySubpageViewModel = new DCEmergencySubpageViewModel();
+            CorridorSubpageViewModel = new CorridorSubpageViewModel();
+            SceneSubpageViewModel = new DALISceneSubpageViewModel();
+            GroupSubpageViewModel = new DALIGroupSubpageViewModel();
+            IntegratedDALIPowerSupplySubpageViewModel = new IntegratedDALIPowerSupplySubpageViewModel();
+            MemoryBank01SubpageViewModel = new MemoryBank01SubpageViewModel();
+            EnergyDataSubpageViewModel = new EnergyDataSubpageViewModel();
+            DiagnosticsAndMaintenanceSubpageViewModel = new DiagnosticsAndMaintenanceSubpageViewModel();
+            LuminaireTemperatureProtectionSubpageViewModel = new LuminaireTemperatureProtectionSubpageViewModel();
+            ACAmplitudeDimmingSubpageViewModel = new ACAmplitudeDimmingSubpageViewModel();
+            EndOfLifeSubpageViewModel = new EndOfLifeSubpageViewModel();
+            NightEnergySavingModeSubpageViewModel = new NightEnergySavingModeSubpageViewModel();
+            DALIEmergencyLightingSubpageViewModel = new DALIEmergencyLightingSubpageViewModel();
+            // The colour limits read from the gear bound the colour temperature of the other pages.
+            TunableWhiteSubpageViewModel.SetUpdateDALICTRangeDelegate(ApplyColorTemperatureRange);
+
+            DALIScenes = new ObservableCollection<DALIScene>();
+            DALIExportConfigItems = new List<CheckBoxItem>();
+            DeviceNodes = new ObservableCollection<DeviceNode> { NewRootNode() };
+            AddressingDeviceNodes = new ObservableCollection<DeviceNode> { NewRootNode() };
+
+            ReadCommand = ReactiveCommand.CreateFromTask(DoReadFunction);
+            SaveCommand = ReactiveCommand.CreateFromTask(DoSaveFunction);
+            ExportCommand = ReactiveCommand.CreateFromTask(DoExport);
+            OpenCommandsCommand = ReactiveCommand.CreateFromTask(ShowCommandsWindowAsync);
+            ConnectBusCommand = ReactiveCommand.CreateFromTask(DoChangeDevice);
+            OpenBusInterfaceWndCommand = ReactiveCommand.CreateFromTask(ShowInterfaceWindowAsync);
+            ShowAddressingCommand = ReactiveCommand.CreateFromTask(ShowAddressingWindowAsync);
+            AddressingCommand = ReactiveCommand.CreateFromTask(DoAddressing);
+
+            // Interface plug-in, removal, open and close are published on the driver's thread.
+            DeviceStateSubscriber = new NORMEMEX.Common.Core.Subscriber<int>();
+            DeviceStateSubscriber.SetAction(status => Dispatcher.UIThread.Post(() => OnDaliConnectionStatusChanged(status)));
+            DALIDevice.DeviceStatePublisher.EventHappened += DeviceStateSubscriber.OnEventHappened;
+            UpdateDALIBusList();
+        }
+
+        private static DeviceNode NewRootNode() => new DeviceNode
+        {
+            Title = "NO Device",
+            IsRoot = true,
+            GroupID = -1,
+            ShortAddress = -1,
+            SubNodes = new ObservableCollection<DeviceNode>()
+        };
+
+        /// <summary>
+        /// Scans the bus as AddressingOptionsType says (the addresses in use, those plus addresses
+        /// for new gear, or all gear addressed anew) and rebuilds both device trees from the result.
+        /// </summary>
+        private async Task DoAddressing()
+        {
+            DALIManager.OptTipsDelegate tips = (text, node, addr, valid) => AddressingTips = text;
+            var nodes = AddressingOptionsType == DALIAddressingOptions.NEW_INITIZLIZATION
+                ? await DALIManager.NewSearchDevices(tips)
+                : await DALIManager.ExtensionSearchDevices(tips, AddressingOptionsType == DALIAddressingOptions.SYSTEM_EXTENSION);
+            if (nodes == null)
+            {
+                await SendDataFailureAsync();
+                return;
+            }
+            DeviceNodes.First().SubNodes.Clear();
+            AddressingDeviceNodes.First().SubNodes.Clear();
+            nodes.SelectMany(x => x.GroupIDs).Distinct().OrderBy(x => x).ToList().ForEach(AddGroupNode);
+            nodes.ForEach(AddDeviceNode);
+            CalculateDeviceCount();
+        }
+
+        /// <summary>
+        /// Writes one page to the gear: the commands the DALI config export builds for that page.
+        /// </summary>
+        private async Task<bool> _OnWriteFunction(byte shortAddr, bool isBlockDA24, DALIFunctionIndexEnums function, Action<int>? cb)
+        {
+            if (isBlockDA24)
+                await DALIManager.SendStartQuieScentModeCmd();
+            var ret = await BatchCommandExecutor.Execute(shortAddr, _OnExportCommands([function]), cb);
+            if (isBlockDA24)
+                await DALIManager.SendStopQuieScentModeCmd();
+            return ret;
+        }
+
+        private Task<bool> _OnWriteDALISetting(byte shortAddr, bool isBlockDA24, Action<int>? cb = null) =>
+            _OnWriteFunction(shortAddr, isBlockDA24, DALIFunctionIndexEnums.DALI_FUNC_INDEX, cb);
+
+        private Task<bool> _OnWriteScene(byte shortAddr, bool isBlockDA24, Action<int>? cb = null) =>
+            _OnWriteFunction(shortAddr, isBlockDA24, DALIFunctionIndexEnums.SCENES_FUNC_INDEX, cb);
+
+        private Task<bool> _OnWriteGroup(byte shortAddr, bool isBlockDA24, Action<int>? cb = null) =>
+            _OnWriteFunction(shortAddr, isBlockDA24, DALIFunctionIndexEnums.GROUPS_FUNC_INDEX, cb);
+
+        /// <summary>
+        /// Closes the progress window of the read or write that just ended.
+        /// </summary>
+        private Task CloseProgressBar() => Dispatcher.UIThread.InvokeAsync(() =>
+        {
+            (DALIDevice.Instance.Opration_Wnd_WritingFloat as Window)?.Close();
+            DALIDevice.Instance.Opration_Wnd_WritingFloat = null;
+        }).GetTask();
+
+        /// <summary>
+        /// Queries the selected gear on the bus (device type and name).
+        /// </summary>
+        private Task<DALINode> ReadProduct() => DALIManager.QueryDALINodeByShortAddress(SelectedNode.ShortAddress);
+
+        /// <summary>
+        /// Reads DTR0, DTR1 or DTR2 (n = 1, 2, 3) of the selected gear; null when it does not answer.
+        /// </summary>
+        private async Task<byte[]?> ReadDTRs(int n)
+        {
+            byte[] queries = { (byte)DaliGearCommands.QUERY_CONTENT_DTR0, (byte)DaliGearCommands.QUERY_CONTENT_DTR1, (byte)DaliGearCommands.QUERY_CONTENT_DTR2 };
+            var value = await DALIManager.SendDataWithAnswer((byte)SelectedNode.ShortAddress, queries[n - 1]);
+            return value == null ? null : new[] { value.Value };
+        }
+
+        /// <summary>
+        /// Sends one forward frame of 2 to 4 bytes (the gear's address is part of the frame) and
+        /// waits at most timeoutMs; returns whether it went out and the bytes the gear answered.
+        /// </summary>
+        private (bool, byte[]) SendAndReceive(byte shortAddr, byte[] frame, int timeoutMs)
+        {
+            var send = Task.Run(() => DALIDevice.Instance.SendData(frame));
+            if (!send.Wait(timeoutMs) || !send.Result.success)
+                return (false, Array.Empty<byte>());
+            return (true, send.Result.frames.Where(x => x.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_ANSWER).SelectMany(x => x.DataBytes).ToArray());
+        }
+
+        /// <summary>
+        /// Makes sure Config/pathadst.txt names the folder exported DALI configs go to (the user's
+        /// documents folder unless set before); the completion message reads it back.
+        /// </summary>
+        private Task DALICommandConfigs()
+        {
+            Directory.CreateDirectory("Config");
+            if (!File.Exists("Config/pathadst.txt"))
+                File.WriteAllText("Config/pathadst.txt", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments));
+            return Task.CompletedTask;
+        }
 
 
         /// <summary>

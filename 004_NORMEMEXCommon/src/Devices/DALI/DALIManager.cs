@@ -1176,7 +1176,7 @@ namespace NORMEMEX.Common.Devices.DALI
         /// <param name="shortAddr">drives短地址</param>
         /// <param name="bank">bank0</param>
         /// <returns></returns>
-        public static async Task<byte[]?> Get102EntireMemoryBankData(byte shortAddr, byte bank, Action<int> cb = null, Action<int, int> cbData = null, bool isBlockDA24 = true)
+        public static async Task<byte[]?> Get102EntireMemoryBankData(byte shortAddr, byte bank = 0, Action<int> cb = null, Action<int, int> cbData = null, bool isBlockDA24 = true)
         {
             if (isBlockDA24)
             {
@@ -1238,5 +1238,93 @@ namespace NORMEMEX.Common.Devices.DALI
             // Only the locations read are returned, including location 0, which holds the bound.
             return outData.Take(lastAccessibleLocation + 1).ToArray();
         }
+
+        /// <summary>
+        /// Loads DTR0 (location), DTR1 (bank) and DTR2 (value), then sends the addressed command
+        /// that consumes them and returns its answer (null when the gear does not answer).
+        /// </summary>
+        public static async Task<byte?> SendDataWithAnswerForWriteMemoryLocation(byte shortAddr, byte cmd, byte location, byte bank, byte value)
+        {
+            await Send102DTR0Cmd(location);
+            await Send102DTR1Cmd(bank);
+            await Send102DTR2Cmd(value);
+            return await SendDataWithAnswer(shortAddr, cmd);
+        }
+
+        /// <summary>
+        /// Sends the queries cmd and cmd + 1 and returns their answers as decimal text under "High"
+        /// and "Low" (null for a query that got no answer); count 1 reads only "High".
+        /// </summary>
+        public static async Task<Dictionary<string, string?>> SendDataWithAnswerForTwiceBytes(byte shortAddr, byte cmd, byte count,
+            DaliAddressType addressType = DaliAddressType.SHORT_ADDRESS,
+            DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME, bool isBlockDA24 = true)
+        {
+            if (isBlockDA24)
+                await SendStartQuieScentModeCmd();
+            var result = new Dictionary<string, string?>();
+            string[] keys = { "High", "Low" };
+            for (int i = 0; i < Math.Min((int)count, 2); i++)
+                result[keys[i]] = (await SendDataWithAnswer(shortAddr, (byte)(cmd + i), addressType, repeatOptions))?.ToString();
+            if (isBlockDA24)
+                await SendStopQuieScentModeCmd();
+            return result;
+        }
+
+        /// <summary>
+        /// Sends each query (key: command, value: DaliAddressType) to the gear in order and returns
+        /// the answers; null as soon as one gets no answer.
+        /// </summary>
+        public static async Task<int[]?> MixComplexCommands(byte shortAddr, IEnumerable<KeyValuePair<byte, byte>> commands)
+        {
+            List<int> answers = new List<int>();
+            foreach (var command in commands)
+            {
+                var answer = await SendDataWithAnswer(shortAddr, command.Key, (DaliAddressType)command.Value);
+                if (answer == null)
+                    return null;
+                answers.Add(answer.Value);
+            }
+            return answers.ToArray();
+        }
+
+        /// <summary>
+        /// Loads one of the extra data transfer registers past DTR2; the register enum value is the
+        /// special command carrying the data byte, so DTR0 to DTR2 keep their contents.
+        /// </summary>
+        public static async Task<DALISendDataResponse> Send102DTR(byte shortAddr, byte value, DaliCommand.DeviceTypeCommands register)
+        {
+            return await DALIDevice.Instance.SendData(new byte[] { (byte)register, value }, DaliCommand.CommandRepeatOptions.ONE_TIME);
+        }
+
+        /// <summary>
+        /// Puts all gear into operating mode `mode` (DTR0 = mode, then broadcast SET OPERATING MODE).
+        /// </summary>
+        public static async Task<DALISendDataResponse> SendSetDT8Current(byte mode)
+        {
+            var dtr0 = await Send102DTR0Cmd(mode);
+            if (!dtr0.success)
+                return dtr0;
+            return await SendSetOperationModeCmd();
+        }
+
+        /// <summary>
+        /// Sends an addressed query and returns its answer byte as two hex digits.
+        /// </summary>
+        public static async Task<DaliResponse1> Send100DataByte(int shortAddr, byte cmd,
+            DaliAddressType addressType = DaliAddressType.SHORT_ADDRESS,
+            DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME)
+        {
+            var answer = await SendDataWithAnswer((byte)shortAddr, cmd, addressType, repeatOptions);
+            return new DaliResponse1 { success = answer != null, receiveData = answer?.ToString("X2") ?? string.Empty };
+        }
+    }
+
+    /// <summary>
+    /// A query answer: whether the gear answered, and the answer as hex text.
+    /// </summary>
+    public struct DaliResponse1
+    {
+        public bool success { get; set; }
+        public string receiveData { get; set; }
     }
 }

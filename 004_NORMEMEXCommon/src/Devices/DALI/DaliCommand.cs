@@ -35,6 +35,19 @@ namespace NORMEMEX.Common.Devices.DALI
 		}
 
 		/// <summary>
+		/// The data transfer registers past DTR2; each value is the special command (first frame
+		/// byte) that carries the register's data byte, following DTR0 0xA3, DTR1 0xC3, DTR2 0xC5
+		/// and skipping WRITE MEMORY LOCATION 0xC7/0xC9.
+		/// </summary>
+		public enum DeviceTypeCommands : byte
+		{
+			Data_Transfer_Register4 = 0xCB,
+			Data_Transfer_Register5 = 0xCD,
+			Data_Transfer_Register6 = 0xCF,
+			Data_Transfer_Register7 = 0xD1
+		}
+
+		/// <summary>
 		/// Known values for TypeName. GetDefaultList matches entries against these by exact string
 		/// comparison.
 		/// </summary>

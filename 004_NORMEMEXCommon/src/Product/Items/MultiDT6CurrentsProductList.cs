@@ -23,6 +23,10 @@ namespace NORMEMEX.Common.Product.Items
             public int DT6MinCurrent { get;  set;}
             public int DT6MaxCurrent { get;  set;}
             public int DT6TotalCurrent { get; set;}
+            /// <summary>
+            /// The product model the entry belongs to; empty for entries matched by type only.
+            /// </summary>
+            public string ProductName { get; set; } = string.Empty;
         }
 
         /// <summary>
