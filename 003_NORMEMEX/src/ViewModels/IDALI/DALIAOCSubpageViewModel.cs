@@ -211,7 +211,7 @@ namespace NORMEMEX.ViewModels.IDALI
         /// Loads a device reading into the page. The operation mode is applied in a first pass so
         /// the ranges and clamping take effect before the loaded currents are assigned.
         /// </summary>
-        public void Update(ParamItemType item, bool? isChannel2)
+        public void Update(ParamItemType item, bool? isChannel2 = false)
         {
             item.props.ForEach(x =>
             {

@@ -10,6 +10,7 @@ using NORMEMEX.Common.Utils;
 using NORMEMEX.Helpers;
 using NORMEMEX.ViewModels.Common;
 using NORMEMEX.ViewModels.Controls.Configs;
+using NORMEMEX.Views.IDALI;
 using DynamicData;
 using DynamicData.Binding;
 using MsBox.Avalonia;

@@ -63,6 +63,8 @@ namespace NORMEMEX.ViewModels.Controls.Configs
 
         [Reactive] public bool HideMinAndMaxLevel { get; set; }
         [Reactive] public bool HideCurve { get; set; }
+        /// <summary>Whether DALI reads and writes of this channel block 24-bit (DA24) frames; the bus routines default to blocking.</summary>
+        [Reactive] public bool BlockDA24Enable { get; set; } = true;
 
         [Reactive]
         public ushort Channel { get; set; }
