@@ -20,6 +20,7 @@ using MsBox.Avalonia.Enums;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Configs;
 using NORMEMEX.Settings;
+using NORMEMEX.Services;
 
 
 using Avalonia.Media.Immutable;

@@ -11,7 +11,7 @@ namespace NORMEMEX
             InitializeComponent();
             // Returns null when MP02InterfaceViewModel is unregistered, leaving every binding in
             // the panel empty.
-            this.DataContext = App.ServiceProvider.GetService<MP02InterfaceViewModel>();
+            this.DataContext = App.NFCMP02ServiceProvider.GetService<MP02InterfaceViewModel>();
         }
     }
 }

@@ -124,7 +124,7 @@ public partial class TwoWireInterfaceView : UserControl
             // Hex records begin with ':', so splitting on it yields one record per entry. The
             // empty piece before the first colon is discarded.
             List<string> ls = fileContent.Split(':').ToList().Where(x => !string.IsNullOrEmpty(x)).ToList();
-            byte[] bts = FirmwareHexHelper.ExtractPureCodeData(ls);
+            byte[] bts = HexHelper.ExtractPureCodeData(ls);
             if (bts.Length == 0)
             {
                 var box = MessageBoxManager

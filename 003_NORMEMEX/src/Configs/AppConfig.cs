@@ -43,6 +43,13 @@ namespace NORMEMEX.Configs
         public static bool ShowBurnFunction => Stored.ShowBurnFunction;
 
         /// <summary>
+        /// Base address of the firmware / announcement service: the NORMEMEX_SERVER_URL environment
+        /// variable, else "ServerUrl" in appconfig.json.
+        /// </summary>
+        public static string ServerUrl =>
+            Environment.GetEnvironmentVariable("NORMEMEX_SERVER_URL") is { Length: > 0 } url ? url : Stored.ServerUrl;
+
+        /// <summary>
         /// Records the MP02 firmware version the user installed or chose to skip.
         /// </summary>
         public static void WriteAppVersion(string version)
@@ -62,6 +69,7 @@ namespace NORMEMEX.Configs
             public bool HideHelp { get; set; }
             public bool HideLog { get; set; }
             public bool ShowBurnFunction { get; set; } = true;
+            public string ServerUrl { get; set; } = "http://127.0.0.1:5000";
         }
 
         static readonly string FilePath = Path.Combine(

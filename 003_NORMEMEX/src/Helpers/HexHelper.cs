@@ -73,6 +73,22 @@ namespace NORMEMEX.Helpers
         }
 
         /// <summary>
+        /// The code bytes of Intel-HEX records given without their leading ':'; empty when the
+        /// records do not parse.
+        /// </summary>
+        public static byte[] ExtractPureCodeData(List<string> records)
+        {
+            try
+            {
+                return ParseHexContent(string.Join("\n", records.Select(r => ":" + r.Trim())));
+            }
+            catch (FormatException)
+            {
+                return Array.Empty<byte>();
+            }
+        }
+
+        /// <summary>
         /// 解析单条Hex记录
         /// </summary>
         private static void ParseSingleHexLine(string line, int lineNo, List<byte> validDataList)

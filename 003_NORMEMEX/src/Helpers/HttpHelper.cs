@@ -17,7 +17,7 @@ namespace NORMEMEX.Helpers
         // 静态HttpClient（避免重复创建）
         private static readonly HttpClient _httpClient = new HttpClient();
         // API1的URL
-        private static readonly string _apiBaseUrl = "http://203.0.113.10:5000/api/firmware";
+        private static readonly string _apiBaseUrl = $"{NORMEMEX.Configs.AppConfig.ServerUrl}/api/firmware";
 
         /// <summary>
         /// 获取服务器最新固件版本
@@ -132,7 +132,7 @@ namespace NORMEMEX.Helpers
         #region 公共的方法
 
         // API2的URL
-        private static readonly string _announcementBaseUrl = "http://203.0.113.10:5000/api/announcement";
+        private static readonly string _announcementBaseUrl = $"{NORMEMEX.Configs.AppConfig.ServerUrl}/api/announcement";
 
         /// <summary>
         /// 获取服务器最近的通知

@@ -13,7 +13,7 @@ namespace NORMEMEX.Helpers
         /// 异步弹出消息框（支持主窗口子线程调用）
         /// </summary>
         public static Task ShowDialogAsyncInUI(string title, string message, Window wnd,
-                                Icon icon, ButtonEnum button = ButtonEnum.Ok,
+                                Icon icon = Icon.None, ButtonEnum button = ButtonEnum.Ok,
                                 Action<ButtonResult>? callback = null)
         {
             return Dispatcher.UIThread.InvokeAsync(async () =>

@@ -42,6 +42,13 @@ namespace NORMEMEX.ViewModels
 
         public CancellationTokenSource cts { get; set; }
         public Window View { get; set; }
+
+        public FirmwareUpdateViewModel()
+        {
+            cts = new CancellationTokenSource();
+            StartUpdateCommand = ReactiveCommand.CreateFromTask(StartUpdate);
+            IngoreUpdateCommand = ReactiveCommand.Create(IngoreUpdate);
+        }
         
         public async Task StartUpdate()
         {

@@ -201,8 +201,17 @@ public class MainWindowViewModel : ViewModelBase
 
     private FirmwareUpdateView _firmwareUpdateView = null!;
 
-    public MainWindowViewModel()
+    public MainWindowViewModel(ProgramInitializer programInitializer, GlobalSetting globalSetting, ReaderModule readerModule,
+        NFCInterfaceViewModel nfcInterfaceViewModel, DALIInterfaceViewModel daliInterfaceViewModel, COMInterfaceViewModel comInterfaceViewModel,
+        TwoWireInterfaceViewModel twoWireInterfaceViewModel, DALIMonitorWindowViewModel daliMonitorWindowViewModel)
     {
+        _ProgramInitializer = programInitializer;
+        _ReaderModule = readerModule;
+        _NFCInterfaceViewModel = nfcInterfaceViewModel;
+        _DALIInterfaceViewModel = daliInterfaceViewModel;
+        _COMInterfaceViewModel = comInterfaceViewModel;
+        _TwoWireInterfaceViewModel = twoWireInterfaceViewModel;
+        _DALIMonitorWindowViewModel = daliMonitorWindowViewModel;
         HideDALIInterface = AppConfig.HideDALIInterface;
         HideCOMInterface = AppConfig.HideCOMInterface;
         HideHelp = AppConfig.HideHelp;
@@ -212,8 +221,15 @@ public class MainWindowViewModel : ViewModelBase
         // GlobalSetting stays null in the designer. Setters such as InterfaceIndex (set to 0
         // below) dereference it, so this constructor relies on running outside design mode.
         if(!Design.IsDesignMode)
-            GlobalSetting = new GlobalSetting();
+            GlobalSetting = globalSetting;
         var setting = GlobalSetting;
+
+        SettingViewModel = new SettingViewModel();
+        SettingViewModel.MP02SelectionChanged += OnMP02SelectionChanged;
+        DALIMonitorWindow = new DALIMonitorWindow { DataContext = _DALIMonitorWindowViewModel };
+        _DALIMonitorWindowViewModel.OwnerWindow = DALIMonitorWindow;
+        _firmwareUpdateView = new FirmwareUpdateView();
+        FirmwareUpdateViewModel = (FirmwareUpdateViewModel)_firmwareUpdateView.DataContext!;
 
         NFCControllerStateSubscriber = new Subscriber<int>(status =>
         {
@@ -458,7 +474,7 @@ public class MainWindowViewModel : ViewModelBase
         
         // Runs on every HID plug or unplug. The update check is marshalled to the UI thread, but
         // the MP02 bookkeeping that follows runs on the thread that raised the event.
-        HIDDeviceHandler.Instance.DeviceChanged += async () =>
+        Action onHidDeviceChanged = async () =>
         {
             await Dispatcher.UIThread.InvokeAsync(async () =>
             {
@@ -510,6 +526,9 @@ public class MainWindowViewModel : ViewModelBase
                 Console.WriteLine("[NFC Interface] HID device connected, auto-connect to MP02-USB Front Antenna");
             }
         };
+        HIDDeviceHandler.Instance.DeviceChanged += onHidDeviceChanged;
+        // The handler scanned once before anyone listened: take an MP02 already plugged in.
+        onHidDeviceChanged();
 
         // Runs the same version check once at startup, queued on the UI thread, without awaiting
         // it in the constructor.

@@ -75,6 +75,32 @@ public class SettingViewModel : ViewModelBase
 	{
 		_windows = wnd;
 	}
+
+    public SettingViewModel()
+    {
+        DeviceInfos = new ObservableCollection<ReaderInfoType>();
+        DebugViewModel = new DebugViewModel();
+        var info = ApplicationInfo.GetCustomizeInfo();
+        AppName = info.AppName;
+        AppVersion = info.AppVersion;
+        AppDescription = info.AppDescription;
+        PlatformName = info.PlatformName;
+        PlatformVersion = info.PlatformVersion;
+        AppCopyRight = info.AppCopyRight;
+        AppIco = info.AppIco;
+        HideManufacturer = !info.EnableManufacturer;
+        EnvItems = new ObservableCollection<EnvItem>(ApplicationInfo.GetEnvirements());
+
+        QueryReaderCommand = ReactiveCommand.Create(ResetAndFoundDevices);
+        ConnectReaderCommand = ReactiveCommand.CreateFromTask(ConnectReader);
+        DisconnectReaderCommand = ReactiveCommand.CreateFromTask(DisconnectReader);
+        TestReaderCommand = ReactiveCommand.CreateFromTask(TestReader);
+        ApplyLanguageCommand = ReactiveCommand.CreateFromTask(ApplyLanguage);
+
+        // Reader events come from the reader's thread; the list they rebuild is bound to the view.
+        DeviceStateSubscriber = new Subscriber<int>(status => Dispatcher.UIThread.Post(() => OnStatusChange(status)));
+        NFCDevice.DeviceStatePublisher.EventHappened += DeviceStateSubscriber.OnEventHappened;
+    }
     /// <summary>
     /// Rebuilds the reader list from scratch. The NFC readers come first and the MP02 entries are
     /// appended last, and the index arithmetic below depends on that order.

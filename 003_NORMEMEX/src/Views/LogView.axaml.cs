@@ -57,12 +57,12 @@ namespace NORMEMEX.Views
                         try
                         {
                             await writer.WriteAsync(content);
-                            var box = MessageBoxManager.GetMessageBoxStandard("Success", $@"Export log successfully!", ButtonEnum.Ok, Icon.Success, WindowStartupLocation.CenterScreen);
+                            var box = MessageBoxManager.GetMessageBoxStandard("Success", $@"Export log successfully!", ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Success, WindowStartupLocation.CenterScreen);
                             await box.ShowWindowDialogAsync(this);
                         }
                         catch (Exception ex)
                         {
-                            var box = MessageBoxManager.GetMessageBoxStandard("Error", $@"Export log file failure!", ButtonEnum.Ok, Icon.Error, WindowStartupLocation.CenterScreen);
+                            var box = MessageBoxManager.GetMessageBoxStandard("Error", $@"Export log file failure!", ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error, WindowStartupLocation.CenterScreen);
                             await box.ShowWindowDialogAsync(this);
                         }
                     }

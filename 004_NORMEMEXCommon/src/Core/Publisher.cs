@@ -39,6 +39,22 @@ namespace NORMEMEX.Common.Core
         /// </summary>
         public Action<T>? Action;
 
+        public Subscriber()
+        {
+        }
+
+        public Subscriber(Action<T> action)
+        {
+            Action = action;
+        }
+
+        /// <summary>
+        /// The topic (a TopicManager name) tells which publisher the caller attaches this to.
+        /// </summary>
+        public Subscriber(string topic, Action<T> action) : this(action)
+        {
+        }
+
         [DynamicDependency(DynamicallyAccessedMemberTypes.PublicProperties, typeof(byte[]))]
         [DynamicDependency(DynamicallyAccessedMemberTypes.PublicProperties, typeof(string))]
         [DynamicDependency(DynamicallyAccessedMemberTypes.PublicProperties, typeof(int))]

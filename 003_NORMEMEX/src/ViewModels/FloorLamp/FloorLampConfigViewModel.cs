@@ -88,6 +88,26 @@ namespace NORMEMEX.ViewModels.FloorLamp
         private MemoryLayoutMapping _ProductMappings => _programInitializer.MemLayoutMappingInstance;
         private ReaderModule _ReaderModule => App.ServiceProvider.GetService<ReaderModule>();
         GlobalSetting _global => App.ServiceProvider.GetService<GlobalSetting>();
+
+        public FloorLampConfigViewModel(FloorLampProductInfoViewModel productInfoViewModel, FloorLampParameterViewModel parameterViewModel,
+            FloorLampAocViewModel aocViewModel, FloorLampALSViewModel alsViewModel, FloorLampPIRSensorViewModel pirViewModel,
+            FloorLampSwarmViewModel swarmViewModel, FloorLampDirtyBytes dirtyBytesViewModel)
+        {
+            ProductInfoViewModel = productInfoViewModel;
+            ParameterViewModel = parameterViewModel;
+            AocViewModel = aocViewModel;
+            ALSViewModel = alsViewModel;
+            PIRViewModel = pirViewModel;
+            SwarmViewModel = swarmViewModel;
+            DirtyBytesViewModel = dirtyBytesViewModel;
+            // Product information first: Read sets the sensor groups' support from its subtype.
+            _functions = [ProductInfoViewModel, ParameterViewModel, AocViewModel, ALSViewModel, PIRViewModel, SwarmViewModel];
+            foreach (var fc in _functions)
+            {
+                fc.IsSupport = true;
+            }
+        }
+
         public OptStatus Read()
         {
             nint tagPtr = IntPtr.Zero;

@@ -82,6 +82,44 @@ namespace NORMEMEX.ViewModels.NFCMP02
         private List<IFunction> _functions;
         public DirtyBytes DirtyBit { get; set; }
 
+        public MP02ConfigViewModel(MP02ProductInfoViewModel productInfoViewModel, MP02AocViewModel aocViewModel,
+            MP02IntelligentCloViewModel intelligentCloViewModel, MP02CloViewModel cloViewModel, MP02TunableWhiteViewModel tunableWhiteViewModel,
+            MP02CorridorViewModel corridorViewModel, MP02StartUpTimeViewModel startUpTimeViewModel, MP02DaliSettingViewModel daliSettingViewModel,
+            MP02DaliAddressingViewModel daliAddressingViewModel, MP02DimmingLimitViewModel dimmingLimitViewModel,
+            MP02DCEmergencyViewModel dcEmergencyViewModel, MP02DiagnosticsViewModel diagnosticsViewModel, MP02LampOnTimeViewModel lampOnTimeViewModel,
+            MP02MemoryBank01ViewModel memoryBank01ViewModel, MP02MemoryBank207ViewModel memoryBank207ViewModel,
+            MP02DimmingSettingViewModel dimmingSettingViewModel, MP02EndOfLifeViewModel endOfLifeViewModel, MP02Dim010vViewModel dim010VViewModel,
+            MP02OEMViewModel oemViewModel, DirtyBytes dirtyBit)
+        {
+            ProductInfoViewModel = productInfoViewModel;
+            AocViewModel = aocViewModel;
+            IntelligentCloViewModel = intelligentCloViewModel;
+            CloViewModel = cloViewModel;
+            TunableWhiteViewModel = tunableWhiteViewModel;
+            CorridorViewModel = corridorViewModel;
+            StartUpTimeViewModel = startUpTimeViewModel;
+            DaliSettingViewModel = daliSettingViewModel;
+            DaliAddressingViewModel = daliAddressingViewModel;
+            DimmingLimitViewModel = dimmingLimitViewModel;
+            DCEmergencyViewModel = dcEmergencyViewModel;
+            DiagnosticsViewModel = diagnosticsViewModel;
+            LampOnTimeViewModel = lampOnTimeViewModel;
+            MemoryBank01ViewModel = memoryBank01ViewModel;
+            MemoryBank207ViewModel = memoryBank207ViewModel;
+            DimmingSettingViewModel = dimmingSettingViewModel;
+            EndOfLifeViewModel = endOfLifeViewModel;
+            Dim010VViewModel = dim010VViewModel;
+            OEMViewModel = oemViewModel;
+            DirtyBit = dirtyBit;
+            // Product information identifies the driver, is always supported and is read first;
+            // the dirty-byte word goes out after the settings.
+            ProductInfoViewModel.IsSupport = true;
+            _functions = [ProductInfoViewModel, AocViewModel, IntelligentCloViewModel, CloViewModel, TunableWhiteViewModel,
+                CorridorViewModel, StartUpTimeViewModel, DaliSettingViewModel, DaliAddressingViewModel, DimmingLimitViewModel,
+                DCEmergencyViewModel, DiagnosticsViewModel, LampOnTimeViewModel, MemoryBank01ViewModel, MemoryBank207ViewModel,
+                DimmingSettingViewModel, EndOfLifeViewModel, Dim010VViewModel, OEMViewModel, DirtyBit];
+        }
+
         /// <summary>
         /// Writes every group that is both checked and supported, in list order, then commits and
         /// verifies; the first failure stops the whole sequence before the commit.

@@ -46,6 +46,17 @@ public class MP02InterfaceViewModel : ViewModelBase
 
     public MP02ConfigViewModel MP02Config { get; set; }
 
+    public MP02InterfaceViewModel()
+    {
+        MP02Config = App.NFCMP02ServiceProvider.GetService<MP02ConfigViewModel>();
+        ProductBasicInfo = new BasicInfo();
+        ReadConfigCommand = ReactiveCommand.CreateFromTask<string>(sign => OnRead(!string.IsNullOrEmpty(sign)));
+        WriteConfigCommand = ReactiveCommand.CreateFromTask(OnWrite);
+        ImportConfigCommand = ReactiveCommand.Create(ImportConfig);
+        ExportConfigCommand = ReactiveCommand.Create(ExportConfig);
+        UpgradeCommand = ReactiveCommand.Create(Upgrade);
+    }
+
     public async void ImportConfig()
     {
         var box = MessageBoxManager.GetMessageBoxStandard(

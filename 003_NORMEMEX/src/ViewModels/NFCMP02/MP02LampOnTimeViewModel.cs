@@ -14,7 +14,7 @@ namespace NORMEMEX.ViewModels.NFCMP02;
 public class MP02LampOnTimeViewModel : ViewModelBase, IFunction
 {
     private long LampOnTimeInSeconds;
-    private LampOnTimeResponse? _data;
+    private LampOnTimeResponse _data;
 
     public FunctionNames FunctionName => FunctionNames.LampOnTime;
     public byte? Bit => 0b00000100;

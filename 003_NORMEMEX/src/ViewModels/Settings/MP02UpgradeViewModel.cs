@@ -33,6 +33,13 @@ namespace NORMEMEX.ViewModels.Settings
         public ReactiveCommand<Unit, Unit> ConfirmPasswordCommand { get; set; }
         public ReactiveCommand<Unit, Unit> StartUpgradeCommand { get; set; }
 
+        public MP02UpgradeViewModel()
+        {
+            cts = new System.Threading.CancellationTokenSource();
+            ConfirmPasswordCommand = ReactiveCommand.CreateFromTask(ConfirmPassword);
+            StartUpgradeCommand = ReactiveCommand.CreateFromTask(RunUpgrade);
+        }
+
         //获取版本号
         public async Task GetVersion()
         {

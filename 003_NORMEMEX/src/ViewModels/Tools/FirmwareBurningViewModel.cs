@@ -237,14 +237,14 @@ namespace NORMEMEX.ViewModels.Tools
             MimeTypes = new string[] { }
         };
 
-        public FirmwareBurningViewModel(bool IsPGPMP01Selected)
+        public FirmwareBurningViewModel(ProgramInitializer programInitializer, GlobalSetting globalSetting, IFirmwareBurning nfcInterfaceViewModel, ReaderModule readerModule)
         {
-            this._ReaderModule = new ReaderModule();
-            if (IsPGPMP01Selected) this._ProgramInitializer = new ProgramInitializer(ProductDriverType.SimpleDriver);
-            else this._ProgramInitializer = new ProgramInitializer(ProductDriverType.SimpleDirectDriver);
-            this._ProductFeatures = new ProductFeatures(this._ProgramInitializer);
-            this._ProductMappings = new MemoryLayoutMapping(this._ProgramInitializer);
-            this._GlobalSetting = new GlobalSetting();
+            this._ReaderModule = readerModule;
+            this._ProgramInitializer = programInitializer;
+            this._NFCInterfaceViewModel = nfcInterfaceViewModel;
+            this._ProductFeatures = this._ProgramInitializer.ProductFeatures;
+            this._ProductMappings = this._ProgramInitializer.MemLayoutMappingInstance;
+            this._GlobalSetting = globalSetting;
             // Controller status 0 marks the reader connected and 2 marks it disconnected. Other
             // values leave the state unchanged.
             this.NFCControllerStateSubscriber = new Subscriber<int>(TopicManager.NFC_CONTROLLER_STATE_TOPIC, (status) =>
@@ -695,7 +695,7 @@ namespace NORMEMEX.ViewModels.Tools
                                         });
                                         continue;
                                     }
-                                    Common.Logger.Logger.LogToSTDOUT($"::TASK=> GetTAG:{tag}, {tagIDD}");
+                                    NORMEMEX.Common.Logger.Logger.LogToSTDOUT($"::TASK=> GetTAG:{tag}, {tagIDD}");
                                     // Tags that already succeeded in this session are skipped, so
                                     // re-scanning a box only programs the remaining ones.
                                     if (this.GBurnSuccessTags.Contains(tagIDD))
@@ -716,7 +716,7 @@ namespace NORMEMEX.ViewModels.Tools
                                     var previousTaskProgress = this.TaskProgress;
                                     if (this._ConfigType == CONFIG_TYPE_BIN)
                                     {
-                                        Common.Logger.Logger.LogToSTDOUT($"::WRITE=> Size:{this._BinFiles.Count}, {tagIDD}, EraseData:{this.OverrideMode}, Status:START");
+                                        NORMEMEX.Common.Logger.Logger.LogToSTDOUT($"::WRITE=> Size:{this._BinFiles.Count}, {tagIDD}, EraseData:{this.OverrideMode}, Status:START");
                                         // Data is sent in 16-byte chunks of 4-byte blocks, so a
                                         // full chunk is written as 4 blocks.
                                         var chunkSize = 16;
@@ -730,7 +730,7 @@ namespace NORMEMEX.ViewModels.Tools
                                         {
                                             var blockCount = bitchList[index].Count / 4;
                                             result = NativeReader.WriteMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, tag, address, blockCount,
-                                                   bitchList[index].ToArray()) == NativeReader.StatusCode.StatusOK;
+                                                   bitchList[index].ToArray()) == NativeReader.StatusCode.OK;
                                             if (result == false)
                                             {
                                                 break;
@@ -778,7 +778,7 @@ namespace NORMEMEX.ViewModels.Tools
                                             address += chunkSize;
                                             index++;
                                         }
-                                        Common.Logger.Logger.LogToSTDOUT($"::WRITE=> Size:{this._BinFiles.Count}, {tagIDD}, EraseData:{this.OverrideMode}, Status:END, Result: {result}");
+                                        NORMEMEX.Common.Logger.Logger.LogToSTDOUT($"::WRITE=> Size:{this._BinFiles.Count}, {tagIDD}, EraseData:{this.OverrideMode}, Status:END, Result: {result}");
                                     }
                                     else if (this._ConfigType == CONFIG_TYPE_JSON)
                                     {
@@ -981,7 +981,7 @@ namespace NORMEMEX.ViewModels.Tools
                                                 {
                                                     if (status)
                                                     {
-                                                        status = this._ReaderModule.WriteDataByPropName(tag, this._ProductMappings.NFCMappingInstancePtr, param.name, Common.Config.Parameters.ParamItemToWriteProps(param));
+                                                        status = this._ReaderModule.WriteDataByPropName(tag, this._ProductMappings.NFCMappingInstancePtr, param.name, NORMEMEX.Common.Config.Parameters.ParamItemToWriteProps(param));
                                                         totalParamsProgress += decimal.One;
                                                         // Example: the 3rd of 4 enabled parameters gives 3 /
                                                         // 4 * 100 = 75.
@@ -1101,7 +1101,7 @@ namespace NORMEMEX.ViewModels.Tools
                                             }
                                         });
                                     }
-                                    Common.Logger.Logger.LogToSTDOUT($"::TASK=> BOX:{this.IsBoxProgramming}, {tagIDD}, Status:Finished, Result:{result}");
+                                    NORMEMEX.Common.Logger.Logger.LogToSTDOUT($"::TASK=> BOX:{this.IsBoxProgramming}, {tagIDD}, Status:Finished, Result:{result}");
                                     // Box mode walks every scanned tag. Single mode stops after
                                     // the first tag that reaches a write attempt.
                                     if (this.IsBoxProgramming)
@@ -1383,7 +1383,7 @@ namespace NORMEMEX.ViewModels.Tools
 
             if (bytes.Length != 0)
             {
-                var configParams = new Common.Config.Parameters();
+                var configParams = new NORMEMEX.Common.Config.Parameters();
                 configParams.Load(currentConfigFileString);
                 this.BinFileSourcePath = $"{configParams.ParametersObj.version}";
                 var info = this._NFCInterfaceViewModel.GetBasicInfo();

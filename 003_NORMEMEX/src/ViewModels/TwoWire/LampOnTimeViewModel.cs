@@ -60,7 +60,7 @@ namespace NORMEMEX.ViewModels.TwoWire
         {
             _data = TwoWireProtocol.Instance.ReadLampOnTime();
             var lampTimeBytes = new byte[] { _data.set_lamp_on_time_0, _data.set_lamp_on_time_1, _data.set_lamp_on_time_2, _data.set_lamp_on_time_3 };
-            LampOnTimeInSeconds = CommonUtils.BytesToLong(lampTimeBytes);
+            LampOnTimeInSeconds = CommonUtils.BytesToLong(lampTimeBytes, false);
             var lampOnTimeInHours = LampOnTimeInSeconds / (3600.0);
             // Truncates down to one decimal: 3599 seconds gives 0.99 hours, shown as 0.9, not
             // rounded up to 1.0.
@@ -78,11 +78,11 @@ namespace NORMEMEX.ViewModels.TwoWire
             // Compares the bytes kept in _data by Writing with a fresh read, so a mismatch means
             // the driver did not store the value.
             var lampTimeBytes = new byte[] { _data.set_lamp_on_time_0, _data.set_lamp_on_time_1, _data.set_lamp_on_time_2, _data.set_lamp_on_time_3 };
-            var lampTime = CommonUtils.BytesToLong(lampTimeBytes);
+            var lampTime = CommonUtils.BytesToLong(lampTimeBytes, false);
 
             var res = TwoWireProtocol.Instance.ReadLampOnTime();
             var lampAfterBytes = new byte[] { res.set_lamp_on_time_0, res.set_lamp_on_time_1, res.set_lamp_on_time_2, res.set_lamp_on_time_3 };
-            var lampTimeAfter = CommonUtils.BytesToLong(lampAfterBytes);
+            var lampTimeAfter = CommonUtils.BytesToLong(lampAfterBytes, false);
 
             if (lampTime != lampTimeAfter)
             {

@@ -109,8 +109,8 @@ namespace NORMEMEX.ViewModels.TwoWire
                 var basic = twoWireInterfaceViewModel.ProductBasicInfo;
                 basic.ProductModel = products.ProductModel;
                 basic.DeviceTypeName = "MP02-USB";
-                basic.MaxCurrent = (float)products.MaxCurrent;
-                basic.MinCurrent = (float)products.MinCurrent;
+                basic.MaxCurrent = products.MaxCurrent;
+                basic.MinCurrent = products.MinCurrent;
                 
                 // Subtypes 0x01 and 0x0A switch on 0-10V dimming; other subtypes never switch it
                 // back off, so it stays on once it has been on.

@@ -32,6 +32,25 @@ public class TwoWireConfigViewModel : ViewModelBase
     
     public IFunction DirtyBit { get; set; }
 
+    public TwoWireConfigViewModel(ProductInfoViewModel productInfoViewModel, AocViewModel aocViewModel, Dim010vViewModel dim010VViewModel,
+        CloViewModel cloViewModel, DiagnosticsViewModel diagnosticsViewModel, LampOnTimeViewModel lampOnTimeViewModel,
+        FailureCountViewModel failureCountViewModel, DirtyBytes dirtyBit)
+    {
+        ProductInfoViewModel = productInfoViewModel;
+        AocViewModel = aocViewModel;
+        Dim010VViewModel = dim010VViewModel;
+        CloViewModel = cloViewModel;
+        DiagnosticsViewModel = diagnosticsViewModel;
+        LampOnTimeViewModel = lampOnTimeViewModel;
+        FailureCountViewModel = failureCountViewModel;
+        DirtyBit = dirtyBit;
+        // Product information is read first; the dirty-byte word goes out after the settings.
+        // Product information is always supported: it identifies the driver.
+        ProductInfoViewModel.IsSupport = true;
+        _functions = [ProductInfoViewModel, AocViewModel, Dim010VViewModel, CloViewModel, DiagnosticsViewModel,
+            LampOnTimeViewModel, FailureCountViewModel, DirtyBit];
+    }
+
     public async Task OnWrite()
     {
         // DirtyBytes and ProductInfo are left out of this test, so checking only those two counts

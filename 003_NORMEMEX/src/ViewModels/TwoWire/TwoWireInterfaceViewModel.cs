@@ -41,6 +41,16 @@ public class TwoWireInterfaceViewModel : ViewModelBase
     [Reactive] public bool ShowStartUpPage { get; set; }
     public TwoWireConfigViewModel TwoWireConfig { get; set; }
 
+    public TwoWireInterfaceViewModel(TwoWireConfigViewModel twoWireConfig)
+    {
+        TwoWireConfig = twoWireConfig;
+        ProductBasicInfo = new BasicInfo();
+        ShowStartUpPage = true;
+        ReadConfigCommand = ReactiveCommand.CreateFromTask<string>(OnRead);
+        WriteConfigCommand = ReactiveCommand.CreateFromTask(OnWriteConfig);
+        UpgradeCommand = ReactiveCommand.Create(OnUpgrade);
+    }
+
     public async Task OnWrite()
     {
         if (!HIDDeviceHandler.Instance.IsDeviceConnected)

@@ -23,13 +23,13 @@ namespace NORMEMEX.Views.Settings
         {
             if (DataContext is MP02UpgradeViewModel dataContext)
             {
-                dataContext.ConfirmPasswordCommand.Execute();
+                dataContext.ConfirmPasswordCommand.Execute().Subscribe();
 
                 // IsRightPassword is read right after ConfirmPasswordCommand.Execute() returns, so
                 // this check only sees the result if the confirm command sets it synchronously.
                 if (dataContext.IsRightPassword)
                 {
-                    dataContext.StartUpgradeCommand.Execute();
+                    dataContext.StartUpgradeCommand.Execute().Subscribe();
                 }
             }
         }
@@ -52,11 +52,11 @@ namespace NORMEMEX.Views.Settings
             {
                 if (DataContext is MP02UpgradeViewModel dataContext)
                 {
-                    dataContext.ConfirmPasswordCommand.Execute();
+                    dataContext.ConfirmPasswordCommand.Execute().Subscribe();
 
                     if (dataContext.IsRightPassword)
                     {
-                        dataContext.StartUpgradeCommand.Execute();
+                        dataContext.StartUpgradeCommand.Execute().Subscribe();
                     }
                 }
             }

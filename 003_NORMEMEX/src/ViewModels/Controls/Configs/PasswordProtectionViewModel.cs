@@ -311,6 +311,13 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         public bool IsBlueTooth { get; set; }
         public bool IsConfirmed { get; set; }
 
+        public PasswordProtectionViewModel()
+        {
+            CreateFullNFCFunctionList();
+            SelectAllCommand = ReactiveCommand.Create(LockAll);
+            ChangePasswordCommand = ReactiveCommand.Create(() => { IsChangePassword = !IsChangePassword; });
+        }
+
         /// <summary>
         /// Entries follow GetEnumListInDefinitionOrder, not the numeric enum values, and all start
         /// unlocked. Each call appends another full set of entries.
