@@ -100,6 +100,12 @@ namespace NORMEMEX.ViewModels.FloorLamp
             PIRViewModel = pirViewModel;
             SwarmViewModel = swarmViewModel;
             DirtyBytesViewModel = dirtyBytesViewModel;
+            // Each group's block in the floor-lamp memory map (product information has its own default).
+            ParameterViewModel.MapAddress = NFCDataNames.NFC_DATA_FLOOR_LAMP_PARAMETER;
+            AocViewModel.MapAddress = NFCDataNames.NFC_DATA_FLOOR_LAMP_AOC;
+            ALSViewModel.MapAddress = NFCDataNames.NFC_DATA_FLOOR_LAMP_ALS;
+            PIRViewModel.MapAddress = NFCDataNames.NFC_DATA_FLOOR_LAMP_PIR;
+            SwarmViewModel.MapAddress = NFCDataNames.NFC_DATA_FLOOR_LAMP_SWARM;
             // Product information first: Read sets the sensor groups' support from its subtype.
             _functions = [ProductInfoViewModel, ParameterViewModel, AocViewModel, ALSViewModel, PIRViewModel, SwarmViewModel];
             foreach (var fc in _functions)

@@ -105,6 +105,26 @@ public class CloViewModel : ViewModelBase, IFunction
     /// </summary>
     private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
+    public CloViewModel()
+    {
+        TimeAndPercentage0 = new TimeAndPercentage();
+        TimeAndPercentage1 = new TimeAndPercentage();
+        TimeAndPercentage2 = new TimeAndPercentage();
+        TimeAndPercentage3 = new TimeAndPercentage();
+        TimeAndPercentage4 = new TimeAndPercentage();
+        TimeAndPercentage5 = new TimeAndPercentage();
+        TimeAndPercentage6 = new TimeAndPercentage();
+        TimeAndPercentage7 = new TimeAndPercentage();
+        TimeAndPercentage8 = new TimeAndPercentage();
+        TimeAndPercentage9 = new TimeAndPercentage();
+        TimeAndPercentage10 = new TimeAndPercentage();
+        TimeAndPercentage11 = new TimeAndPercentage();
+        TimeAndPercentage12 = new TimeAndPercentage();
+        TimeAndPercentage13 = new TimeAndPercentage();
+        TimeAndPercentage14 = new TimeAndPercentage();
+        TimeAndPercentage15 = new TimeAndPercentage();
+    }
+
 
     #region 读取参数后的相应函数
 

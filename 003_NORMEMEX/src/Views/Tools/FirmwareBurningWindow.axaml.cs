@@ -20,6 +20,11 @@ namespace NORMEMEX.Views.Tools
             Height = 560;
 
             InitializeComponent();
+
+            // Status pages without a visible tab strip; report cells for the result and the reason.
+            BurnStatusTabControl.Template = CreateTabControlTemplate();
+            ((DataGridTemplateColumn)BurnReportDataGrid.Columns[4]).CellTemplate = CreateResultTemplate();
+            ((DataGridTemplateColumn)BurnReportDataGrid.Columns[5]).CellTemplate = CreateMessageTemplate();
         }
 
         private static NumberElemConverter CreateNumberElemConverter()
@@ -86,7 +91,7 @@ namespace NORMEMEX.Views.Tools
                 };
                 // Read-only rather than a TextBlock keeps the message selectable and copyable
                 // while stopping edits.
-                textBox.Bind(TextBox.TextProperty, new Binding("Message"));
+                textBox.Bind(TextBox.TextProperty, new Binding("Reason"));
                 grid.Children.Add(textBox);
 
                 return grid;
@@ -101,14 +106,14 @@ namespace NORMEMEX.Views.Tools
                 var grid = new Grid();
 
                 var successLabel = CreateResultLabel(0xFF2ECD76);
-                // Both labels fill the same cell and bind the same Status text; the two opposite
+                // Both labels fill the same cell and bind the same Result text; the two opposite
                 // visibility bindings mean only one shows at a time.
-                successLabel.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("IsSuccess"));
+                successLabel.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("Success"));
                 grid.Children.Add(successLabel);
 
                 var failureLabel = CreateResultLabel(0xFFE84026);
-                // The leading "!" negates IsSuccess, so a false value shows the red label.
-                failureLabel.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("!IsSuccess"));
+                // The leading "!" negates Success, so a false value shows the red label.
+                failureLabel.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("!Success"));
                 grid.Children.Add(failureLabel);
 
                 return grid;
@@ -125,7 +130,7 @@ namespace NORMEMEX.Views.Tools
                 FontSize = 12,
                 FontWeight = FontWeight.SemiBold
             };
-            label.Bind(ContentControl.ContentProperty, new Binding("Status"));
+            label.Bind(ContentControl.ContentProperty, new Binding("Result"));
             return label;
         }
     }

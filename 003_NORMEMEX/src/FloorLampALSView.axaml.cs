@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace NORMEMEX;
+
+public partial class FloorLampALSView : UserControl
+{
+    public FloorLampALSView()
+    {
+        InitializeComponent();
+    }
+}
