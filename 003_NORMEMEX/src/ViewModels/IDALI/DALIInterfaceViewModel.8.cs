@@ -31,6 +31,9 @@ namespace NORMEMEX.ViewModels.IDALI
     /// </summary>
     public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     {
+        private readonly ToastHelper.Toast toast_success = new();
+        private readonly ToastHelper.Toast toast_err = new();
+
 
         /// <summary>
         /// 异步写入DT8亮度解锁设备

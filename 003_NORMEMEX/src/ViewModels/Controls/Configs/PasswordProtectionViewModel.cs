@@ -310,11 +310,6 @@ namespace NORMEMEX.ViewModels.Controls.Configs
 
         public bool IsBlueTooth { get; set; }
 
-        public PasswordProtectionViewModel()
-        {
-            CreateFullNFCFunctionList();
-            SelectAllCommand = ReactiveCommand.Create(LockAll);
-        }
         public bool IsConfirmed { get; set; }
 
         public PasswordProtectionViewModel()
