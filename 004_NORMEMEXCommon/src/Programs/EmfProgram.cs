@@ -1,5 +1,6 @@
 using System.Text;
 using NORMEMEX.Common.EMF;
+using NORMEMEX.Common.Helpers;
 
 namespace NORMEMEX.Common.Programs
 {
@@ -71,12 +72,17 @@ namespace NORMEMEX.Common.Programs
             usages.Add(new Usages.Info()
             {
                 Name = "--out=\"output file(s) path\"",
-                Description = "Output *.emf file in Encrypt mode or folder in Decrpyt mode."
+                Description = "Output *.emf file in Encrypt mode."
             });
             usages.Add(new Usages.Info()
             {
                 Name = "--file=\"input.ext\"",
-                Description = "Output/Input file."
+                Description = "Input file; in Encrypt mode one or more, comma separated, one document each."
+            });
+            usages.Add(new Usages.Info()
+            {
+                Name = "--folder=\"./\"",
+                Description = "Folder of the plain files: read in Encrypt mode, written in Decrypt mode."
             });
             usages.Add(new Usages.Info()
             {
@@ -112,7 +118,7 @@ namespace NORMEMEX.Common.Programs
                 }
                 byte[] fileBytes = File.ReadAllBytes(filePath);
                 byte[] key = Encoding.UTF8.GetBytes("EMF_KEY_PLACEHOLDER_32_BYTES_XXX");
-                byte[] IV = Encoding.UTF8.GetBytes("EMF_IV_16_BYTES_");
+                byte[] IV = EmfFileKeys.GetIV();
 
                 EmfHandler.EmfObject emfObject = EmfHandler.Decode(fileBytes, key, IV);
                 if (emfObject.docCount == 0)
@@ -124,11 +130,11 @@ namespace NORMEMEX.Common.Programs
                 }
                 for(var i = 0; i < emfObject.docCount; i++)
                 {
-                    var outpuFileName = string.Format("./{0}-Index[{1}]-{2}.data", 
+                    var outpuFileName = Path.Combine(folderPath, string.Format("{0}-Index[{1}]-{2}.data",
                         Path.GetFileNameWithoutExtension(filePath),
                         i,
                         emfObject.version
-                        );
+                        ));
 
                     File.WriteAllBytes(outpuFileName, emfObject.rawPlainDatas[i]);
                 }
@@ -138,14 +144,20 @@ namespace NORMEMEX.Common.Programs
             }
             else if (mode == EmfMode.ENCRYPT) // Deal with Encrypt
             {
-                if (File.Exists(filePath) == false)
+                var inputs = filePath.Split(',').Select(f => Path.Combine(folderPath, f)).ToList();
+                if (inputs.Exists(f => File.Exists(f) == false))
                 {
                     Console.ForegroundColor = ConsoleColor.Red;
                     Console.WriteLine(string.Format("Input file(s) {0} is not exists.", filePath));
                     Console.ResetColor();
                     return;
                 }
-
+                // Each file is one document, AES-encrypted with the EMF keys, in the order given.
+                var documents = inputs.Select(f => CipherHelper.EncryptStringToBytesAES(File.ReadAllText(f), EmfFileKeys.GetKey(), EmfFileKeys.GetIV())).ToList();
+                File.WriteAllBytes(outFilePath, EmfHandler.Encode(documents, "1.0.0"));
+                Console.ForegroundColor = ConsoleColor.Green;
+                Console.WriteLine("Encrypt {0} File(s) to {1} Completed!", documents.Count, outFilePath);
+                Console.ResetColor();
             }
 
         }

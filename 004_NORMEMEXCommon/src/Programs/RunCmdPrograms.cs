@@ -112,6 +112,26 @@ namespace NORMEMEX.Common.Programs
                 await program.Run();
                 return;
             }
+
+            //
+            // The other programs, the same way.
+            //
+            IProgram? other = subprogName switch
+            {
+                CmdInfos.CMD_INFO_PROG_NAME => new InfoProgram(),
+                CmdInfos.CMD_DUMP_PROG_NAME => new DumpProgram(),
+                CmdInfos.CMD_VERIFY_PROG_NAME => new VerifyProgram(),
+                CmdInfos.CMD_EMF_PROG_NAME => new EmfProgram(),
+                CmdInfos.CMD_GENBIN_PROG_NAME => new GenBinProgram(),
+                CmdInfos.CMD_UPDATE_PROG_NAME => new UpdateProgram(),
+                _ => null
+            };
+            if (other != null && other.AddArgs(new Args(args.Skip(1).ToArray())))
+            {
+                appDomain.ProcessExit += (s, e) => other.Exit();
+                Console.CancelKeyPress += (s, e) => other.Exit();
+                await other.Run();
+            }
         }
     }
 }
