@@ -30,6 +30,7 @@ namespace NORMEMEX.Common.Programs
 
         public void Help()
         {
+            new Usages("Update (no action yet).").Print();
         }
 
         public async Task Run()

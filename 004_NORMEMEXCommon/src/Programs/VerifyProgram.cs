@@ -173,7 +173,7 @@ namespace NORMEMEX.Common.Programs
                         if (ident?.DeviceType == 3)
                         {
                             programInitializer.MemLayoutMappingInstance.Activate(MemoryLayoutMapping.MappingType.NFC_B);
-                            addressMapping = programInitializer.MemLayoutMappingInstance.DALIMapping;
+                            addressMapping = programInitializer.MemLayoutMappingInstance.NFCBMapping;
                         }
                         else
                         // DMX
