@@ -8,6 +8,7 @@ using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Protocols.TwoWire;
 using Xunit;
 
+[Collection("Console")]
 public class CommonTests
 {
     [Fact]
