@@ -19,6 +19,7 @@ public sealed class CliFixture : IDisposable
 
     public CliFixture()
     {
+        NORMEMEX.Common.Reader.NativeReader.IsMp02 = false; // a desktop test may have chosen the MP02 reader
         setenv("LIBREADER_SIM_STATE", State, 1);
         setenv("LIBREADER_SIM_SEED", Image, 1);
         CliTests.Run("genbin", "--config=" + CliTests.Example("dali-driver.json"), "--out=" + Image).GetAwaiter().GetResult();
