@@ -153,10 +153,9 @@ public class COMDevice : IDevice
     {
         try
         {
-            // The text read here is turned back into bytes as UTF-8, so only bytes that survive
-            // that round trip reach the buffer unchanged.
-            var dataString = sp.ReadExisting();
-            var data = System.Text.Encoding.UTF8.GetBytes(dataString);
+            // The bytes waiting are taken as they came (read as text, bytes >= 0x80 would arrive as '?').
+            var data = new byte[sp.BytesToRead];
+            data = data[..sp.Read(data, 0, data.Length)];
             lock (DataBufferLocker)
             {
                 _ReceivedDataBuffer.AddRange(data);

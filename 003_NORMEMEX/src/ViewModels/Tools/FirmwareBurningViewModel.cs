@@ -272,6 +272,7 @@ namespace NORMEMEX.ViewModels.Tools
                 var files = await topLevel.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions()
                 {
                     Title = "Export Report File",
+                    DefaultExtension = "log",
                     FileTypeChoices = [FileType]
                 });
 
