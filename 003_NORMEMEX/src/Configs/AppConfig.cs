@@ -32,13 +32,14 @@ namespace NORMEMEX.Configs
         /// </summary>
         public static bool IsTestFirmwareUpdate { get; set; }
 
-        public static bool HideDALIInterface => Stored.HideDALIInterface;
+        // The interfaces and menus shown follow the switches ApplicationInfo gives this build.
+        public static bool HideDALIInterface => !Info.EnableDALIInterface;
 
-        public static bool HideCOMInterface => Stored.HideCOMInterface;
+        public static bool HideCOMInterface => !Info.EnableCOMInterface;
 
-        public static bool HideHelp => Stored.HideHelp;
+        public static bool HideHelp => !Info.EnableHelp;
 
-        public static bool HideLog => Stored.HideLog;
+        public static bool HideLog => !Info.EnableLog;
 
         public static bool ShowBurnFunction => Stored.ShowBurnFunction;
 
@@ -64,10 +65,6 @@ namespace NORMEMEX.Configs
         class Data
         {
             public string IgnoredVersion { get; set; } = string.Empty;
-            public bool HideDALIInterface { get; set; }
-            public bool HideCOMInterface { get; set; }
-            public bool HideHelp { get; set; }
-            public bool HideLog { get; set; }
             public bool ShowBurnFunction { get; set; } = true;
             public string ServerUrl { get; set; } = "http://127.0.0.1:5000";
         }
@@ -76,6 +73,10 @@ namespace NORMEMEX.Configs
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), APP_Name, "appconfig.json");
 
         static Data? _stored;
+
+        static NORMEMEX.Settings.CustomizeInfo? _info;
+
+        static NORMEMEX.Settings.CustomizeInfo Info => _info ??= NORMEMEX.Settings.ApplicationInfo.GetCustomizeInfo();
 
         static Data Stored => _stored ??= Load();
 
