@@ -1,5 +1,4 @@
 // The desktop program's settings: run-time switches, and the values kept between runs in a small JSON file.
-using System.Reflection;
 using System.Text.Json;
 
 namespace NORMEMEX.Configs
@@ -8,8 +7,8 @@ namespace NORMEMEX.Configs
     {
         public const string APP_Name = "NORMEMEX";
 
-        public static readonly string APP_VERSION =
-            Assembly.GetExecutingAssembly().GetName().Version?.ToString(3) ?? "1.0.0";
+        // The version the About box shows too (AppInfo.json).
+        public static string APP_VERSION => Info.AppVersion;
 
         public static string Version => APP_VERSION;
 
