@@ -25,7 +25,6 @@ namespace NORMEMEX
     [Singleton<NFCInterfaceViewModel>]
     [Singleton<DALIInterfaceViewModel>]
     [Singleton<COMInterfaceViewModel>]
-    [Singleton<MP02InterfaceViewModel>]
     [Singleton<TwoWireInterfaceViewModel>]
 
     [Singleton<DALIMonitorWindowViewModel>]

@@ -73,7 +73,7 @@ namespace NORMEMEX.Configs
         }
 
         static readonly string FilePath = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), APP_Name, "appconfig.json");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), APP_Name, "appconfig.json");
 
         static Data? _stored;
 

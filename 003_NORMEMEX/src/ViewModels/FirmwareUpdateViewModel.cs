@@ -149,7 +149,7 @@ namespace NORMEMEX.ViewModels
                         var (firmwareMajor, firmwareMinor) = MP02UpdateProtocol.Instance.Init();
                         string firmwareVersion = $"{firmwareMajor}.{firmwareMinor}";
 
-                        if (firmwareVersion != serviceVersion)
+                        if (firmwareVersion != serviceVersion && serviceVersion != localVersion)
                         {
                             this.Version = serviceVersion;
                             this.CanUpdate = true;

@@ -6,14 +6,23 @@ namespace HidApi.Simulation;
 /// <summary>
 /// Request [flags, 42 read | 43 write, param, data]. A write keeps its data per parameter and is
 /// acked with [00, param]; a read answers [00, param, data] so the data sits at report offset 6.
-/// Parameters 01, 05, 07, 27, 32 are read-only and computed; 15 keeps the current last written.
+/// Parameters 01, 05, 07, 27, 32 are read-only and computed; 15 keeps the current last written;
+/// 17 and 2F start with the factory CLO curve and 0-10 V setting. A committed firmware image for this driver's type and
+/// subtype gives it the image's version.
 /// </summary>
 internal sealed class DriverModel
 {
-    // Two-wire product type 6 / family 1 (600-1200 mA), driver firmware 1.2.
-    private const byte DeviceType = 6, DeviceFamily = 1, FirmwareLow = 2, FirmwareHigh = 1;
+    // Two-wire product type 6 / family 1 (600-1200 mA), driver firmware 1.2 (reported major first).
+    public byte DeviceType = 6, DeviceFamily = 1;
+    private byte _firmwareMajor = 1, _firmwareMinor = 2;
     private const int MinAoc = 600, MaxAoc = 1200;
-    private readonly Dictionary<byte, byte[]> _registers = new();
+    // CLO: version 0, reserved, off, 16 points of (hour i, 100 %). 0-10 V: linear curve, 9.00 V / 1.50 V,
+    // minimum output 1.0 %, dim to off, lamp on 0.90 V / off 0.70 V.
+    private readonly Dictionary<byte, byte[]> _registers = new()
+    {
+        [0x17] = [0, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0, .. Enumerable.Range(0, 16).SelectMany(i => new byte[] { (byte)i, 100 })],
+        [0x2F] = [1, 0x03, 0x84, 0x00, 0x96, 0x00, 0x0A, 1, 0x00, 0x5A, 0x00, 0x46]
+    };
     private byte _aocHigh = 700 >> 8, _aocLow = 700 & 0xFF;
     private readonly Stopwatch _running = Stopwatch.StartNew();
     private readonly uint _systemOnSeconds = 36000, _lampOnSeconds = 32400;
@@ -45,7 +54,7 @@ internal sealed class DriverModel
         uint on = (uint)_running.Elapsed.TotalSeconds;
         return param switch
         {
-            0x01 => [DeviceType, DeviceFamily, FirmwareLow, FirmwareHigh],
+            0x01 => [DeviceType, DeviceFamily, _firmwareMajor, _firmwareMinor],
             0x05 => [MaxAoc >> 8, MaxAoc & 0xFF, MinAoc >> 8, MinAoc & 0xFF],
             0x07 => [1, 1, 1, 1, 1, 1],
             0x15 => [_aocHigh, _aocLow, MaxAoc >> 8, MaxAoc & 0xFF],
@@ -53,6 +62,11 @@ internal sealed class DriverModel
             0x32 => [1, _highestTemp, _overTempCount, _openCount, _shortCount],
             _ => _registers.GetValueOrDefault(param, [])
         };
+    }
+
+    public void Flash(byte type, byte subtype, byte major, byte minor)
+    {
+        if ((type, subtype) == (DeviceType, DeviceFamily)) (_firmwareMajor, _firmwareMinor) = (major, minor);
     }
 
     private static byte[] BigEndian(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];

@@ -6,6 +6,8 @@ namespace HidApi.Simulation;
 /// steps 21 init, 23 block start, 24 block upload, 22 confirm → signal [00 1A status]
 /// (00 ok, FF fragments failed, 55 block/image failed, AA error); 25 fragment: no reply.
 /// Each step's last parameter is chk8 (low byte of CRC-32 over [len, 0, opcode, params]).
+/// A confirm naming a driver type and subtype after the image CRC-32 is a two-wire driver's
+/// image: the driver on the port of that type and subtype takes its version; else the MP02 does.
 /// </summary>
 internal sealed class Mp02Firmware
 {
@@ -16,6 +18,9 @@ internal sealed class Mp02Firmware
     private readonly Dictionary<int, byte[]> _blocks = new();
     private int _blockIndex = -1, _blockSize;
     private readonly List<byte> _fragments = new();
+    private readonly DriverModel _driver;
+
+    public Mp02Firmware(DriverModel driver) => _driver = driver;
 
     public byte[]? Handle(byte[] body)
     {
@@ -34,7 +39,7 @@ internal sealed class Mp02Firmware
 
     private byte Step(byte op, ReadOnlySpan<byte> p)
     {
-        int n = op == FwInit ? 4 : 12;
+        int n = op == FwInit ? 4 : op == FwConfirm && p.Length == 15 ? 14 : 12;
         if (p.Length != n + 1 || (byte)Crc.Crc32([(byte)(n + 3), 0, op, .. p[..n]]) != p[n]) return Failed;
         if (op == FwInit)
         {
@@ -60,12 +65,14 @@ internal sealed class Mp02Firmware
                 _blocks[index] = _fragments.ToArray();
                 _blockIndex = -1;
                 return Ok;
-            default: // confirm: major minor blocks(2) length(4) crc32(4)
+            default: // confirm: major minor blocks(2) length(4) crc32(4) [type subtype]
                 if (p[0] != u.Major || p[1] != u.Minor || (p[2] | p[3] << 8) != u.Blocks) return Failed;
                 var image = Enumerable.Range(0, u.Blocks).SelectMany(i => _blocks.GetValueOrDefault(i, [])).ToArray();
                 if (_blocks.Count != u.Blocks || image.Length != LittleEndian(p[4..8]) || Crc.Crc32(image) != LittleEndian(p[8..12]))
                     return BlockFailed;
-                (_major, _minor, _update) = (u.Major, u.Minor, null);
+                if (n == 14) _driver.Flash(p[12], p[13], u.Major, u.Minor);
+                else (_major, _minor) = (u.Major, u.Minor);
+                _update = null;
                 return Ok;
         }
     }

@@ -13,10 +13,10 @@ public sealed class Mp02Simulator : ISimulatedDevice
     private readonly List<Device> _handles = new();
     private Iso15693Tag _tag = new();
     private DriverModel _driver = new();
-    private Mp02Firmware _firmware = new();
+    private Mp02Firmware _firmware;
     private bool _tagPresent = true;
 
-    private Mp02Simulator() { }
+    private Mp02Simulator() => _firmware = new(_driver);
 
     DeviceInfo ISimulatedDevice.Info { get; } = new("sim://hid/mp02-0", 0x28E9, 0x128A, "SIM00001", "MP02-USB");
 
@@ -35,13 +35,24 @@ public sealed class Mp02Simulator : ISimulatedDevice
 
     public int Beeps { get; private set; }
 
+    /// <summary>Type and subtype of the driver on the two-wire port (6 / 1 at first).</summary>
+    public (byte Type, byte Subtype) Driver
+    {
+        get => (_driver.DeviceType, _driver.DeviceFamily);
+        set { lock (this) (_driver.DeviceType, _driver.DeviceFamily) = value; }
+    }
+
+    /// <summary>Line noise: this many of the next firmware fragments arrive with their first byte damaged.</summary>
+    public int CorruptFragments { get; set; }
+
     /// <summary>Back to a fresh programmer, driver and tag.</summary>
     public void Reset()
     {
         lock (this)
         {
-            (_tag, _driver, _firmware) = (new(), new(), new());
-            (Plugged, _tagPresent, TagAntenna, Beeps) = (true, true, null, 0);
+            (_tag, _driver) = (new(), new());
+            _firmware = new(_driver);
+            (Plugged, _tagPresent, TagAntenna, Beeps, CorruptFragments) = (true, true, null, 0, 0);
         }
     }
 
@@ -57,6 +68,11 @@ public sealed class Mp02Simulator : ISimulatedDevice
             int len = r[3];
             if (len < 2 || 6 + len > r.Length || Crc.Crc16(r.AsSpan(4, len)) != (r[4 + len] | r[5 + len] << 8)) return;
             var body = r.AsSpan(4, len).ToArray();
+            if (r[1] == 0x55 && r[2] == 0x01 && body is [_, 25, _, ..] && CorruptFragments > 0)
+            {
+                body[2] ^= 0xFF;
+                CorruptFragments--;
+            }
             if (r[1] == 0x15)
                 reply = Frame(0x15, r[2], InField(r[2]) ? _tag.Handle(body) : Iso15693Tag.NoAnswer);
             else if (r[1] == 0x55 && r[2] == 0x01 && _firmware.Handle(body) is { } fw)

@@ -159,6 +159,14 @@ namespace NORMEMEX.ViewModels.NFCMP02
         [Reactive] public SliderViewModel OnLevel04VM { get; set; } = null!;
         #endregion
 
+        public MP02CorridorViewModel()
+        {
+            OnLevel01VM = new SliderViewModel(0, 0, 100) { Unit = "%" };
+            OnLevel02VM = new SliderViewModel(0, 0, 100) { Unit = "%" };
+            OnLevel03VM = new SliderViewModel(0, 0, 100) { Unit = "%" };
+            OnLevel04VM = new SliderViewModel(0, 0, 100) { Unit = "%" };
+        }
+
         /// <summary>
         /// Reads the corridor record back and compares it field by field with the current view
         /// values. It returns the message for the first mismatch, or an empty string when all

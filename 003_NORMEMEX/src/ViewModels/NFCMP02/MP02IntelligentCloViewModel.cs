@@ -39,6 +39,13 @@ public class MP02IntelligentCloViewModel : ViewModelBase, IFunction
     public Axis[] YAxes { get; set; }
     public LabelVisual Title { get; set; }
 
+    public MP02IntelligentCloViewModel()
+    {
+        CLOItems = new ObservableCollection<CLOItem>();
+        for (var i = 1; i < 8; i++)
+            CLOItems.Add(new CLOItem(i, i, 0) { Maximun = 150, CheckDelagate = ValidateCLODelgate });
+    }
+
 
     /// <summary>
     /// Marks range errors on the items; the item argument is unused and Validate passes null.
