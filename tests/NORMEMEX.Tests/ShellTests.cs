@@ -89,13 +89,13 @@ public class ShellTests
     }
 
     [AvaloniaFact]
-    public void The_main_window_shows_the_NFC_DALI_and_2_Wire_tabs_and_hides_COM_as_the_build_says()
+    public void The_main_window_shows_the_NFC_DALI_2_Wire_and_MP02_tabs_and_hides_COM_as_the_build_says()
     {
         using var _ = new ReaderChoice();
         var window = ShowMainWindow();
 
         var tabs = window.GetLogicalDescendants().OfType<TabControl>().First().Items.Cast<TabItem>().ToList();
-        Assert.Equal(new[] { true, true, true, false }, tabs.Select(t => t.IsVisible));
+        Assert.Equal(new[] { true, true, true, false, true }, tabs.Select(t => t.IsVisible)); // NFC, DALI, 2-Wire, COM, MP02 panel
         Assert.False(ApplicationInfo.GetCustomizeInfo().EnableCOMInterface);
         Assert.IsType<ViewModels.INFC.NFCInterfaceViewModel>(window.GetLogicalDescendants().OfType<NFCInterfaceControlView>().First().DataContext);
         Assert.IsType<ViewModels.IDALI.DALIInterfaceViewModel>(window.GetLogicalDescendants().OfType<DALIInterfaceControlView>().First().DataContext);

@@ -24,7 +24,7 @@ using Xunit;
 
 namespace NORMEMEX.Tests;
 
-/// <summary>stubs/server on a free port (unless NORMEMEX_SERVER_URL names one already), for the
+/// <summary>stubs/server on the program's server port, for the
 /// MP02 firmware jobs.</summary>
 public sealed class FirmwareServer : IDisposable
 {
@@ -32,11 +32,8 @@ public sealed class FirmwareServer : IDisposable
 
     public FirmwareServer()
     {
-        if (Environment.GetEnvironmentVariable("NORMEMEX_SERVER_URL") is { Length: > 0 }) return;
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        // The program's server address (ShellTests gives it a free port before any test runs).
+        int port = new Uri(AppConfig.ServerUrl).Port;
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
         while (!File.Exists(Path.Combine(dir.FullName, "stubs", "server", "server.py"))) dir = dir.Parent!;
         _server = Process.Start("python3", $"\"{Path.Combine(dir.FullName, "stubs", "server", "server.py")}\" {port}");
@@ -45,7 +42,6 @@ public sealed class FirmwareServer : IDisposable
             try { new TcpClient("127.0.0.1", port).Dispose(); break; }
             catch (SocketException) { Thread.Sleep(50); }
         }
-        Environment.SetEnvironmentVariable("NORMEMEX_SERVER_URL", $"http://127.0.0.1:{port}");
     }
 
     public void Dispose()
