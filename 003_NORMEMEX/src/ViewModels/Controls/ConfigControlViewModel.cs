@@ -1387,6 +1387,7 @@ public class ConfigControlViewModel : ViewModelBase, IFuncControl, IIOControl, I
                             break;
                         case "support_owp":
                             BasicDeviceCapInfo.support_owp = it.value == 1;
+                            PasswordProtectionViewModel.IsSupport = it.value == 1;
                             if (it.value == 1)
                                 mSupportFuncCount += 0;
                             break;

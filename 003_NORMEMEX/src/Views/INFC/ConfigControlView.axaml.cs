@@ -46,8 +46,8 @@ public partial class ConfigControlView : UserControl
         itemsPresenter.Name = "PART_ItemsPresenter";
         // Name must match the part name the TabControl looks up in the template name scope.
         scope.Register("PART_ItemsPresenter", itemsPresenter);
-        itemsPresenter.Bind(ItemsPresenter.ItemsPanelProperty, new TemplateBinding(ItemsControl.ItemsPanelProperty));
-        itemsPresenter.Bind(DockPanel.DockProperty, new TemplateBinding(TabControl.TabStripPlacementProperty));
+        itemsPresenter.Bind(ItemsPresenter.ItemsPanelProperty, new TemplateBinding(ItemsControl.ItemsPanelProperty), BindingPriority.Template);
+        itemsPresenter.Bind(DockPanel.DockProperty, new TemplateBinding(TabControl.TabStripPlacementProperty), BindingPriority.Template);
 
         var contentGrid = new Grid();
         root.Children.Add(contentGrid);
@@ -59,12 +59,12 @@ public partial class ConfigControlView : UserControl
         contentHost.Name = "PART_SelectedContentHost";
         scope.Register("PART_SelectedContentHost", contentHost);
         // The control's Padding becomes space around the selected page.
-        contentHost.Bind(Layoutable.MarginProperty, new TemplateBinding(TemplatedControl.PaddingProperty));
-        contentHost.Bind(ContentPresenter.HorizontalContentAlignmentProperty, new TemplateBinding(TabControl.HorizontalContentAlignmentProperty));
-        contentHost.Bind(ContentPresenter.VerticalContentAlignmentProperty, new TemplateBinding(TabControl.VerticalContentAlignmentProperty));
+        contentHost.Bind(Layoutable.MarginProperty, new TemplateBinding(TemplatedControl.PaddingProperty), BindingPriority.Template);
+        contentHost.Bind(ContentPresenter.HorizontalContentAlignmentProperty, new TemplateBinding(TabControl.HorizontalContentAlignmentProperty), BindingPriority.Template);
+        contentHost.Bind(ContentPresenter.VerticalContentAlignmentProperty, new TemplateBinding(TabControl.VerticalContentAlignmentProperty), BindingPriority.Template);
         // Only the selected tab's content is shown.
-        contentHost.Bind(ContentPresenter.ContentProperty, new TemplateBinding(TabControl.SelectedContentProperty));
-        contentHost.Bind(ContentPresenter.ContentTemplateProperty, new TemplateBinding(TabControl.SelectedContentTemplateProperty));
+        contentHost.Bind(ContentPresenter.ContentProperty, new TemplateBinding(TabControl.SelectedContentProperty), BindingPriority.Template);
+        contentHost.Bind(ContentPresenter.ContentTemplateProperty, new TemplateBinding(TabControl.SelectedContentTemplateProperty), BindingPriority.Template);
 
         return root;
     }

@@ -1,0 +1,120 @@
+using System.Runtime.InteropServices;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using Microsoft.Extensions.DependencyInjection;
+using NORMEMEX.Common.Devices;
+using NORMEMEX.Common.Helpers;
+using NORMEMEX.Common.Programs;
+using NORMEMEX.Common.Reader;
+using NORMEMEX.Configs;
+using NORMEMEX.ViewModels;
+using NORMEMEX.ViewModels.INFC;
+using NORMEMEX.Views;
+using Xunit;
+
+namespace NORMEMEX.Tests;
+
+/// <summary>The libreader stand-in's tag in a temp folder (env set with libc setenv, put back after).</summary>
+public sealed class NfcTabFixture : IDisposable
+{
+    [DllImport("libc")]
+    private static extern int setenv(string name, string value, int overwrite);
+
+    public string Dir { get; } = Directory.CreateTempSubdirectory("normemex-nfc").FullName;
+    private readonly string? _state = Environment.GetEnvironmentVariable("LIBREADER_SIM_STATE"),
+        _seed = Environment.GetEnvironmentVariable("LIBREADER_SIM_SEED");
+
+    public NfcTabFixture()
+    {
+        setenv("LIBREADER_SIM_STATE", Path.Combine(Dir, "tag.state"), 1);
+        setenv("LIBREADER_SIM_SEED", Path.Combine(Dir, "seed.bin"), 1);
+    }
+
+    public void Dispose()
+    {
+        setenv("LIBREADER_SIM_STATE", _state ?? "", 1);
+        setenv("LIBREADER_SIM_SEED", _seed ?? "", 1);
+        Directory.Delete(Dir, true);
+    }
+}
+
+/// <summary>The NFC tab's jobs through NFCInterfaceViewModel and its sub-page view models, on the
+/// libreader stand-in's tag (or the MP02 stand-in's), with the progress window and message boxes
+/// shown over a window of the test's own.</summary>
+public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
+{
+    private static NFCInterfaceViewModel Vm => App.ServiceProvider.GetService<NFCInterfaceViewModel>();
+
+    /// <summary>A driver's memory as a configuration: identification of the product (type/subtype),
+    /// DC limits, then the blocks given as "name":[["prop",value],...].</summary>
+    private static string Driver(string type, int device, string blocks) =>
+        $$"""{"type":"{{type}}","capacity":256,"parameters":[{"name":"nfc_data_addr_common_product_identification","props":[{"name":"device_type","value":{{device}}},{"name":"device_subtype","value":1},{"name":"firmware_version_major","value":1}]},{"name":"nfc_data_addr_common_dc_product_properties","props":[{"name":"dc_min_current","value":100},{"name":"dc_max_current","value":1050}]},{{blocks}}]}""";
+
+    private static string Block(string name, string props) => $$"""{"name":"{{name}}","props":[{{props}}]}""";
+
+    private static readonly string Dali = Driver("dali", 2, Block("nfc_data_addr_func_capabilities_options", """{"name":"function_bits","value":16778929},{"name":"dali_and_dim_setting_func_flag","value":0}""")
+        + "," + Block("nfc_data_addr_func_aoc", """{"name":"aoc_current","value":350}"""));
+
+    /// <summary>A fresh stand-in tag holding the driver image of the configuration JSON, and the
+    /// USB reader connected as Settings › Interface does it.</summary>
+    private string Tag(string json)
+    {
+        AppConfig.IsMP02Selected = NativeReader.IsMp02 = false;
+        File.WriteAllBytes(Path.Combine(fx.Dir, "seed.bin"), GenBinHelper.GenBinFromConfigContent(App.ServiceProvider.GetService<ProgramInitializer>(), json));
+        File.Delete(Path.Combine(fx.Dir, "tag.state"));
+        NFCDevice.Instance.Close();
+        NFCDevice.Instance.SelectDevice(1);
+        Assert.True(NFCDevice.Instance.Open());
+        return fx.Dir;
+    }
+
+    /// <summary>Bytes of the stand-in tag's memory (its state file starts with the memory image).</summary>
+    private byte[] TagBytes(int start, int count) => File.ReadAllBytes(Path.Combine(fx.Dir, "tag.state")).AsSpan(start, count).ToArray();
+
+    /// <summary>Runs a job of the tab over a window of its own; returns the progress window's last
+    /// text (or the message boxes' texts), closing every window it opened.</summary>
+    private static async Task<string> Run(Action<NFCInterfaceViewModel> job)
+    {
+        var owner = new Window();
+        owner.Show();
+        Vm.SetWindow(owner);
+        job(Vm);
+        string text = "";
+        for (int i = 0; i < 200; i++)
+        {
+            await Task.Delay(50);
+            var progress = owner.OwnedWindows.OfType<DataProgressWindow>().FirstOrDefault();
+            if (progress?.DataContext is ReadWriteWindowViewModel rw)
+            {
+                if (rw.ProgressTips is { } t && (t.EndsWith("Completed!") || rw.ProgressContentColor == "#E84026" || rw.HasFunctionLocked == true))
+                {
+                    text = t;
+                    break;
+                }
+            }
+            else if (owner.OwnedWindows.Count > 0)
+            {
+                text = string.Join("\n", owner.OwnedWindows.SelectMany(w => w.GetVisualDescendants().OfType<TextBlock>()).Select(b => b.Text));
+                break;
+            }
+        }
+        foreach (var w in owner.OwnedWindows.ToList())
+            w.Close();
+        owner.Close();
+        return text;
+    }
+
+    [AvaloniaFact]
+    public async Task Read_a_dali_driver_fills_its_pages_and_a_write_lands_on_the_tag()
+    {
+        Tag(Dali);
+        Assert.Equal("Read Completed!", await Run(vm => vm.OnRead()));
+        var config = Vm.ConfigControlViewModel!;
+        Assert.Equal(350, config.AOCSubpageViewModel.AOCCurrentValue);
+
+        config.AOCSubpageViewModel.AOCCurrentValue = 700;
+        Assert.Equal("Write Completed!", await Run(vm => _ = vm.OnWrite()));
+        Assert.Equal(new byte[] { 0x02, 0xBC }, TagBytes(0x24, 2));
+    }
+}
