@@ -46,20 +46,11 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
 {
     private static NFCInterfaceViewModel Vm => App.ServiceProvider.GetService<NFCInterfaceViewModel>();
 
-    /// <summary>A driver's memory as a configuration: identification of the product (type/subtype),
-    /// DC limits, then the blocks given as "name":[["prop",value],...].</summary>
-    private static string Driver(string type, int device, string blocks) =>
-        $$"""{"type":"{{type}}","capacity":256,"parameters":[{"name":"nfc_data_addr_common_product_identification","props":[{"name":"device_type","value":{{device}}},{"name":"device_subtype","value":1},{"name":"firmware_version_major","value":1}]},{"name":"nfc_data_addr_common_dc_product_properties","props":[{"name":"dc_min_current","value":100},{"name":"dc_max_current","value":1050}]},{{blocks}}]}""";
-
-    private static string Block(string name, string props) => $$"""{"name":"{{name}}","props":[{{props}}]}""";
-
-    private static readonly string Dali = Driver("dali", 2, Block("nfc_data_addr_func_capabilities_options", """{"name":"function_bits","value":16778929},{"name":"dali_and_dim_setting_func_flag","value":0}""")
-        + "," + Block("nfc_data_addr_func_aoc", """{"name":"aoc_current","value":350}"""));
-
     /// <summary>A fresh stand-in tag holding the driver image of the configuration JSON, and the
     /// USB reader connected as Settings › Interface does it.</summary>
-    private string Tag(string json)
+    private string Tag(string example)
     {
+        string json = File.ReadAllText(CliTests.Example(example));
         AppConfig.IsMP02Selected = NativeReader.IsMp02 = false;
         File.WriteAllBytes(Path.Combine(fx.Dir, "seed.bin"), GenBinHelper.GenBinFromConfigContent(App.ServiceProvider.GetService<ProgramInitializer>(), json));
         File.Delete(Path.Combine(fx.Dir, "tag.state"));
@@ -105,10 +96,12 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         return text;
     }
 
+    public async Task<string> ReadOnly(string ex) { Tag(ex); return await Run(vm => vm.OnRead()); }
+
     [AvaloniaFact]
     public async Task Read_a_dali_driver_fills_its_pages_and_a_write_lands_on_the_tag()
     {
-        Tag(Dali);
+        Tag("dali-nfc-driver.json");
         Assert.Equal("Read Completed!", await Run(vm => vm.OnRead()));
         var config = Vm.ConfigControlViewModel!;
         Assert.Equal(350, config.AOCSubpageViewModel.AOCCurrentValue);
@@ -116,5 +109,22 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         config.AOCSubpageViewModel.AOCCurrentValue = 700;
         Assert.Equal("Write Completed!", await Run(vm => _ = vm.OnWrite()));
         Assert.Equal(new byte[] { 0x02, 0xBC }, TagBytes(0x24, 2));
+    }
+}
+
+public class NfcScratch(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
+{
+    [AvaloniaTheory]
+    [InlineData("nfca-driver.json")]
+    [InlineData("nfcb-driver.json")]
+    [InlineData("floorlamp-driver.json")]
+    [InlineData("dmx-driver.json")]
+    public async Task Reads(string ex)
+    {
+        var t = new NfcTabTests(fx);
+        NORMEMEX.Common.Traces.LogService.LogItems.Clear();
+        string r = await t.ReadOnly(ex);
+        foreach (var l in NORMEMEX.Common.Traces.LogService.LogItems.Where(l => l.level != NORMEMEX.Common.Traces.LogService.LogLevel.INFO)) Console.WriteLine($"{l.level} {l.title} {l.message}");
+        Assert.Equal("Read Completed!", r);
     }
 }

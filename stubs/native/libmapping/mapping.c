@@ -227,7 +227,8 @@ static void set_bit(cJSON *item, cJSON *bit, cJSON *prop, unsigned char *buf, in
     put_uint(buf, first, last, le, cJSON_GetNumberValue(bv) != 0 ? v | mask : v & ~mask);
 }
 
-/* Finds the item and, for a bit, the bit that propName names: "item", "item.bit" or a bare "bit". */
+/* Finds the item and, for a bit, the bit that propName names: "item", "item.bit", a bare "bit", or
+ * "block.bit" (the bit named after the block it reports on). */
 static cJSON *resolve(cJSON *items, const char *propName, cJSON **bit)
 {
     cJSON *item;
@@ -241,7 +242,7 @@ static cJSON *resolve(cJSON *items, const char *propName, cJSON **bit)
         if (item && (*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), dot + 1))) return item;
     }
     cJSON_ArrayForEach(item, items)
-        if ((*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), propName))) return item;
+        if ((*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), dot ? dot + 1 : propName))) return item;
     return NULL;
 }
 
