@@ -356,8 +356,8 @@ namespace NORMEMEX.ViewModels.FloorLamp
                 FirmwareVersion = ProductInfoViewModel.DeviceFamily,
                 DeviceType = ProductInfoViewModel.DeviceType,
                 DeviceSubtype = ProductInfoViewModel.DeviceSubType,
-                MinCurrent = AocViewModel.MinCurrent,
-                MaxCurrent = AocViewModel.MaxCurrent,
+                MinCurrent = ProductInfoViewModel.MinCurrent,
+                MaxCurrent = ProductInfoViewModel.MaxCurrent,
             };
         }
         /// <summary>
