@@ -128,3 +128,13 @@ public class NfcScratch(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         Assert.Equal("Read Completed!", r);
     }
 }
+public class NfcScratch3
+{
+    [Fact]
+    public void Xml()
+    {
+        var ps = NORMEMEX.Common.Config.NFCConfigHelper.DeserializeFromXml(File.ReadAllText("/tmp/j2-exp/dali.xml"));
+        Console.WriteLine("TYPE " + ps.type + " " + ps.capacity);
+        foreach (var p in ps.parameters) Console.WriteLine("P " + p.name + " " + string.Join(",", p.props.Select(x => x.name + "=" + x.value)));
+    }
+}

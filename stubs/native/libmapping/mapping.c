@@ -228,7 +228,7 @@ static void set_bit(cJSON *item, cJSON *bit, cJSON *prop, unsigned char *buf, in
 }
 
 /* Finds the item and, for a bit, the bit that propName names: "item", "item.bit", a bare "bit", or
- * "block.bit" (the bit named after the block it reports on). */
+ * a bit by the last part of a dotted name ("block.bit", "item.item.bit"). */
 static cJSON *resolve(cJSON *items, const char *propName, cJSON **bit)
 {
     cJSON *item;
@@ -242,7 +242,7 @@ static cJSON *resolve(cJSON *items, const char *propName, cJSON **bit)
         if (item && (*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), dot + 1))) return item;
     }
     cJSON_ArrayForEach(item, items)
-        if ((*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), dot ? dot + 1 : propName))) return item;
+        if ((*bit = find_named(cJSON_GetObjectItemCaseSensitive(item, "bits"), dot ? strrchr(propName, '.') + 1 : propName))) return item;
     return NULL;
 }
 
