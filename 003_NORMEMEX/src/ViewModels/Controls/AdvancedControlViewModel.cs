@@ -128,8 +128,18 @@ public class AdvancedControlViewModel:ViewModelBase,Interfaces.IIOControl
         };
     }
 
+    /// <summary>
+    /// Writes rows 0 to ReadSize - 1 back to the blocks they were read from, starting at
+    /// StartAddress.
+    /// </summary>
     public OptStatus Write(IntPtr pInTag,OptAsyncProgressDelegate progress)
     {
+        for (var i = 0; i < ReadSize; i++)
+        {
+            if (NativeReader.WriteMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, pInTag, StartAddress + i * 4, 1, RowDataList[i].bytes) != NativeReader.StatusCode.OK)
+                return new OptStatus() { status = OptStatusEnum.OPT_FAILURE, message = $"Write {RowDataList[i].name} failed." };
+        }
+        progress(100);
         return new OptStatus()
         {
             message = null,
