@@ -1,16 +1,24 @@
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
 using Avalonia.VisualTree;
+using HidApi.Simulation;
 using Microsoft.Extensions.DependencyInjection;
+using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Helpers;
 using NORMEMEX.Common.Programs;
 using NORMEMEX.Common.Reader;
 using NORMEMEX.Configs;
+using NORMEMEX.Settings;
 using NORMEMEX.ViewModels;
+using NORMEMEX.ViewModels.Controls.Configs;
 using NORMEMEX.ViewModels.INFC;
 using NORMEMEX.Views;
+using NORMEMEX.Views.INFC;
 using Xunit;
 
 namespace NORMEMEX.Tests;
@@ -39,102 +47,218 @@ public sealed class NfcTabFixture : IDisposable
     }
 }
 
+/// <summary>The file the next open or save dialog of a window picks (headless windows have no
+/// dialogs; Avalonia's storage interfaces are not for user code, so a proxy answers the two calls).</summary>
+public class PickedFile : DispatchProxy
+{
+    private IStorageFile _file = null!;
+
+    public static void Into(TopLevel window, string path)
+    {
+        var provider = Create<IStorageProvider, PickedFile>();
+        ((PickedFile)(object)provider)._file = (IStorageFile)Activator.CreateInstance(
+            typeof(IStorageFile).Assembly.GetType("Avalonia.Platform.Storage.FileIO.BclStorageFile")!, new FileInfo(path))!;
+        typeof(TopLevel).GetField("_storageProvider", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(window, provider);
+    }
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
+    {
+        "OpenFilePickerAsync" => Task.FromResult<IReadOnlyList<IStorageFile>>([_file]),
+        "SaveFilePickerAsync" => Task.FromResult<IStorageFile?>(_file),
+        _ => throw new NotSupportedException(method.Name),
+    };
+}
+
 /// <summary>The NFC tab's jobs through NFCInterfaceViewModel and its sub-page view models, on the
 /// libreader stand-in's tag (or the MP02 stand-in's), with the progress window and message boxes
 /// shown over a window of the test's own.</summary>
 public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
 {
     private static NFCInterfaceViewModel Vm => App.ServiceProvider.GetService<NFCInterfaceViewModel>();
+    private static readonly Window Owner = new();
 
-    /// <summary>A fresh stand-in tag holding the driver image of the configuration JSON, and the
-    /// USB reader connected as Settings › Interface does it.</summary>
-    private string Tag(string example)
+    /// <summary>A fresh stand-in tag holding the image of an example driver, and the USB reader
+    /// connected as Settings › Interface does it.</summary>
+    private void Tag(string example)
     {
-        string json = File.ReadAllText(CliTests.Example(example));
         AppConfig.IsMP02Selected = NativeReader.IsMp02 = false;
-        File.WriteAllBytes(Path.Combine(fx.Dir, "seed.bin"), GenBinHelper.GenBinFromConfigContent(App.ServiceProvider.GetService<ProgramInitializer>(), json));
+        File.WriteAllBytes(Path.Combine(fx.Dir, "seed.bin"), Image(example));
         File.Delete(Path.Combine(fx.Dir, "tag.state"));
         NFCDevice.Instance.Close();
         NFCDevice.Instance.SelectDevice(1);
         Assert.True(NFCDevice.Instance.Open());
-        return fx.Dir;
     }
+
+    private static byte[] Image(string example) =>
+        GenBinHelper.GenBinFromConfigContent(App.ServiceProvider.GetService<ProgramInitializer>(), File.ReadAllText(CliTests.Example(example)));
 
     /// <summary>Bytes of the stand-in tag's memory (its state file starts with the memory image).</summary>
     private byte[] TagBytes(int start, int count) => File.ReadAllBytes(Path.Combine(fx.Dir, "tag.state")).AsSpan(start, count).ToArray();
 
-    /// <summary>Runs a job of the tab over a window of its own; returns the progress window's last
-    /// text (or the message boxes' texts), closing every window it opened.</summary>
-    private static async Task<string> Run(Action<NFCInterfaceViewModel> job)
+    private static IEnumerable<Window> Open(Window owner) => owner.OwnedWindows.SelectMany(w => Open(w).Prepend(w));
+
+    private static string Text(Window w) => string.Join("\n", w.GetVisualDescendants().OfType<TextBlock>().Select(b => b.Text));
+
+    /// <summary>Runs a job of the tab (or of a window over the test's window) until its progress
+    /// window ends or a message box shows; message boxes asking a question are answered Ok. Returns
+    /// the progress text or the message, and closes every window the job opened.</summary>
+    private static async Task<string> Run(Action job, Window? owner = null)
     {
-        var owner = new Window();
-        owner.Show();
-        Vm.SetWindow(owner);
-        job(Vm);
+        owner ??= Owner;
+        if (!owner.IsVisible)
+            owner.Show();
+        Vm.SetWindow(Owner);
+        job();
         string text = "";
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < 200 && text == ""; i++)
         {
             await Task.Delay(50);
-            var progress = owner.OwnedWindows.OfType<DataProgressWindow>().FirstOrDefault();
-            if (progress?.DataContext is ReadWriteWindowViewModel rw)
+            foreach (var w in Open(owner))
             {
-                if (rw.ProgressTips is { } t && (t.EndsWith("Completed!") || rw.ProgressContentColor == "#E84026" || rw.HasFunctionLocked == true))
-                {
+                if (w.DataContext is ReadWriteWindowViewModel rw && rw.ProgressTips is { } t
+                    && (t.EndsWith("Completed!") || rw.ProgressContentColor == "#E84026" || rw.HasFunctionLocked == true))
                     text = t;
-                    break;
-                }
-            }
-            else if (owner.OwnedWindows.Count > 0)
-            {
-                text = string.Join("\n", owner.OwnedWindows.SelectMany(w => w.GetVisualDescendants().OfType<TextBlock>()).Select(b => b.Text));
-                break;
+                else if (w.DataContext is null && w.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => b.Content is "Cancel") is { } cancel)
+                    w.GetVisualDescendants().OfType<Button>().First(b => b.Content is "Ok").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                else if (w.DataContext is null)
+                    text = Text(w);
             }
         }
-        foreach (var w in owner.OwnedWindows.ToList())
+        foreach (var w in Open(owner).Reverse().ToList())
             w.Close();
-        owner.Close();
+        await Task.Delay(50);
         return text;
     }
 
-    public async Task<string> ReadOnly(string ex) { Tag(ex); return await Run(vm => vm.OnRead()); }
-
     [AvaloniaFact]
-    public async Task Read_a_dali_driver_fills_its_pages_and_a_write_lands_on_the_tag()
+    public async Task A_dali_driver_fills_its_pages_and_a_write_lands_on_the_tag()
     {
         Tag("dali-nfc-driver.json");
-        Assert.Equal("Read Completed!", await Run(vm => vm.OnRead()));
+        Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
         var config = Vm.ConfigControlViewModel!;
-        Assert.Equal(350, config.AOCSubpageViewModel.AOCCurrentValue);
+        Assert.Equal((350, 254, 50), (config.AOCSubpageViewModel.AOCCurrentValue, config.DALISettingSubpageViewModel.Channel01VM.PowerOnLevelValue, config.DCEmergencySubpageViewModel.Channel01VM.EmergencyLevelVM.Value));
+        Assert.True(config.LampOnTimeSubpageViewModel.IsSupport && config.PasswordProtectionViewModel.IsSupport);
 
         config.AOCSubpageViewModel.AOCCurrentValue = 700;
-        Assert.Equal("Write Completed!", await Run(vm => _ = vm.OnWrite()));
-        Assert.Equal(new byte[] { 0x02, 0xBC }, TagBytes(0x24, 2));
+        config.DALISettingSubpageViewModel.Channel01VM.PowerOnLevelValue = 200;
+        config.DCEmergencySubpageViewModel.Channel01VM.EmergencyLevelVM.Value = 80;
+        config.LampOnTimeSubpageViewModel.Channel01VM.LampOnTimeInHours = 100;
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Convert.FromHexString("02BC"), TagBytes(0x24, 2));   // AOC 700 mA
+        Assert.Equal(0xC8, TagBytes(0x32, 1)[0]);                          // power-on level 200
+        Assert.Equal(Convert.FromHexString("50FFFF000000057E40"), TagBytes(0x61, 9)); // emergency 80 %, lamp-on 360000 s
     }
-}
 
-public class NfcScratch(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
-{
-    [AvaloniaTheory]
-    [InlineData("nfca-driver.json")]
-    [InlineData("nfcb-driver.json")]
-    [InlineData("floorlamp-driver.json")]
-    [InlineData("dmx-driver.json")]
-    public async Task Reads(string ex)
+    [AvaloniaFact]
+    public async Task An_nfc_b_driver_reads_and_writes_its_output_current()
     {
-        var t = new NfcTabTests(fx);
-        NORMEMEX.Common.Traces.LogService.LogItems.Clear();
-        string r = await t.ReadOnly(ex);
-        foreach (var l in NORMEMEX.Common.Traces.LogService.LogItems.Where(l => l.level != NORMEMEX.Common.Traces.LogService.LogLevel.INFO)) Console.WriteLine($"{l.level} {l.title} {l.message}");
-        Assert.Equal("Read Completed!", r);
+        Tag("nfcb-driver.json");
+        Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
+        Assert.Equal((3, 245), (Vm.TabIndex, Vm.NFCBControlViewModel!.AOCCurrentValue));
+        Vm.NFCBControlViewModel.AOCCurrentValue = 300;
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Convert.FromHexString("13EB"), TagBytes(0x14, 2)); // 300 mA in the driver's PWM ticks
     }
-}
-public class NfcScratch3
-{
-    [Fact]
-    public void Xml()
+
+    [AvaloniaFact]
+    public async Task A_floor_lamp_reads_and_writes_the_pages_checked()
     {
-        var ps = NORMEMEX.Common.Config.NFCConfigHelper.DeserializeFromXml(File.ReadAllText("/tmp/j2-exp/dali.xml"));
-        Console.WriteLine("TYPE " + ps.type + " " + ps.capacity);
-        foreach (var p in ps.parameters) Console.WriteLine("P " + p.name + " " + string.Join(",", p.props.Select(x => x.name + "=" + x.value)));
+        Tag("floorlamp-driver.json");
+        var lamp = Vm.FloorLampViewModel;
+        lamp.AocViewModel.IsChecked = lamp.PIRViewModel.IsChecked = true;
+        Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
+        Assert.Equal((1, 500L, 60L), (Vm.TabIndex, lamp.AocViewModel.AocCh1, lamp.PIRViewModel.RunOnTime1));
+        lamp.AocViewModel.AocCh1 = 600;
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Convert.FromHexString("0258"), TagBytes(0x24, 2));
+    }
+
+    [AvaloniaFact]
+    public async Task A_dmx_driver_reads_and_writes_its_settings()
+    {
+        Tag("dmx-driver.json");
+        Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
+        var dmx = Vm.DMXControlViewModel!;
+        Assert.Equal((2, 700, 1, "DMX-1"), (Vm.TabIndex, dmx.Channel01CurrentValue, dmx.DMXStartAddress, dmx.DeviceLabel));
+        dmx.DMXStartAddress = 17;
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Convert.FromHexString("0011"), TagBytes(0x28, 2));
+    }
+
+    [AvaloniaFact]
+    public async Task An_oem_password_locks_a_function_and_a_write_without_it_reports_the_lock()
+    {
+        Tag("dali-nfc-driver.json");
+        await Run(() => Vm.OnRead());
+        var pwd = Vm.ConfigControlViewModel!.PasswordProtectionViewModel;
+        (pwd.InputOldPassword1, pwd.InputOldPassword2, pwd.InputOldPassword3, pwd.InputOldPassword4) = (1, 2, 3, 4);
+        pwd.FullNFCFunctionList.First(f => f.Function == PasswordProtectionFunction.AOC).IsLocked = true;
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite())); // "Product has no password …" answered Ok
+        Assert.Equal(Convert.FromHexString("000000000100000000000000" + "01020304"), TagBytes(0x70, 16));
+
+        await Run(() => Vm.OnRead());
+        Vm.ConfigControlViewModel.AOCSubpageViewModel.AOCCurrentValue = 600;
+        Assert.Equal("Writing warning!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Contains(pwd.WritingFunctions, f => f.Function == PasswordProtectionFunction.AOC && !f.IsWritingSucceded);
+        Assert.Equal(Convert.FromHexString("015E"), TagBytes(0x24, 2));
+        var locked = new IsLockedFunctionsView();
+        locked.Show();
+        Assert.Contains("The value has been locked", Text(locked));
+        locked.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task A_write_to_the_tag_of_another_product_is_refused()
+    {
+        Tag("dali-nfc-driver.json");
+        await Run(() => Vm.OnRead());
+        Tag("nfcb-driver.json");
+        Assert.Equal("Scanned device did not match.", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Image("nfcb-driver.json"), TagBytes(0, 0x1C));
+    }
+
+    [AvaloniaFact]
+    public async Task Over_the_mp02_programmer_a_read_and_a_write_reach_its_tag()
+    {
+        Mp02Simulator.Current.Reset();
+        AppConfig.IsMP02Selected = NativeReader.IsMp02 = true;
+        NativeReader.SetMp02TopOrFront(1);
+        try
+        {
+            NativeReader.ScanTags(0);
+            byte[] image = Image("dali-nfc-driver.json");
+            for (int a = 0; a < image.Length; a += 4)
+                NativeReader.WriteMultipleBlocks(0, 255, a, 1, image[a..(a + 4)]);
+            Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
+            Vm.ConfigControlViewModel!.AOCSubpageViewModel.AOCCurrentValue = 500;
+            Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+            Assert.Equal(Convert.FromHexString("01F4015E"), NativeReader.ReadMultipleBlocks(0, 255, 0x24, 1));
+        }
+        finally
+        {
+            AppConfig.IsMP02Selected = NativeReader.IsMp02 = false;
+            Mp02Simulator.Current.Reset();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task Export_writes_the_configuration_as_enc_xml_and_an_html_report()
+    {
+        Tag("dali-nfc-driver.json");
+        await Run(() => Vm.OnRead());
+        Vm.OnSave();
+        var window = Owner.OwnedWindows.OfType<ExportConfigWindow>().Single();
+        var export = (ExportConfigWindowViewModel)window.DataContext!;
+        string enc = Path.Combine(fx.Dir, "export.enc"), xml = Path.Combine(fx.Dir, "export.xml"), html = Path.Combine(fx.Dir, "export.html");
+        foreach (var (path, command) in new[] { (enc, export.ExportActionCommand), (xml, export.ExportXmlActionCommand), (html, export.ReportActionCommand) })
+        {
+            PickedFile.Into(window, path);
+            Assert.Contains("successfully!", await Run(() => command.Execute().Subscribe(), window));
+        }
+        window.Close();
+        Assert.Contains("\"aoc_current\",\"value\":350", EncryptTextHelper.DecryptEncryptedContent(File.ReadAllBytes(enc)));
+        Assert.Contains("<AOC>350</AOC>", File.ReadAllText(xml));
+        Assert.Contains("NFC DALI 40W", File.ReadAllText(html));
+        File.SetAttributes(xml, FileAttributes.Normal);
     }
 }
