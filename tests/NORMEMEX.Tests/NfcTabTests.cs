@@ -81,7 +81,7 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
     /// connected as Settings › Interface does it.</summary>
     private void Tag(string example)
     {
-        AppConfig.IsMP02Selected = NativeReader.IsMp02 = false;
+        AppConfig.IsMP02Selected = NativeReader.IsMp02 = App.ServiceProvider.GetService<GlobalSetting>().LocalMode = false;
         File.WriteAllBytes(Path.Combine(fx.Dir, "seed.bin"), Image(example));
         File.Delete(Path.Combine(fx.Dir, "tag.state"));
         NFCDevice.Instance.Close();
@@ -260,5 +260,77 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         Assert.Contains("<AOC>350</AOC>", File.ReadAllText(xml));
         Assert.Contains("NFC DALI 40W", File.ReadAllText(html));
         File.SetAttributes(xml, FileAttributes.Normal);
+    }
+
+    [AvaloniaFact]
+    public async Task Imported_enc_bin_and_xml_configurations_fill_the_page()
+    {
+        Tag("dali-nfc-driver.json");
+        await Run(() => Vm.OnRead());
+        var aoc = Vm.ConfigControlViewModel!.AOCSubpageViewModel;
+        aoc.AOCCurrentValue = 800;
+        string enc = Path.Combine(fx.Dir, "in.enc"), bin = Path.Combine(fx.Dir, "in.bin");
+        EncryptTextHelper.SavePlainTextToEncryptedFile(enc, NFCConfigHelper.Serialize(new NFCConfig
+            { Id = Guid.NewGuid(), Timestamp = DateTime.Now, Params = ParametersTypeJsonHelper.ParseFrom(Vm.ConfigControlViewModel.ExportConfig()) }));
+        File.WriteAllBytes(bin, Image("dali-nfc-driver.json"));
+        foreach (var (path, current) in new[] { (enc, 800), (bin, 350), (CliTests.Example("dali-nfc-config.xml"), 500) })
+        {
+            aoc.AOCCurrentValue = 100;
+            PickedFile.Into(Owner, path);
+            Assert.Equal("Read Completed!", await Run(() => Vm.OnLoad()));
+            Assert.Equal(current, aoc.AOCCurrentValue);
+        }
+        Assert.Equal(Image("dali-nfc-driver.json"), TagBytes(0, 128)); // the tag was not touched
+    }
+
+    [AvaloniaFact]
+    public async Task Nfc_dump_reads_the_chosen_size_and_exports_it()
+    {
+        Tag("dali-nfc-driver.json");
+        var tools = new DiagnosticWindowViewModel();
+        tools.SetWindow(Owner);
+        var dump = tools.NFCMemorySubpageViewModel;
+        dump.SizeIndex = 7; // 128 bytes
+        Assert.Contains("Dump Successfully!", await Run(() => dump.DumpCommand.Execute().Subscribe()));
+        string file = Path.Combine(fx.Dir, "tag.dump");
+        PickedFile.Into(Owner, file);
+        Assert.Contains("Export dump file successfully!", await Run(() => dump.ExportCommand.Execute().Subscribe()));
+        Assert.Equal(TagBytes(0, 128), File.ReadAllBytes(file));
+    }
+
+    [AvaloniaFact]
+    public async Task Advanced_rows_read_a_block_and_write_it_back_changed()
+    {
+        Tag("dali-nfc-driver.json");
+        var tools = new DiagnosticWindowViewModel();
+        tools.SetWindow(Owner);
+        var rows = tools.AdvancedControlViewModel;
+        (rows.StartAddress, rows.ReadSize) = (0x24, 1);
+        Assert.Equal("Read Completed!", await Run(() => tools.ReadBlocksCommand.Execute().Subscribe()));
+        Assert.Equal(Convert.FromHexString("015E015E"), rows.RowDataList[0].bytes);
+        rows.SelectBlockIndex = 0;
+        (rows.SelectedDataList[0], rows.SelectedDataList[1]) = (0x03, 0x20);
+        rows.SaveChangesCMD.Execute().Subscribe();
+        Assert.Equal("Write Completed!", await Run(() => tools.WriteBlocksCommand.Execute().Subscribe()));
+        Assert.Equal(Convert.FromHexString("0320015E"), TagBytes(0x24, 4));
+    }
+
+    [AvaloniaFact]
+    public async Task The_tab_refuses_an_empty_selection_a_missing_reader_and_a_wrong_file()
+    {
+        Tag("dali-nfc-driver.json");
+        await Run(() => Vm.OnRead());
+        Vm.SelectedAll = false;
+        Assert.Contains("Please select config item(s) to save!", await Run(() => _ = Vm.OnWrite()));
+        Vm.SelectedAll = true;
+
+        NFCDevice.Instance.Close();
+        Assert.Contains("Please connect NFC reader first!", await Run(() => Vm.OnRead()));
+
+        string wrong = Path.Combine(fx.Dir, "wrong.enc");
+        File.WriteAllText(wrong, "not a configuration");
+        PickedFile.Into(Owner, wrong);
+        Assert.Contains("Import config file failed", await Run(() => Vm.OnLoad()));
+        App.ServiceProvider.GetService<GlobalSetting>().LocalMode = false;
     }
 }
