@@ -169,7 +169,7 @@ public sealed class ProductionTests : IDisposable
         byte[] tag = ReadTag(0x1F0);
         Assert.Equal(Convert.FromHexString("02BC02BC"), tag[0x24..0x28]); // AOC 700 mA
         Assert.Equal(Convert.FromHexString("05FF"), tag[0x2C..0x2E]);    // DALI short addresses 5, 255
-        Assert.Equal(Convert.FromHexString("01020304"), tag[0x1E4..0x1E8]); // the OEM password
+        Assert.Equal(Convert.FromHexString("01020304"), tag[0x7C..0x80]); // the OEM password (password1-4 of nfc_data_func_password_protection)
         byte[] state = File.ReadAllBytes(fx.State);                     // the tag's area now needs its password
         Assert.Equal((byte)0x05, state[2048 + 12]);
         Assert.Equal(Convert.FromHexString("AA11BB22CC33DD44"), state[(2048 + 21)..(2048 + 29)]);
