@@ -16,7 +16,7 @@
 #define BANK0_LAST 0x1B
 #define BANK1_LAST 0x77
 
-enum { STATUS_ERROR = -1, STATUS_OK = 0 };
+enum { STATUS_ERROR = -1, STATUS_OK = 0, DEVICE_ARRIVAL = 1 };
 
 /* Action frame (DaliFrame.GetActionCommandFrame): [0] 0x12, [1] frame index, [2] repeat option
  * (bit 0x20: send twice), [3] data bits (0x03 16, 0x06 24, 0x0A 32), [4..7] data right-aligned.
@@ -126,8 +126,8 @@ static void power_up(void)
 {
     static const uint8_t types[GEAR_COUNT][2] = {{6, 0}, {8, 0}, {6, 8}};
     static const uint8_t counts[GEAR_COUNT] = {1, 1, 2};
-    static const uint8_t gtin[GEAR_COUNT][6] = {     /* GTIN-13 1234567890128 / ...135 / ...142 */
-        {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xD0}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xD7}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xDE}};
+    static const uint8_t gtin[GEAR_COUNT][6] = {     /* GTIN-13 2000000000015 (the product in data-features) / 1234567890135 / ...142 */
+        {0x01, 0xD1, 0xA9, 0x4A, 0x20, 0x0F}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xD7}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xDE}};
     static const uint8_t ident[8] = {'S', 'I', 'M', 0, 0, 0, 0, 0};
     rng = (uint32_t)time(NULL) ^ ((uint32_t)getpid() << 16) ^ 0x9E3779B9u;
     for (int i = 0; i < GEAR_COUNT; i++) {
@@ -640,11 +640,28 @@ int send_data(void *handle, const uint8_t *data, int len)
     return result;
 }
 
+/* The master is plugged in from the start: like a USB watcher's first poll (every 500 ms), the
+ * arrival is reported from another thread after the callback is registered. */
+static void *report_arrival(void *arg)
+{
+    (void)arg;
+    usleep(500000);
+    pthread_mutex_lock(&lock);
+    device_change_callback cb = change_callback;
+    pthread_mutex_unlock(&lock);
+    if (cb != NULL)
+        cb(DEVICE_PATH, DEVICE_ARRIVAL);
+    return NULL;
+}
+
 void register_device_change(device_change_callback cb)
 {
+    pthread_t thread;
     pthread_mutex_lock(&lock);
     change_callback = cb;
     pthread_mutex_unlock(&lock);
+    if (cb != NULL && pthread_create(&thread, NULL, report_arrival, NULL) == 0)
+        pthread_detach(thread);
 }
 
 void unregister_device_change(void)

@@ -180,6 +180,13 @@ namespace NORMEMEX.ViewModels.IDALI
                                 ret = await _OnWriteGroup(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
                                 break;
                             }
+                        default:
+                            {
+                                // the other pages are written (and their outcome shown) by OnWrite
+                                await OnWrite(null, index);
+                                ret = true;
+                                break;
+                            }
                     }
                     if (!ret)
                     {
@@ -250,6 +257,13 @@ namespace NORMEMEX.ViewModels.IDALI
                         case DALIFunctionIndexEnums.GROUPS_FUNC_INDEX:
                             {
                                 ret = await _OnReadGroup(shortAddr, isBlockDA24, cb: (v) => { SetReadingBusyTips(v); });
+                                break;
+                            }
+                        default:
+                            {
+                                // the other pages are read (and a failure shown) by _OnReload
+                                await _OnReload(index);
+                                ret = true;
                                 break;
                             }
                     }

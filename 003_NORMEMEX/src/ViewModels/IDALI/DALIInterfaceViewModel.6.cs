@@ -49,7 +49,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             if (group.Selected)
             {
                 // 删除该灯具分组
-                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber1 + groupId), DaliAddressType.SHORT_ADDRESS);
+                var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber1 + groupId), DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                 // On failure the group flag and the tree are left unchanged, and the recount is
                 // skipped.
                 if (!result)
@@ -114,7 +114,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             else
             {
                 var result = await DALIManager.SendDataWithoutAnswer(shortAddr, (byte)(commandNumber + int.Parse(index)),
-                    DaliAddressType.SHORT_ADDRESS);
+                    DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
 
                 if (!result)
                 {

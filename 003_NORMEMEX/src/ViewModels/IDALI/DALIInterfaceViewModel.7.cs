@@ -221,14 +221,16 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     List<PropItemType> props = TunableWhiteSubpageViewModel.GetParams()[0].props;
 
-                    // The lambda loads DTR1 with its second argument and DTR0 with its first, then
-                    // sends channelId as the command to the gear. The DTR results are discarded,
-                    // so only the final send decides success.
+                    // The lambda loads DTR1 with its second argument, DTR0 with its first and DTR2
+                    // with channelId, then sends the device type 8 STORE COLOUR TEMPERATURE Tc LIMIT
+                    // (0xF2). The DTR results are discarded, so only the final send decides success.
                     Func<byte, byte, byte, Task<bool>> setTcFunc = async (low, high, channelId) =>
                     {
                         var _ = (await DALIManager.Send102DTR1Cmd(high)).success;
                         var _1 = (await DALIManager.Send102DTR0Cmd(low)).success;
-                        bool isSent = await DALIManager.SendDataWithoutAnswer(shortAddr, channelId);
+                        var _2 = (await DALIManager.Send102DTR2Cmd(channelId)).success;
+                        await DALIManager.SendEnableDeviceType(8);
+                        bool isSent = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xF2, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                         return isSent;
                     };
 
@@ -253,8 +255,8 @@ namespace NORMEMEX.ViewModels.IDALI
                         if (propItem.name == "physical_warmest")
                         {
                             // The warmest and coolest limits, physical and tc, are sent as the
-                            // codes 3, 2, 1 and 0. The code is the only thing telling the gear
-                            // which limit the DTRs hold.
+                            // codes 3, 2, 1 and 0 in DTR2, which tells the gear which limit
+                            // DTR1 and DTR0 hold.
                             isOk = await setTcFunc(high, low, 3);
                             if (!isOk)
                             {

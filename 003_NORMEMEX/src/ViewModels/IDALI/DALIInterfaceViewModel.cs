@@ -470,6 +470,9 @@ namespace NORMEMEX.ViewModels.IDALI
             CorridorSubpageViewModel = new CorridorSubpageViewModel();
             SceneSubpageViewModel = new DALISceneSubpageViewModel();
             GroupSubpageViewModel = new DALIGroupSubpageViewModel();
+            // A group button adds the selected gear to its group or removes it from it.
+            foreach (var group in GroupSubpageViewModel.GroupModels)
+                group.ToggleCommand = ReactiveCommand.CreateFromTask<string>(Add_Or_Remove_Group);
             IntegratedDALIPowerSupplySubpageViewModel = new IntegratedDALIPowerSupplySubpageViewModel();
             MemoryBank01SubpageViewModel = new MemoryBank01SubpageViewModel();
             EnergyDataSubpageViewModel = new EnergyDataSubpageViewModel();

@@ -15,12 +15,12 @@ public class DeviceNode : ViewModelBase, ICloneable
     [Reactive] public string Title { set; get; }
     [Reactive] public bool IsRoot { set; get; }
     [Reactive] public Bitmap Icon { set; get; }
-    [Reactive] public int GroupID { set; get; }
-    [Reactive] public int ShortAddress { set; get; }
+    [Reactive] public int GroupID { set; get; } = -1;
+    [Reactive] public int ShortAddress { set; get; } = -1;
     [Reactive] public DeviceNode ParentNode { set; get; }
     [Reactive] public DaliDevType DevType { set; get; }
     [Reactive] public int DeviceCount { set; get; }
-    public ObservableCollection<DeviceNode> SubNodes { set; get; }
+    public ObservableCollection<DeviceNode> SubNodes { set; get; } = new();
 
     /// <summary>
     /// Deep copy: child nodes are cloned recursively, but the copy has no ParentNode and IsRoot
