@@ -1,19 +1,54 @@
 using System.Diagnostics;
+using System.Reflection;
 using System.Reactive.Linq;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Platform;
+using Avalonia.Platform.Storage;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
+using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Devices;
 using NORMEMEX.Common.Devices.DALI;
+using NORMEMEX.Common.Programs;
 using NORMEMEX.ViewModels;
 using NORMEMEX.ViewModels.IDALI;
 using NORMEMEX.Views.IDALI;
 using Xunit;
 
 namespace NORMEMEX.Tests;
+
+/// <summary>File pickers that answer with the one path a test names (null: cancelled). Avalonia's storage
+/// interfaces are not for user classes, so the provider and its files are proxies made at run time.</summary>
+public class PathPicker : DispatchProxy, IStorageProviderFactory
+{
+    public static string? Path;
+    private string? file;
+
+    public IStorageProvider CreateProvider(TopLevel topLevel) => Create<IStorageProvider, PathPicker>();
+
+    private static IStorageFile File(string path)
+    {
+        var proxy = Create<IStorageFile, PathPicker>();
+        ((PathPicker)(object)proxy).file = path;
+        return proxy;
+    }
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
+    {
+        "OpenFilePickerAsync" => Task.FromResult<IReadOnlyList<IStorageFile>>(Path == null ? [] : [File(Path)]),
+        "SaveFilePickerAsync" => Task.FromResult(Path == null ? null : File(Path)),
+        "get_Path" => new Uri(file!),
+        "get_Name" => System.IO.Path.GetFileName(file),
+        "OpenReadAsync" => Task.FromResult<Stream>(System.IO.File.OpenRead(file!)),
+        "OpenWriteAsync" => Task.FromResult<Stream>(System.IO.File.Create(file!)),
+        "Dispose" => null,
+        _ => throw new NotSupportedException(method.Name),
+    };
+}
 
 /// <summary>The DALI tab and tools against the libimaster stand-in: a master with three gear (DT6 at
 /// short address 0, DT8 at 1, DT6+DT8 unaddressed), kept in memory for the whole test run.</summary>
@@ -22,7 +57,12 @@ public class DaliTests
     private static readonly List<Window> Opened = new();
     private static Window? owner;
 
-    static DaliTests() => Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Opened.Add(w));
+    private static readonly string Dir = Directory.CreateTempSubdirectory("normemex-dali").FullName;
+
+    static DaliTests()
+    {
+        Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Opened.Add(w));
+    }
 
     private static async Task Until(Func<bool> done, int ms = 30000)
     {
@@ -33,6 +73,17 @@ public class DaliTests
             Dispatcher.UIThread.RunJobs();
             await Task.Delay(20);
         }
+    }
+
+    /// <summary>File pickers answer with path from now on in this test: the picker factory
+    /// TopLevel.StorageProvider asks Avalonia's service locator for (binding it is internal API).</summary>
+    private static void Pick(string path)
+    {
+        PathPicker.Path = path;
+        const BindingFlags any = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        var locator = typeof(AvaloniaLocator).GetProperty("CurrentMutable", any)!.GetValue(null)!;
+        var binding = locator.GetType().GetMethod("Bind", any)!.MakeGenericMethod(typeof(IStorageProviderFactory)).Invoke(locator, null)!;
+        binding.GetType().GetMethods(any).First(m => m.Name == "ToConstant").MakeGenericMethod(typeof(PathPicker)).Invoke(binding, [new PathPicker()]);
     }
 
     /// <summary>Clicks the button labelled text in the last open window that has one (a message box)
@@ -210,5 +261,84 @@ public class DaliTests
 
         Assert.Contains("DALI Short Address is existed!", shown);
         Assert.True(await DALIManager.TestQueryControlGearPresent(0));
+    }
+
+    /// <summary>Exports gear 0's DALI setting and groups through the export window as an .edc file.</summary>
+    private static async Task<string> ExportEdc()
+    {
+        var vm = await Select(0);
+        vm.ExportCommand.Execute().Subscribe();
+        DALIExportConfigWindow? wnd = null;
+        await Until(() => (wnd = Opened.OfType<DALIExportConfigWindow>().LastOrDefault(w => w.IsVisible)) != null);
+        var export = (DALIExportConfigWindowViewModel)wnd!.DataContext!;
+        foreach (var item in export.DALIExportConfigItems)
+            item.IsChecked = item.Value is 6 or 1;
+        await export.ExportCommand.Execute();
+        Assert.True(export.CanSave, export.Tips);
+
+        Pick(Path.Combine(Dir, "gear.edc"));
+        export.SaveCommand.Execute().Subscribe();
+        Assert.Contains("Export config successfully!", await Click("Ok"));
+        wnd.Close();
+        return PathPicker.Path;
+    }
+
+    [AvaloniaFact]
+    public async Task The_export_window_saves_the_gear_configuration_as_an_edc_file()
+    {
+        var config = DALICommandConfigHelper.ParseConfigFile(File.ReadAllBytes(await ExportEdc()))!;
+
+        Assert.Equal(2000000000015ul, config.GTIN);
+        Assert.Equal(new[] { "Groups", "DALI Setting" }, config.Commands.Select(c => c.SectionName).Distinct());
+    }
+
+    /// <summary>The batch programmer as Production › DALI Programming opens it, with the master connected.</summary>
+    private static async Task<DALIBatchProgrammerWindowViewModel> BatchProgrammer()
+    {
+        await Tab();
+        var vm = new DALIBatchProgrammerWindowViewModel(App.ServiceProvider.GetService<ProgramInitializer>()!);
+        var wnd = new DALIBatchProgrammerWindow { DataContext = vm };
+        vm.DALIControllerStateSubscriber.OnEventHappened(3);
+        vm.SetWindow(wnd);
+        wnd.Show();
+        return vm;
+    }
+
+    [AvaloniaFact]
+    public async Task The_batch_programmer_runs_an_edc_file_on_the_matching_gear_and_exports_the_result()
+    {
+        byte? exported = await DALIManager.SendDataWithAnswer(0, 0xA1);
+        string edc = await ExportEdc();
+        await DALIManager.Send102DTR0Cmd(100);
+        await DALIManager.SendDataWithoutAnswer(0, 0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
+        var vm = await BatchProgrammer();
+        Pick(edc);
+        await vm.OpenFileCommand.Execute();
+        Assert.True(vm.CanProgramming);
+        Assert.Equal(new[] { "Groups", "DALI Setting" }, vm.DALIConfigItems.Select(i => i.Name));
+
+        vm.IsKeepShortAddress = true;
+        vm.GoToWorkCommand.Execute("manual").Subscribe();
+        await Click("Ok");
+        await Until(() => vm.BurnSuccessCount + vm.BurnFailureCount > 0 && !vm.IsOnWorking);
+        Assert.Equal(1, vm.BurnSuccessCount);
+        Assert.Equal(exported, await DALIManager.SendDataWithAnswer(0, 0xA1));
+
+        Pick(Path.Combine(Dir, "result.log"));
+        vm.ExportResultCommand.Execute().Subscribe();
+        Assert.Contains("Export result file successfully!", await Click("Ok"));
+        Assert.Contains("GTIN:2000000000015", File.ReadAllText(PathPicker.Path));
+    }
+
+    [AvaloniaFact]
+    public async Task The_batch_programmer_refuses_a_file_that_is_not_an_edc()
+    {
+        var vm = await BatchProgrammer();
+        Pick(Path.Combine(Dir, "bad.edc"));
+        File.WriteAllText(PathPicker.Path!, "not a DALI config");
+        vm.OpenFileCommand.Execute().Subscribe();
+
+        Assert.Contains("Load DALI config file failed!", await Click("Ok"));
+        Assert.Empty(vm.DALIConfigItems);
     }
 }

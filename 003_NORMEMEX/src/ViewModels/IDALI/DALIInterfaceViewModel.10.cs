@@ -312,6 +312,9 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
         var wnd = new DALIExportConfigWindow();
         wnd.DataContext = vm;
+        // Export reads the checked functions from the gear; Save then writes them as an .edc file.
+        vm.ExportCommand = ReactiveCommand.CreateFromTask(async () => { await ExportConfig(vm, wnd); });
+        vm.SaveCommand = ReactiveCommand.CreateFromTask(() => OnExportConfigCommandClicked(vm, wnd));
         wnd.Width = 600;
         wnd.Height = 600;
         var rv = await wnd.ShowDialog<bool>(_MainWindow);

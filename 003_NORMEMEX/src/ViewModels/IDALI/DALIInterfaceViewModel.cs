@@ -492,7 +492,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
             ReadCommand = ReactiveCommand.CreateFromTask(DoReadFunction);
             SaveCommand = ReactiveCommand.CreateFromTask(DoSaveFunction);
-            ExportCommand = ReactiveCommand.CreateFromTask(DoExport);
+            ExportCommand = ReactiveCommand.CreateFromTask(ExportCommandAsync);
             OpenCommandsCommand = ReactiveCommand.CreateFromTask(ShowCommandsWindowAsync);
             ConnectBusCommand = ReactiveCommand.CreateFromTask(DoChangeDevice);
             OpenBusInterfaceWndCommand = ReactiveCommand.CreateFromTask(ShowInterfaceWindowAsync);
