@@ -341,4 +341,58 @@ public class DaliTests
         Assert.Contains("Load DALI config file failed!", await Click("Ok"));
         Assert.Empty(vm.DALIConfigItems);
     }
+
+    /// <summary>The commands window the DALI tab opens for the selected gear.</summary>
+    private static async Task<(DALICommandsViewModel, Window)> Commands(int shortAddress)
+    {
+        var vm = await Select(shortAddress);
+        vm.OpenCommandsCommand.Execute().Subscribe();
+        DALICommandsWindow? wnd = null;
+        await Until(() => (wnd = Opened.OfType<DALICommandsWindow>().LastOrDefault(w => w.IsVisible)) != null);
+        return (vm.DALICommandsViewModel, wnd!);
+    }
+
+    [AvaloniaFact]
+    public async Task The_quick_test_sets_the_level_that_an_administrator_query_reads_back()
+    {
+        var (commands, wnd) = await Commands(0);
+        Assert.False(commands.ShowMemoryBanksFunction); // the manufacturer setting stays locked
+        commands.DALIQuickTestSubpageViewModel.BrightnessDALIValue = 100;
+        await commands.DALIQuickTestSubpageViewModel.SendBrightnessCommand.Execute();
+
+        var admin = commands.DALIAdministratorSubpageViewModel;
+        admin.OperatingObjectType = DaliAddressType.SHORT_ADDRESS;
+        admin.SelectedAddress = 0;
+        admin.SearchCommand = "QUERY ACTUAL LEVEL";
+        await admin.SendAdministratorCommand.Execute();
+        Assert.Equal("100(0x64)", admin.CommandResponseAnswer);
+
+        await commands.DALIQuickTestSubpageViewModel.OFFCommand.Execute();
+        await admin.SendAdministratorCommand.Execute();
+        Assert.Equal("0(0x00)", admin.CommandResponseAnswer);
+        wnd.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task A_sequence_saved_as_cot_opens_again_and_runs_on_the_bus()
+    {
+        var (commands, wnd) = await Commands(0);
+        var sequences = commands.DALISequencesSubpageViewModel;
+        sequences.SequenceItems.Add(new DaliSequenceItem { CommandName = "DAPC", AddressMode = AddressMode.ShortAddress, Address = 0, Level = 77 });
+        Pick(Path.Combine(Dir, "sequence.cot"));
+        sequences.SaveCommand.Execute().Subscribe();
+        await Click("OK");
+        await Click("OK");
+        await Until(() => File.Exists(PathPicker.Path));
+
+        sequences.NewCommand.Execute().Subscribe();
+        await Click("Ok");
+        await Until(() => sequences.SequenceItems.Count == 0);
+        await sequences.OpenCommand.Execute();
+        Assert.Equal("0x004D", sequences.SequenceItems.Single().DisplayFrame);
+
+        await sequences.StartCommand.Execute();
+        Assert.Equal((byte)77, await DALIManager.SendDataWithAnswer(0, 0xA0));
+        wnd.Close();
+    }
 }
