@@ -395,4 +395,38 @@ public class DaliTests
         Assert.Equal((byte)77, await DALIManager.SendDataWithAnswer(0, 0xA0));
         wnd.Close();
     }
+
+    [AvaloniaFact]
+    public async Task The_monitor_shows_bus_frames_unless_paused_and_saves_and_opens_them()
+    {
+        await Tab();
+        var monitor = App.ServiceProvider.GetService<DALIMonitorWindowViewModel>()!;
+        var wnd = new DALIMonitorWindow { DataContext = monitor };
+        wnd.Show();
+        await monitor.ResumeRecordCommand.Execute();
+        monitor.ClearBufferCommand.Execute().Subscribe();
+        await Click("Ok");
+        await Until(() => monitor.DaliDataItemSource.Count == 0);
+
+        await DALIManager.SendDataWithAnswer(0, 0xA1);
+        await Until(() => monitor.DaliDataItemSource.Count == 2);
+        Assert.Equal("ANSWER", monitor.DaliDataItemSource[1].CommandType);
+        await monitor.PauseRecordCommand.Execute();
+        await DALIManager.SendDataWithAnswer(0, 0xA1);
+        Assert.Equal(2, monitor.DaliDataItemSource.Count);
+
+        Pick(Path.Combine(Dir, "bus.txt"));
+        monitor.SaveToLogCommand.Execute().Subscribe();
+        await Click("Ok");
+        Assert.Equal(3, File.ReadAllLines(PathPicker.Path!).Length);
+        Pick(Path.Combine(Dir, "bus.edm"));
+        monitor.SaveToLogCommand.Execute().Subscribe();
+        await Click("Ok");
+        monitor.ClearBufferCommand.Execute().Subscribe();
+        await Click("Ok");
+        await Until(() => monitor.DaliDataItemSource.Count == 0);
+        await monitor.ImportFromFileCommand.Execute();
+        Assert.Equal(2, monitor.DaliDataItemSource.Count);
+        wnd.Hide();
+    }
 }
