@@ -62,6 +62,7 @@ public class DaliTests
     static DaliTests()
     {
         Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Opened.Add(w));
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(Dir, true);
     }
 
     private static async Task Until(Func<bool> done, int ms = 30000)
@@ -115,12 +116,19 @@ public class DaliTests
         return vm;
     }
 
-    /// <summary>Addresses the bus (System Extension) and selects the gear at shortAddress in the tree.</summary>
-    private static async Task<DALIInterfaceViewModel> Select(int shortAddress)
+    /// <summary>The DALI tab after addressing the bus (System Extension): the three gear at 0, 1 and 2.</summary>
+    private static async Task<DALIInterfaceViewModel> Addressed()
     {
         var vm = await Tab();
         vm.AddressingOptionsType = DALIAddressingOptions.SYSTEM_EXTENSION;
         await vm.AddressingCommand.Execute();
+        return vm;
+    }
+
+    /// <summary>Addresses the bus (System Extension) and selects the gear at shortAddress in the tree.</summary>
+    private static async Task<DALIInterfaceViewModel> Select(int shortAddress)
+    {
+        var vm = await Addressed();
         await Run(() => vm.SelectedNode = vm.DeviceNodes[0].SubNodes.First(n => n.ShortAddress == shortAddress));
         return vm;
     }
@@ -161,9 +169,7 @@ public class DaliTests
     [AvaloniaFact]
     public async Task System_extension_finds_the_three_gear_and_addresses_the_new_one()
     {
-        var vm = await Tab();
-        vm.AddressingOptionsType = DALIAddressingOptions.SYSTEM_EXTENSION;
-        await vm.AddressingCommand.Execute();
+        var vm = await Addressed();
 
         Assert.Equal(new[] { 0, 1, 2 }, vm.DeviceNodes[0].SubNodes.Select(n => n.ShortAddress).Order());
         Assert.Equal(3, vm.AddressingDeviceNodes[0].DeviceCount);
@@ -428,5 +434,30 @@ public class DaliTests
         await monitor.ImportFromFileCommand.Execute();
         Assert.Equal(2, monitor.DaliDataItemSource.Count);
         wnd.Hide();
+    }
+
+    [AvaloniaFact]
+    public async Task The_diagnostic_engine_checks_the_bus_and_exports_its_report_and_log()
+    {
+        await Addressed();
+        var vm = new DaliDiagnosticWindowViewModel(App.ServiceProvider.GetService<ProgramInitializer>()!.ProductDALIGears);
+        var wnd = new DaliDiagnosticWindow { DataContext = vm };
+        vm.OwnerWindow = wnd;
+        wnd.Show();
+        vm.ProjectName = "Bench";
+        vm.EngineerName = "Tester";
+        await vm.StartDiagnosticCommand.Execute();
+        await Until(() => vm.CanExport);
+        Assert.Equal(3, vm.DeviceCount);
+
+        Pick(Path.Combine(Dir, "report.md"));
+        vm.ExportReportCommand.Execute().Subscribe();
+        await Until(() => File.Exists(Path.Combine(Dir, "report_log.txt")));
+        Assert.Contains("Bench", File.ReadAllText(PathPicker.Path!));
+        Pick(Path.Combine(Dir, "report.pdf"));
+        vm.ExportReportCommand.Execute().Subscribe();
+        await Until(() => File.Exists(PathPicker.Path!));
+        Assert.StartsWith("%PDF", File.ReadAllText(PathPicker.Path!));
+        wnd.Close();
     }
 }
