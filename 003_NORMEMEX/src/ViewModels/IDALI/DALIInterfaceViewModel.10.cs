@@ -311,10 +311,12 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         await DALICommandConfigs();
 
         var wnd = new DALIExportConfigWindow();
-        wnd.DataContext = vm;
+        vm.GTIN = DALIBasicInfoSubpageViewModel.GTIN;
+        vm.ModelName = DALIBasicInfoSubpageViewModel.ModelName;
         // Export reads the checked functions from the gear; Save then writes them as an .edc file.
         vm.ExportCommand = ReactiveCommand.CreateFromTask(async () => { await ExportConfig(vm, wnd); });
         vm.SaveCommand = ReactiveCommand.CreateFromTask(() => OnExportConfigCommandClicked(vm, wnd));
+        wnd.DataContext = vm;
         wnd.Width = 600;
         wnd.Height = 600;
         var rv = await wnd.ShowDialog<bool>(_MainWindow);
