@@ -121,7 +121,9 @@ public class DaliTests
     {
         var vm = await Tab();
         vm.AddressingOptionsType = DALIAddressingOptions.SYSTEM_EXTENSION;
-        await vm.AddressingCommand.Execute();
+        vm.AddressingTips = "";
+        vm.AddressingCommand.Execute().Subscribe();
+        await Until(() => vm.AddressingTips == "Search completed!" && vm.DeviceNodes[0].SubNodes.Count > 0);
         return vm;
     }
 
@@ -406,9 +408,10 @@ public class DaliTests
     public async Task The_monitor_shows_bus_frames_unless_paused_and_saves_and_opens_them()
     {
         await Tab();
-        var monitor = App.ServiceProvider.GetService<DALIMonitorWindowViewModel>()!;
-        var wnd = new DALIMonitorWindow { DataContext = monitor };
-        wnd.Show();
+        var main = App.ServiceProvider.GetService<MainWindowViewModel>()!;
+        await main.OpenDALIMonitorCommand.Execute();
+        var monitor = (DALIMonitorWindowViewModel)main.DALIMonitorWindow.DataContext!;
+        await Until(() => monitor.OwnerWindow == main.DALIMonitorWindow && main.DALIMonitorWindow.IsVisible);
         await monitor.ResumeRecordCommand.Execute();
         monitor.ClearBufferCommand.Execute().Subscribe();
         await Click("Ok");
@@ -433,7 +436,7 @@ public class DaliTests
         await Until(() => monitor.DaliDataItemSource.Count == 0);
         await monitor.ImportFromFileCommand.Execute();
         Assert.Equal(2, monitor.DaliDataItemSource.Count);
-        wnd.Hide();
+        main.DALIMonitorWindow.Hide();
     }
 
     [AvaloniaFact]
@@ -459,5 +462,24 @@ public class DaliTests
         await Until(() => File.Exists(PathPicker.Path!));
         Assert.StartsWith("%PDF", File.ReadAllText(PathPicker.Path!));
         wnd.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task Without_a_connected_master_a_search_reports_the_send_failure()
+    {
+        var vm = await Tab();
+        string path = DALIDevice.Instance.CurrentDevicePath;
+        DALIDevice.Instance.Close();
+        try
+        {
+            vm.AddressingCommand.Execute().Subscribe();
+            Assert.Contains("Send data failure", await Click("Ok"));
+            Assert.Empty(vm.DeviceNodes[0].SubNodes);
+        }
+        finally
+        {
+            DALIDevice.Instance.SelectDevice(path);
+            DALIDevice.Instance.Open();
+        }
     }
 }
