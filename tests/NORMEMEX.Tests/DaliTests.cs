@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Reactive.Linq;
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.Platform;
 using Avalonia.Platform.Storage;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -23,12 +22,10 @@ namespace NORMEMEX.Tests;
 
 /// <summary>File pickers that answer with the one path a test names (null: cancelled). Avalonia's storage
 /// interfaces are not for user classes, so the provider and its files are proxies made at run time.</summary>
-public class PathPicker : DispatchProxy, IStorageProviderFactory
+public class PathPicker : DispatchProxy
 {
     public static string? Path;
     private string? file;
-
-    public IStorageProvider CreateProvider(TopLevel topLevel) => Create<IStorageProvider, PathPicker>();
 
     private static IStorageFile File(string path)
     {
@@ -55,6 +52,7 @@ public class PathPicker : DispatchProxy, IStorageProviderFactory
 public class DaliTests
 {
     private static readonly List<Window> Opened = new();
+    private static readonly TimeSpan Limit = TimeSpan.FromSeconds(60); // a command stuck on a dialog fails instead of hanging
     private static Window? owner;
 
     private static readonly string Dir = Directory.CreateTempSubdirectory("normemex-dali").FullName;
@@ -76,15 +74,13 @@ public class DaliTests
         }
     }
 
-    /// <summary>File pickers answer with path from now on in this test: the picker factory
-    /// TopLevel.StorageProvider asks Avalonia's service locator for (binding it is internal API).</summary>
-    private static void Pick(string path)
+    /// <summary>The file pickers of window answer with path from now on: its storage provider (kept in a
+    /// private field of TopLevel, as no public API sets it) is a PathPicker.</summary>
+    private static void Pick(string path, TopLevel window)
     {
         PathPicker.Path = path;
-        const BindingFlags any = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var locator = typeof(AvaloniaLocator).GetProperty("CurrentMutable", any)!.GetValue(null)!;
-        var binding = locator.GetType().GetMethod("Bind", any)!.MakeGenericMethod(typeof(IStorageProviderFactory)).Invoke(locator, null)!;
-        binding.GetType().GetMethods(any).First(m => m.Name == "ToConstant").MakeGenericMethod(typeof(PathPicker)).Invoke(binding, [new PathPicker()]);
+        typeof(TopLevel).GetField("_storageProvider", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .SetValue(window, DispatchProxy.Create<IStorageProvider, PathPicker>());
     }
 
     /// <summary>Clicks the button labelled text in the last open window that has one (a message box)
@@ -281,10 +277,10 @@ public class DaliTests
         var export = (DALIExportConfigWindowViewModel)wnd!.DataContext!;
         foreach (var item in export.DALIExportConfigItems)
             item.IsChecked = item.Value is 6 or 1;
-        await export.ExportCommand.Execute();
+        await export.ExportCommand.Execute().Timeout(Limit);
         Assert.True(export.CanSave, export.Tips);
 
-        Pick(Path.Combine(Dir, "gear.edc"));
+        Pick(Path.Combine(Dir, "gear.edc"), wnd);
         export.SaveCommand.Execute().Subscribe();
         Assert.Contains("Export config successfully!", await Click("Ok"));
         wnd.Close();
@@ -320,8 +316,8 @@ public class DaliTests
         await DALIManager.Send102DTR0Cmd(100);
         await DALIManager.SendDataWithoutAnswer(0, 0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
         var vm = await BatchProgrammer();
-        Pick(edc);
-        await vm.OpenFileCommand.Execute();
+        Pick(edc, Opened.OfType<DALIBatchProgrammerWindow>().Last());
+        await vm.OpenFileCommand.Execute().Timeout(Limit);
         Assert.True(vm.CanProgramming);
         Assert.Equal(new[] { "Groups", "DALI Setting" }, vm.DALIConfigItems.Select(i => i.Name));
 
@@ -332,22 +328,24 @@ public class DaliTests
         Assert.Equal(1, vm.BurnSuccessCount);
         Assert.Equal(exported, await DALIManager.SendDataWithAnswer(0, 0xA1));
 
-        Pick(Path.Combine(Dir, "result.log"));
+        Pick(Path.Combine(Dir, "result.log"), Opened.OfType<DALIBatchProgrammerWindow>().Last());
         vm.ExportResultCommand.Execute().Subscribe();
         Assert.Contains("Export result file successfully!", await Click("Ok"));
         Assert.Contains("GTIN:2000000000015", File.ReadAllText(PathPicker.Path));
+        Opened.OfType<DALIBatchProgrammerWindow>().Last().Close();
     }
 
     [AvaloniaFact]
     public async Task The_batch_programmer_refuses_a_file_that_is_not_an_edc()
     {
         var vm = await BatchProgrammer();
-        Pick(Path.Combine(Dir, "bad.edc"));
+        Pick(Path.Combine(Dir, "bad.edc"), Opened.OfType<DALIBatchProgrammerWindow>().Last());
         File.WriteAllText(PathPicker.Path!, "not a DALI config");
         vm.OpenFileCommand.Execute().Subscribe();
 
         Assert.Contains("Load DALI config file failed!", await Click("Ok"));
         Assert.Empty(vm.DALIConfigItems);
+        Opened.OfType<DALIBatchProgrammerWindow>().Last().Close();
     }
 
     /// <summary>The commands window the DALI tab opens for the selected gear.</summary>
@@ -366,17 +364,17 @@ public class DaliTests
         var (commands, wnd) = await Commands(0);
         Assert.False(commands.ShowMemoryBanksFunction); // the manufacturer setting stays locked
         commands.DALIQuickTestSubpageViewModel.BrightnessDALIValue = 100;
-        await commands.DALIQuickTestSubpageViewModel.SendBrightnessCommand.Execute();
+        await commands.DALIQuickTestSubpageViewModel.SendBrightnessCommand.Execute().Timeout(Limit);
 
         var admin = commands.DALIAdministratorSubpageViewModel;
         admin.OperatingObjectType = DaliAddressType.SHORT_ADDRESS;
         admin.SelectedAddress = 0;
         admin.SearchCommand = "QUERY ACTUAL LEVEL";
-        await admin.SendAdministratorCommand.Execute();
+        await admin.SendAdministratorCommand.Execute().Timeout(Limit);
         Assert.Equal("100(0x64)", admin.CommandResponseAnswer);
 
-        await commands.DALIQuickTestSubpageViewModel.OFFCommand.Execute();
-        await admin.SendAdministratorCommand.Execute();
+        await commands.DALIQuickTestSubpageViewModel.OFFCommand.Execute().Timeout(Limit);
+        await admin.SendAdministratorCommand.Execute().Timeout(Limit);
         Assert.Equal("0(0x00)", admin.CommandResponseAnswer);
         wnd.Close();
     }
@@ -387,7 +385,7 @@ public class DaliTests
         var (commands, wnd) = await Commands(0);
         var sequences = commands.DALISequencesSubpageViewModel;
         sequences.SequenceItems.Add(new DaliSequenceItem { CommandName = "DAPC", AddressMode = AddressMode.ShortAddress, Address = 0, Level = 77 });
-        Pick(Path.Combine(Dir, "sequence.cot"));
+        Pick(Path.Combine(Dir, "sequence.cot"), wnd);
         sequences.SaveCommand.Execute().Subscribe();
         await Click("OK");
         await Click("OK");
@@ -396,10 +394,10 @@ public class DaliTests
         sequences.NewCommand.Execute().Subscribe();
         await Click("Ok");
         await Until(() => sequences.SequenceItems.Count == 0);
-        await sequences.OpenCommand.Execute();
+        await sequences.OpenCommand.Execute().Timeout(Limit);
         Assert.Equal("0x004D", sequences.SequenceItems.Single().DisplayFrame);
 
-        await sequences.StartCommand.Execute();
+        await sequences.StartCommand.Execute().Timeout(Limit);
         Assert.Equal((byte)77, await DALIManager.SendDataWithAnswer(0, 0xA0));
         wnd.Close();
     }
@@ -409,10 +407,10 @@ public class DaliTests
     {
         await Tab();
         var main = App.ServiceProvider.GetService<MainWindowViewModel>()!;
-        await main.OpenDALIMonitorCommand.Execute();
+        await main.OpenDALIMonitorCommand.Execute().Timeout(Limit);
         var monitor = (DALIMonitorWindowViewModel)main.DALIMonitorWindow.DataContext!;
         await Until(() => monitor.OwnerWindow == main.DALIMonitorWindow && main.DALIMonitorWindow.IsVisible);
-        await monitor.ResumeRecordCommand.Execute();
+        await monitor.ResumeRecordCommand.Execute().Timeout(Limit);
         monitor.ClearBufferCommand.Execute().Subscribe();
         await Click("Ok");
         await Until(() => monitor.DaliDataItemSource.Count == 0);
@@ -420,21 +418,21 @@ public class DaliTests
         await DALIManager.SendDataWithAnswer(0, 0xA1);
         await Until(() => monitor.DaliDataItemSource.Count == 2);
         Assert.Equal("ANSWER", monitor.DaliDataItemSource[1].CommandType);
-        await monitor.PauseRecordCommand.Execute();
+        await monitor.PauseRecordCommand.Execute().Timeout(Limit);
         await DALIManager.SendDataWithAnswer(0, 0xA1);
         Assert.Equal(2, monitor.DaliDataItemSource.Count);
 
-        Pick(Path.Combine(Dir, "bus.txt"));
+        Pick(Path.Combine(Dir, "bus.txt"), main.DALIMonitorWindow);
         monitor.SaveToLogCommand.Execute().Subscribe();
         await Click("Ok");
         Assert.Equal(3, File.ReadAllLines(PathPicker.Path!).Length);
-        Pick(Path.Combine(Dir, "bus.edm"));
+        Pick(Path.Combine(Dir, "bus.edm"), main.DALIMonitorWindow);
         monitor.SaveToLogCommand.Execute().Subscribe();
         await Click("Ok");
         monitor.ClearBufferCommand.Execute().Subscribe();
         await Click("Ok");
         await Until(() => monitor.DaliDataItemSource.Count == 0);
-        await monitor.ImportFromFileCommand.Execute();
+        await monitor.ImportFromFileCommand.Execute().Timeout(Limit);
         Assert.Equal(2, monitor.DaliDataItemSource.Count);
         main.DALIMonitorWindow.Hide();
     }
@@ -449,15 +447,15 @@ public class DaliTests
         wnd.Show();
         vm.ProjectName = "Bench";
         vm.EngineerName = "Tester";
-        await vm.StartDiagnosticCommand.Execute();
+        await vm.StartDiagnosticCommand.Execute().Timeout(Limit);
         await Until(() => vm.CanExport);
         Assert.Equal(3, vm.DeviceCount);
 
-        Pick(Path.Combine(Dir, "report.md"));
+        Pick(Path.Combine(Dir, "report.md"), wnd);
         vm.ExportReportCommand.Execute().Subscribe();
         await Until(() => File.Exists(Path.Combine(Dir, "report_log.txt")));
         Assert.Contains("Bench", File.ReadAllText(PathPicker.Path!));
-        Pick(Path.Combine(Dir, "report.pdf"));
+        Pick(Path.Combine(Dir, "report.pdf"), wnd);
         vm.ExportReportCommand.Execute().Subscribe();
         await Until(() => File.Exists(PathPicker.Path!));
         Assert.StartsWith("%PDF", File.ReadAllText(PathPicker.Path!));
