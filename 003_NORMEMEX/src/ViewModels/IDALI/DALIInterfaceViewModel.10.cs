@@ -311,6 +311,11 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         await DALICommandConfigs();
 
         var wnd = new DALIExportConfigWindow();
+        vm.GTIN = DALIBasicInfoSubpageViewModel.GTIN;
+        vm.ModelName = DALIBasicInfoSubpageViewModel.ModelName;
+        // Export reads the checked functions from the gear; Save then writes them as an .edc file.
+        vm.ExportCommand = ReactiveCommand.CreateFromTask(async () => { await ExportConfig(vm, wnd); });
+        vm.SaveCommand = ReactiveCommand.CreateFromTask(() => OnExportConfigCommandClicked(vm, wnd));
         wnd.DataContext = vm;
         wnd.Width = 600;
         wnd.Height = 600;
