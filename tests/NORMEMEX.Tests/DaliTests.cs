@@ -254,6 +254,57 @@ public class DaliTests
     }
 
     [AvaloniaFact]
+    public async Task The_aoc_page_writes_the_output_current_to_its_memory_bank()
+    {
+        var vm = await Select(0);
+        Assert.True(vm.DALIAOCSubpageViewModel.IsSupport);
+        await Run(() => vm.FunctionTabIndex = (int)DALIFunctionIndexEnums.AOC_FUNC_INDEX);
+        vm.DALIAOCSubpageViewModel.ColdAOCVM.Value = 500;
+        await Run(async () => { vm.SaveCommand.Execute().Subscribe(); await Click("Ok"); });
+
+        vm.DALIAOCSubpageViewModel.ColdAOCVM.Value = 350;
+        await Run(() => vm.ReadCommand.Execute().Subscribe());
+        Assert.Equal(500, vm.DALIAOCSubpageViewModel.ColdAOCVM.Value);
+    }
+
+    /// <summary>Each page kept in a manufacturer-specific memory bank: its switch (a property path
+    /// from the tab's view model) is turned over, written, and read back from the gear.</summary>
+    [AvaloniaTheory]
+    [InlineData(DALIFunctionIndexEnums.CLO_FUNC_INDEX, "CLOSubpageViewModel.Channel01VM.Enabled")]
+    [InlineData(DALIFunctionIndexEnums.DC_EMERGENCY_INDEX, "DCEmergencySubpageViewModel.Channel01VM.Enabled")]
+    [InlineData(DALIFunctionIndexEnums.CORRIDOR_INDEX, "CorridorSubpageViewModel.Enabled")]
+    [InlineData(DALIFunctionIndexEnums.LUMINAIRE_TEMPERATURE_PROTECTION_FUNC_INDEX, "LuminaireTemperatureProtectionSubpageViewModel.IsEnabled")]
+    [InlineData(DALIFunctionIndexEnums.LUMINAIRE_END_OF_LIFE_FUNC_INDEX, "EndOfLifeSubpageViewModel.IsEnabled")]
+    [InlineData(DALIFunctionIndexEnums.NIGHT_ENERGY_SAVING_MODE_FUNC_INDEX, "NightEnergySavingModeSubpageViewModel.IsEnabled")]
+    [InlineData(DALIFunctionIndexEnums.INTEGRATED_POWER_SUPPLY_FUNC_INDEX, "IntegratedDALIPowerSupplySubpageViewModel.IsEnabled")]
+    public async Task A_manufacturer_bank_page_writes_its_switch_to_the_gear(DALIFunctionIndexEnums page, string path)
+    {
+        var vm = await Select(0);
+        await Run(() => vm.FunctionTabIndex = (int)page);
+        string[] names = path.Split('.');
+        object owner = names[..^1].Aggregate((object)vm, (o, name) => o.GetType().GetProperty(name)!.GetValue(o)!);
+        var flag = owner.GetType().GetProperty(names[^1])!;
+        bool was = (bool)flag.GetValue(owner)!;
+        flag.SetValue(owner, !was);
+        await Run(async () => { vm.SaveCommand.Execute().Subscribe(); await Click("Ok"); });
+
+        flag.SetValue(owner, was);
+        await Run(() => vm.ReadCommand.Execute().Subscribe());
+        Assert.Equal(!was, flag.GetValue(owner));
+    }
+
+    [AvaloniaFact]
+    public async Task The_energy_and_diagnostics_pages_read_the_gears_report_banks()
+    {
+        var vm = await Select(0);
+        Assert.True(vm.EnergyDataSubpageViewModel.IsSupport && vm.DiagnosticsAndMaintenanceSubpageViewModel.IsSupport);
+        await Run(() => vm.FunctionTabIndex = (int)DALIFunctionIndexEnums.ENERGY_POWER_FUNC_INDEX);
+        Assert.Equal("0", vm.EnergyDataSubpageViewModel.ActivePower);
+        await Run(() => vm.FunctionTabIndex = (int)DALIFunctionIndexEnums.DIAGNOSTICS_DATA_FUNC_INDEX);
+        Assert.Equal("230", vm.DiagnosticsAndMaintenanceSubpageViewModel.DiagnosticDriverDataViewModel.SupplyVoltage);
+    }
+
+    [AvaloniaFact]
     public async Task A_new_short_address_already_on_the_bus_is_refused()
     {
         var vm = await Select(0);

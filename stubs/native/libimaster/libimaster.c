@@ -15,6 +15,9 @@
 #define YES 0xFF
 #define BANK0_LAST 0x1B
 #define BANK1_LAST 0x77
+#define BANKS 16
+#define TYPES 4
+#define FACTORY_LAST 0x24            /* the largest manufacturer-specific bank (14) */
 
 enum { STATUS_ERROR = -1, STATUS_OK = 0, DEVICE_ARRIVAL = 1 };
 
@@ -35,8 +38,13 @@ enum {
 typedef void (*data_callback)(void *device, int status, const uint8_t *data, int len);
 typedef void (*device_change_callback)(const char *devicePath, int status);
 
+struct bank {
+    int number;                   /* -1: no bank */
+    uint8_t data[BANK1_LAST + 1];
+};
+
 struct gear {
-    uint8_t types[2], ntypes;
+    uint8_t types[TYPES], ntypes;
     uint8_t short_addr;
     uint32_t random_addr, search_addr;
     int init_state;               /* 0 disabled, 1 enabled, 2 withdrawn */
@@ -46,7 +54,7 @@ struct gear {
     uint8_t scene[16];
     uint16_t groups;
     int limit_error, power_cycle_seen, power_failure, write_enabled, next_type;
-    uint8_t bank0[BANK0_LAST + 1], bank1[BANK1_LAST + 1];
+    struct bank banks[BANKS];     /* [0] bank 0, [1] bank 1, then manufacturer-specific banks */
     uint8_t curve, fast_fade, protector;                       /* DT6 */
     uint16_t tc, temp_tc, tc_coolest, tc_warmest, phys_coolest, phys_warmest;
     uint8_t temp_type, tc_out_of_range, gear_features;         /* DT8 */
@@ -117,23 +125,52 @@ static int at_reset_values(const struct gear *g)
         && g->groups == 0 && g->random_addr == 0xFFFFFF && g->search_addr == 0xFFFFFF;
 }
 
-/* Gear 0: DT6 at short address 0; gear 1: DT8 (colour temperature) at 1; gear 2: DT6 and DT8, not
- * yet addressed. Memory bank 0 follows IEC 62386-102 (GTIN at 0x03, firmware version at 0x09,
- * identification number at 0x0B, hardware version at 0x13, part versions at 0x15); its location
- * 0x1B holds 0x04 on DT8 gear, which the desktop program reads as "DT8 product". Bank 1 (luminaire
- * data) is blank (MASK) and locked until 0x55 is written to its lock byte. */
+static int has_type(const struct gear *g, uint8_t type)
+{
+    for (int i = 0; i < g->ntypes; i++)
+        if (g->types[i] == type)
+            return 1;
+    return 0;
+}
+
+/* Gear 0's manufacturer-specific memory banks (IEC 62386-102 format) with their factory content, by
+ * location: 0 the last accessible location (the desktop program tells each feature by it), 1 the
+ * indicator byte, 2 the lock byte (set locked at power-up), the content from 3. Banks 201-207 are
+ * those of IEC 62386-250/252/253 (device types 49, 51, 52), which gear 0 also reports. */
+static const struct { int number; uint8_t data[FACTORY_LAST + 1]; } factory_banks[] = {
+    {14, {0x24, [3] = 0, 1}},                   /* CLO: off, version 1; its 16 points are set below */
+    {18, {0x09, [3] = 0x01, 0x5E}},             /* AOC: 350 mA */
+    {19, {0x0D, [3] = 1, 0, 90, 105, 10, 0x0F, 0x6E, 0x00, 0x00, 0x27, 0x10}},  /* temperature protection: off, derating 90 C, shutdown 105 C to 10 %, NTC B 3950, 10 kOhm */
+    {21, {0x05, [3] = 1, 0, 50}},               /* end of life: off, 50 kh */
+    {22, {0x13, [3] = 1, 0, 0, 120, 100, 0, 120, 70, 0, 240, 50, 0, 60, 70, 0, 60, 100}},  /* night saving: off, five segments (minutes, %) */
+    {69, {0x14, [16] = 10, 0xFF, 0xFF}},        /* DC emergency: off, level 10 %, no colour temperature, nothing locked */
+    {123, {0x1D, [4] = 1, 1, 1, 0,              /* internal firmware 1.1, hardware 1.0; corridor from 14: */
+           [14] = 0, 0, 1, 100, 0, 60, 5, 50, 0, 60, 5, 20, 0x01, 0x2C, 5, 10}},  /* off, fade on 1, levels 100/50/20/10 %, run on 60/60/300 s, fade down 5 */
+    {201, {0x06, [3] = 1, 50, 60, 1}},          /* bus power supply: 50 mA guaranteed, 60 mA maximum, on */
+    {202, {0x0F, [3] = 1}}, {203, {0x0F, [3] = 1}}, {204, {0x0F, [3] = 1}},  /* energy reporting: nothing counted yet */
+    {205, {0x1C, [3] = 1, [11] = 0x08, 0xFC, 50, 95, [27] = 85, 100}},  /* control gear: 230.0 V, 50 Hz, PF 0.95, no failures, 25 C, 100 % */
+    {206, {0x20, [3] = 1, [18] = 0x01, 0x68, 0x01, 0x5E, [32] = 85}},  /* light source: 36.0 V, 350 mA, 25 C */
+    {207, {0x07, [3] = 1, 50, 85, 0x01, 0xF4}},  /* luminaire: 50 kh rated life at 25 C, 50000 starts */
+};
+
+/* Gear 0: DT6 at short address 0 (with the banks above); gear 1: DT8 (colour temperature) at 1;
+ * gear 2: DT6 and DT8, not yet addressed. Memory bank 0 follows IEC 62386-102 (GTIN at 0x03,
+ * firmware version at 0x09, identification number at 0x0B, hardware version at 0x13, part versions
+ * at 0x15); its location 0x1B holds 0x04 on DT8 gear, which the desktop program reads as "DT8
+ * product". Bank 1 (luminaire data) is blank (MASK) and locked until 0x55 is written to its lock byte. */
 static void power_up(void)
 {
-    static const uint8_t types[GEAR_COUNT][2] = {{6, 0}, {8, 0}, {6, 8}};
-    static const uint8_t counts[GEAR_COUNT] = {1, 1, 2};
+    static const uint8_t types[GEAR_COUNT][TYPES] = {{6, 49, 51, 52}, {8}, {6, 8}};
+    static const uint8_t counts[GEAR_COUNT] = {4, 1, 2};
     static const uint8_t gtin[GEAR_COUNT][6] = {     /* GTIN-13 2000000000015 (the product in data-features) / 1234567890135 / ...142 */
         {0x01, 0xD1, 0xA9, 0x4A, 0x20, 0x0F}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xD7}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xDE}};
     static const uint8_t ident[8] = {'S', 'I', 'M', 0, 0, 0, 0, 0};
     rng = (uint32_t)time(NULL) ^ ((uint32_t)getpid() << 16) ^ 0x9E3779B9u;
     for (int i = 0; i < GEAR_COUNT; i++) {
         struct gear *g = &gears[i];
+        uint8_t *bank0 = g->banks[0].data, *bank1 = g->banks[1].data;
         memset(g, 0, sizeof *g);
-        memcpy(g->types, types[i], 2);
+        memcpy(g->types, types[i], TYPES);
         g->ntypes = counts[i];
         g->short_addr = i < 2 ? (uint8_t)i : MASK;
         g->phm = 1;
@@ -141,30 +178,37 @@ static void power_up(void)
         g->last_active = g->actual;
         g->power_cycle_seen = g->power_failure = 1;
         g->next_type = -1;
-        g->bank0[0x00] = BANK0_LAST;
-        g->bank0[0x02] = 1;                        /* last accessible memory bank */
-        memcpy(g->bank0 + 0x03, gtin[i], 6);
-        g->bank0[0x09] = 1;                        /* firmware version 1.0 */
-        memcpy(g->bank0 + 0x0B, ident, 8);
-        g->bank0[0x12] = (uint8_t)(i + 1);
-        g->bank0[0x13] = 1;                        /* hardware version 1.0 */
-        g->bank0[0x15] = 0x08;                     /* 101 version 2.0 */
-        g->bank0[0x16] = 0x08;                     /* 102 version 2.0 */
-        g->bank0[0x17] = MASK;                     /* no 103 part */
-        g->bank0[0x19] = 1;                        /* one logical control gear unit, index 0 */
-        g->bank0[0x1B] = g->types[g->ntypes - 1] == 8 ? 0x04 : 0x00;
-        memset(g->bank1, MASK, sizeof g->bank1);
-        g->bank1[0x00] = BANK1_LAST;
+        for (int b = 2; b < BANKS; b++)
+            g->banks[b].number = -1;
+        g->banks[1].number = 1;
+        bank0[0x00] = BANK0_LAST;
+        bank0[0x02] = 1;                           /* last accessible memory bank */
+        memcpy(bank0 + 0x03, gtin[i], 6);
+        bank0[0x09] = 1;                           /* firmware version 1.0 */
+        memcpy(bank0 + 0x0B, ident, 8);
+        bank0[0x12] = (uint8_t)(i + 1);
+        bank0[0x13] = 1;                           /* hardware version 1.0 */
+        bank0[0x15] = 0x08;                        /* 101 version 2.0 */
+        bank0[0x16] = 0x08;                        /* 102 version 2.0 */
+        bank0[0x17] = MASK;                        /* no 103 part */
+        bank0[0x19] = 1;                           /* one logical control gear unit, index 0 */
+        bank0[0x1B] = has_type(g, 8) ? 0x04 : 0x00;
+        memset(bank1, MASK, sizeof g->banks[1].data);
+        bank1[0x00] = BANK1_LAST;
+    }
+    for (size_t b = 0; b < sizeof factory_banks / sizeof factory_banks[0]; b++) {
+        struct bank *bank = &gears[0].banks[2 + b];
+        bank->number = factory_banks[b].number;
+        memcpy(bank->data, factory_banks[b].data, sizeof factory_banks[b].data);
+        bank->data[2] = MASK;
+        gears[0].banks[0].data[0x02] = (uint8_t)bank->number;
+        if (bank->number == 14)
+            for (int p = 0; p < 16; p++) {         /* CLO points: 0, 5 ... 75 kh at 85 ... 100 % */
+                bank->data[5 + 2 * p] = (uint8_t)(5 * p);
+                bank->data[6 + 2 * p] = (uint8_t)(85 + p);
+            }
     }
     powered = 1;
-}
-
-static int has_type(const struct gear *g, uint8_t type)
-{
-    for (int i = 0; i < g->ntypes; i++)
-        if (g->types[i] == type)
-            return 1;
-    return 0;
 }
 
 static int addressed(const struct gear *g, uint8_t a)
@@ -208,9 +252,17 @@ static int fade_steps(const struct gear *g)
     return steps[g->fade_rate & 15];
 }
 
+static uint8_t *find_bank(struct gear *g, uint8_t number)
+{
+    for (int b = 0; b < BANKS; b++)
+        if (g->banks[b].number == number)
+            return g->banks[b].data;
+    return NULL;
+}
+
 static int read_memory(struct gear *g)
 {
-    const uint8_t *bank = g->dtr1 == 0 ? g->bank0 : g->dtr1 == 1 ? g->bank1 : NULL;
+    const uint8_t *bank = find_bank(g, g->dtr1);
     if (bank == NULL || g->dtr0 > bank[0])
         return NO_ANSWER;
     int loc = g->dtr0;
@@ -221,12 +273,13 @@ static int read_memory(struct gear *g)
     return bank[loc];
 }
 
-/* Bank 1 only: the lock byte (location 2) is always writeable, the rest while it holds 0x55. */
+/* Banks other than 0: the lock byte (location 2) is always writeable, the rest while it holds 0x55. */
 static int write_memory(struct gear *g, uint8_t value)
 {
+    uint8_t *bank = g->dtr1 == 0 ? NULL : find_bank(g, g->dtr1);
     int loc = g->dtr0, written = 0;
-    if (g->dtr1 == 1 && loc >= 2 && loc <= BANK1_LAST && (loc == 2 || g->bank1[2] == 0x55)) {
-        g->bank1[loc] = value;
+    if (bank != NULL && loc >= 2 && loc <= bank[0] && (loc == 2 || bank[2] == 0x55)) {
+        bank[loc] = value;
         written = 1;
     }
     if (g->dtr0 < MASK)
@@ -350,8 +403,8 @@ static int gear_command(struct gear *g, uint8_t cmd, uint8_t dt, int next_type)
     case 0x20: reset_variables(g); g->power_cycle_seen = 0; break;
     case 0x21: g->dtr0 = g->actual; break;
     case 0x24:                                 /* RESET MEMORY BANK: bank 1 when unlocked */
-        if ((g->dtr0 == 0 || g->dtr0 == 1) && g->bank1[2] == 0x55)
-            memset(g->bank1 + 3, MASK, BANK1_LAST - 2);
+        if ((g->dtr0 == 0 || g->dtr0 == 1) && g->banks[1].data[2] == 0x55)
+            memset(g->banks[1].data + 3, MASK, BANK1_LAST - 2);
         break;
     case 0x2A:
         g->max = g->dtr0 < g->min ? g->min : g->dtr0 > 254 ? 254 : g->dtr0;

@@ -247,7 +247,8 @@ static cJSON *resolve(cJSON *items, const char *propName, cJSON **bit)
 }
 
 /* Applies [{"propName","value","arrayValue","bitValue"}...] over the block's old bytes and returns
- * exactly its normBlockCount*4 bytes; nothing (outLen 0) for an unknown block or property.
+ * exactly its normBlockCount*4 bytes (a memory-bank map, type "dali_mb", is written location by
+ * location: exactly byteCount bytes); nothing (outLen 0) for an unknown block or property.
  * fillPaddingBytes zeroes the bytes after byteCount, fillReserveBytes the bytes no item covers;
  * otherwise those keep their old values. */
 void updateValuesFromOldDataByNameByInstance(void *p, const char *name, const char *propRawJson,
@@ -260,6 +261,7 @@ void updateValuesFromOldDataByNameByInstance(void *p, const char *name, const ch
     int le = little_endian(in), first, last, ok = 1;
     cJSON *block = find_block(in, name), *items = cJSON_GetObjectItemCaseSensitive(block, "items"), *item, *bit, *prop;
     int count = block ? int_of(block, "byteCount") : 0, total = (count + 3) / 4 * 4;
+    if (strcmp(str_of(active_map(in), "type"), "dali_mb") == 0) total = count;
     *outDataLen = 0;
     if (count <= 0 || total > BYTES_CAP) return;
     if (oldDataLen > 0) memcpy(buf, oldData, oldDataLen < total ? oldDataLen : total);

@@ -162,7 +162,7 @@ public class TableSheetModel(IEnumerable<MultiDT6CurrentsProduct> rows)
 }
 
 /// <summary>
-/// Property names of the AOC memory bank (bank 18) values the AOC page writes.
+/// Property names that the AOC write reads for its 7-byte layout (products with an operation mode).
 /// </summary>
 public static class AOC
 {

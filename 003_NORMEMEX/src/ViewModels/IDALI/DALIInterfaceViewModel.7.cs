@@ -550,8 +550,8 @@ namespace NORMEMEX.ViewModels.IDALI
                     {
                         propsRows[0].props.ForEach(x =>
                         {
-                            if (x.name == AOC.AUTO_ID_REPEAT_COUNT_NAME) aocData[0] = (byte)x.value;
-                            else if (x.name == AOC.POST_ADDRESSING_DELAY_NAME) aocData[1] = (byte)x.value;
+                            // the page's channel 1 current, high byte first, as the AOC read maps it
+                            if (x.name == "aoc_cold_white") { aocData[0] = (byte)(x.value >> 8); aocData[1] = (byte)x.value; }
                         });
                     }
                     else
