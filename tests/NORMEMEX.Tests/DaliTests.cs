@@ -15,6 +15,7 @@ using NORMEMEX.Common.Devices.DALI;
 using NORMEMEX.Common.Programs;
 using NORMEMEX.ViewModels;
 using NORMEMEX.ViewModels.IDALI;
+using NORMEMEX.ViewModels.Settings;
 using NORMEMEX.Views.IDALI;
 using Xunit;
 
@@ -428,6 +429,34 @@ public class DaliTests
         await admin.SendAdministratorCommand.Execute().Timeout(Limit);
         Assert.Equal("0(0x00)", admin.CommandResponseAnswer);
         wnd.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task Behind_the_manufacturer_key_the_memory_bank_tool_writes_a_bank_that_reads_back()
+    {
+        // begins behind the key: the debug page's switch, shown once a manufacturer key is accepted
+        var debug = new DebugViewModel { EnabledDALIMBFunction = true };
+        var (commands, wnd) = await Commands(0);
+        var tool = commands.DALIMemoryBankSubpageViewModel;
+        try
+        {
+            Assert.True(commands.ShowMemoryBanksFunction);
+            tool.Bank = 1;
+            tool.ReadBankCommand.Execute().Subscribe();
+            Assert.Contains("Read Memory Bank 1 Completed!", await Click("Ok"));
+            tool.MemoryBankItems.First(i => i.Index == 3).Value = 0x42;
+            tool.WriteBankCommand.Execute().Subscribe();
+            Assert.Contains("Write Memory Bank 1 Completed!", await Click("Ok"));
+
+            tool.ReadBankCommand.Execute().Subscribe();
+            await Click("Ok");
+            Assert.Equal(0x42, tool.MemoryBankItems.First(i => i.Index == 3).Value);
+        }
+        finally
+        {
+            debug.EnabledDALIMBFunction = false;
+            wnd.Close();
+        }
     }
 
     [AvaloniaFact]
