@@ -138,7 +138,8 @@ static int has_type(const struct gear *g, uint8_t type)
  * indicator byte, 2 the lock byte (set locked at power-up), the content from 3. Banks 201-207 are
  * those of IEC 62386-250/252/253 (device types 49, 51, 52), which gear 0 also reports. */
 static const struct { int number; uint8_t data[FACTORY_LAST + 1]; } factory_banks[] = {
-    {14, {0x24, [3] = 0, 1}},                   /* CLO: off, version 1; its 16 points are set below */
+    {14, {0x24, [3] = 0, 1, 0, 85, 5, 86, 10, 87, 15, 88, 20, 89, 25, 90, 30, 91, 35, 92,  /* CLO: off, version 1, */
+          40, 93, 45, 94, 50, 95, 55, 96, 60, 97, 65, 98, 70, 99, 75, 100}},  /* 16 points: 0, 5 ... 75 kh at 85 ... 100 % */
     {18, {0x09, [3] = 0x01, 0x5E}},             /* AOC: 350 mA */
     {19, {0x0D, [3] = 1, 0, 90, 105, 10, 0x0F, 0x6E, 0x00, 0x00, 0x27, 0x10}},  /* temperature protection: off, derating 90 C, shutdown 105 C to 10 %, NTC B 3950, 10 kOhm */
     {21, {0x05, [3] = 1, 0, 50}},               /* end of life: off, 50 kh */
@@ -196,18 +197,14 @@ static void power_up(void)
         memset(bank1, MASK, sizeof g->banks[1].data);
         bank1[0x00] = BANK1_LAST;
     }
-    for (size_t b = 0; b < sizeof factory_banks / sizeof factory_banks[0]; b++) {
+    size_t factory_count = sizeof factory_banks / sizeof factory_banks[0];
+    for (size_t b = 0; b < factory_count; b++) {
         struct bank *bank = &gears[0].banks[2 + b];
         bank->number = factory_banks[b].number;
         memcpy(bank->data, factory_banks[b].data, sizeof factory_banks[b].data);
         bank->data[2] = MASK;
-        gears[0].banks[0].data[0x02] = (uint8_t)bank->number;
-        if (bank->number == 14)
-            for (int p = 0; p < 16; p++) {         /* CLO points: 0, 5 ... 75 kh at 85 ... 100 % */
-                bank->data[5 + 2 * p] = (uint8_t)(5 * p);
-                bank->data[6 + 2 * p] = (uint8_t)(85 + p);
-            }
     }
+    gears[0].banks[0].data[0x02] = (uint8_t)factory_banks[factory_count - 1].number;  /* last accessible memory bank */
     powered = 1;
 }
 
