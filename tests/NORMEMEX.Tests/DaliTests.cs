@@ -319,16 +319,17 @@ public class DaliTests
         Assert.True(await DALIManager.TestQueryControlGearPresent(0));
     }
 
-    /// <summary>Exports gear 0's DALI setting and groups through the export window as an .edc file.</summary>
+    /// <summary>Writes 500 mA on gear 0's AOC page, then exports the gear through the export window, its
+    /// items ticked as it offers them, as an .edc file.</summary>
     private static async Task<string> ExportEdc()
     {
         var vm = await Select(0);
+        await Run(() => vm.FunctionTabIndex = (int)DALIFunctionIndexEnums.AOC_FUNC_INDEX);
+        await WriteAoc(vm, 500);
         vm.ExportCommand.Execute().Subscribe();
         DALIExportConfigWindow? wnd = null;
         await Until(() => (wnd = Opened.OfType<DALIExportConfigWindow>().LastOrDefault(w => w.IsVisible)) != null);
         var export = (DALIExportConfigWindowViewModel)wnd!.DataContext!;
-        foreach (var item in export.DALIExportConfigItems)
-            item.IsChecked = item.Value is 6 or 1;
         await export.ExportCommand.Execute().Timeout(Limit);
         Assert.True(export.CanSave, export.Tips);
 
@@ -339,13 +340,22 @@ public class DaliTests
         return PathPicker.Path;
     }
 
+    /// <summary>Writes current from the AOC page, which the tab shows.</summary>
+    private static async Task WriteAoc(DALIInterfaceViewModel vm, int current)
+    {
+        vm.DALIAOCSubpageViewModel.ColdAOCVM.Value = current;
+        await Run(async () => { vm.SaveCommand.Execute().Subscribe(); await Click("Ok"); });
+    }
+
     [AvaloniaFact]
     public async Task The_export_window_saves_the_gear_configuration_as_an_edc_file()
     {
         var config = DALICommandConfigHelper.ParseConfigFile(File.ReadAllBytes(await ExportEdc()))!;
 
         Assert.Equal(2000000000015ul, config.GTIN);
-        Assert.Equal(new[] { "Groups", "DALI Setting" }, config.Commands.Select(c => c.SectionName).Distinct());
+        Assert.Contains("Colour", config.Commands.Select(c => c.SectionName));
+        // the AOC section writes bank 18 from location 3: 500 mA, high byte first
+        Assert.Equal(new[] { 0x01, 0xF4 }, config.Commands.Where(c => c.SectionName == "AOC" && c.WithAnswer).Select(c => c.Data[1]));
     }
 
     /// <summary>The batch programmer as Production › DALI Programming opens it, with the master connected.</summary>
@@ -367,11 +377,13 @@ public class DaliTests
         string edc = await ExportEdc();
         await DALIManager.Send102DTR0Cmd(100);
         await DALIManager.SendDataWithoutAnswer(0, 0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
+        var tab = await Tab();
+        await WriteAoc(tab, 350);
         var vm = await BatchProgrammer();
         Pick(edc, Opened.OfType<DALIBatchProgrammerWindow>().Last());
         await vm.OpenFileCommand.Execute().Timeout(Limit);
         Assert.True(vm.CanProgramming);
-        Assert.Equal(new[] { "Groups", "DALI Setting" }, vm.DALIConfigItems.Select(i => i.Name));
+        Assert.Contains("AOC", vm.DALIConfigItems.Select(i => i.Name));
 
         vm.IsKeepShortAddress = true;
         vm.GoToWorkCommand.Execute("manual").Subscribe();
@@ -379,6 +391,9 @@ public class DaliTests
         await Until(() => vm.BurnSuccessCount + vm.BurnFailureCount > 0 && !vm.IsOnWorking);
         Assert.Equal(1, vm.BurnSuccessCount);
         Assert.Equal(exported, await DALIManager.SendDataWithAnswer(0, 0xA1));
+        tab.DALIAOCSubpageViewModel.ColdAOCVM.Value = 0;
+        await Run(() => tab.ReadCommand.Execute().Subscribe());
+        Assert.Equal(500, tab.DALIAOCSubpageViewModel.ColdAOCVM.Value);
 
         Pick(Path.Combine(Dir, "result.log"), Opened.OfType<DALIBatchProgrammerWindow>().Last());
         vm.ExportResultCommand.Execute().Subscribe();

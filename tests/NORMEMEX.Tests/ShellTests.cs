@@ -228,7 +228,7 @@ public class ShellTests
     public void The_manufacturer_tab_refuses_every_key()
     {
         var debug = Main.SettingViewModel.DebugViewModel;
-        foreach (var key in new[] { "", "manufacturer", "7c2608250bb0927d29e48ccb77ec26232a630407524d08aaa1da5cbfc46287ec" })
+        foreach (var key in new[] { "", "manufacturer" })
         {
             debug.ManufacturerPwd = key;
             debug.ValidateCommand.Execute().Subscribe();

@@ -186,7 +186,10 @@ public class TwoWireTests : IClassFixture<FirmwareServer>, IDisposable
     [AvaloniaFact]
     public async Task Two_wire_driver_upgrade_from_a_hex_file_gives_the_driver_its_version()
     {
-        Mp02Simulator.Current.Driver = (6, 43);
+        // the driver the program finds when started with MP02_SIM_DRIVER=6.43
+        Environment.SetEnvironmentVariable("MP02_SIM_DRIVER", "6.43");
+        Mp02Simulator.Current.Reset();
+        Environment.SetEnvironmentVariable("MP02_SIM_DRIVER", null);
         _pickedFile = HexFile("6.43_v1.3.hex");
         var view = ShowTwoWireTab();
 
@@ -200,7 +203,6 @@ public class TwoWireTests : IClassFixture<FirmwareServer>, IDisposable
     [AvaloniaFact]
     public async Task Two_wire_upgrade_refuses_a_hex_file_without_type_and_version_in_its_name()
     {
-        Mp02Simulator.Current.Driver = (6, 43);
         _pickedFile = HexFile("driver-upgrade.hex");
         var view = ShowTwoWireTab();
 

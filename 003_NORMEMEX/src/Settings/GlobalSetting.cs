@@ -1,6 +1,4 @@
 // The desktop program's shared settings: one instance, registered in MyServiceProvider.
-using System.Security.Cryptography;
-using System.Text;
 
 namespace NORMEMEX.Settings
 {
@@ -34,9 +32,6 @@ namespace NORMEMEX.Settings
 
         public bool EnabledDALIMBFunction { get; private set; }
 
-        // SHA-256 of the manufacturer key; the key itself is kept nowhere in the project.
-        const string ManufacturerKeyHash = "7c2608250bb0927d29e48ccb77ec26232a630407524d08aaa1da5cbfc46287ec";
-
         public void UpdateConfig(ManufacturerFunctions function, bool enabled)
         {
             if (function == ManufacturerFunctions.BLE_DEBUG_MODE)
@@ -45,13 +40,9 @@ namespace NORMEMEX.Settings
                 EnabledDALIMBFunction = enabled;
         }
 
-        public bool ValidateManufacturerKey(string key)
-        {
-            var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(key ?? string.Empty)));
-            if (!string.Equals(hash, ManufacturerKeyHash, StringComparison.OrdinalIgnoreCase))
-                return false;
-            EnableManufacturerEntry = true;
-            return true;
-        }
+        /// <summary>
+        /// The project ships no manufacturer key and no rule for one: every key is refused.
+        /// </summary>
+        public bool ValidateManufacturerKey(string key) => false;
     }
 }

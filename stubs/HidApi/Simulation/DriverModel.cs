@@ -12,7 +12,8 @@ namespace HidApi.Simulation;
 /// </summary>
 internal sealed class DriverModel
 {
-    // Two-wire product type 6 / family 1 (600-1200 mA), driver firmware 1.2 (reported major first).
+    // Two-wire product type 6 / family 1 (600-1200 mA), driver firmware 1.2 (reported major first);
+    // MP02_SIM_DRIVER ("type.subtype", e.g. 6.43) where the program starts gives another type and subtype.
     public byte DeviceType = 6, DeviceFamily = 1;
     private byte _firmwareMajor = 1, _firmwareMinor = 2;
     private const int MinAoc = 600, MaxAoc = 1200;
@@ -28,6 +29,12 @@ internal sealed class DriverModel
     private readonly uint _systemOnSeconds = 36000, _lampOnSeconds = 32400;
     private readonly byte _tempDriver = 45, _tempLamp = 40, _highestTemp = 68;
     private readonly byte _overTempCount = 0, _openCount = 0, _shortCount = 0;
+
+    public DriverModel()
+    {
+        if (Environment.GetEnvironmentVariable("MP02_SIM_DRIVER")?.Split('.') is [var type, var subtype])
+            (DeviceType, DeviceFamily) = (byte.Parse(type), byte.Parse(subtype));
+    }
 
     public byte[]? Handle(byte[] body)
     {

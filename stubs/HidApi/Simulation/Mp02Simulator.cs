@@ -35,7 +35,7 @@ public sealed class Mp02Simulator : ISimulatedDevice
 
     public int Beeps { get; private set; }
 
-    /// <summary>Type and subtype of the driver on the two-wire port (6 / 1 at first).</summary>
+    /// <summary>Type and subtype of the driver on the two-wire port (6 / 1 at first, unless MP02_SIM_DRIVER names another).</summary>
     public (byte Type, byte Subtype) Driver
     {
         get => (_driver.DeviceType, _driver.DeviceFamily);

@@ -16,7 +16,7 @@
 #define BANK0_LAST 0x1B
 #define BANK1_LAST 0x77
 #define BANKS 16
-#define TYPES 4
+#define TYPES 5
 #define FACTORY_LAST 0x24            /* the largest manufacturer-specific bank (14) */
 
 enum { STATUS_ERROR = -1, STATUS_OK = 0, DEVICE_ARRIVAL = 1 };
@@ -154,15 +154,16 @@ static const struct { int number; uint8_t data[FACTORY_LAST + 1]; } factory_bank
     {207, {0x07, [3] = 1, 50, 85, 0x01, 0xF4}},  /* luminaire: 50 kh rated life at 25 C, 50000 starts */
 };
 
-/* Gear 0: DT6 at short address 0 (with the banks above); gear 1: DT8 (colour temperature) at 1;
+/* Gear 0: DT6 and DT8 (colour temperature, as the catalogued product it carries) at short address 0
+ * (with the banks above); gear 1: DT8 (colour temperature) at 1;
  * gear 2: DT6 and DT8, not yet addressed. Memory bank 0 follows IEC 62386-102 (GTIN at 0x03,
  * firmware version at 0x09, identification number at 0x0B, hardware version at 0x13, part versions
  * at 0x15); its location 0x1B holds 0x04 on DT8 gear, which the desktop program reads as "DT8
  * product". Bank 1 (luminaire data) is blank (MASK) and locked until 0x55 is written to its lock byte. */
 static void power_up(void)
 {
-    static const uint8_t types[GEAR_COUNT][TYPES] = {{6, 49, 51, 52}, {8}, {6, 8}};
-    static const uint8_t counts[GEAR_COUNT] = {4, 1, 2};
+    static const uint8_t types[GEAR_COUNT][TYPES] = {{6, 8, 49, 51, 52}, {8}, {6, 8}};
+    static const uint8_t counts[GEAR_COUNT] = {5, 1, 2};
     static const uint8_t gtin[GEAR_COUNT][6] = {     /* GTIN-13 2000000000015 (the product in data-features) / 1234567890135 / ...142 */
         {0x01, 0xD1, 0xA9, 0x4A, 0x20, 0x0F}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xD7}, {0x01, 0x1F, 0x71, 0xFB, 0x04, 0xDE}};
     static const uint8_t ident[8] = {'S', 'I', 'M', 0, 0, 0, 0, 0};

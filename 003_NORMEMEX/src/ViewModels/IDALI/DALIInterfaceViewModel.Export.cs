@@ -312,12 +312,12 @@ public partial class DALIInterfaceViewModel
             if (DALIAOCSubpageViewModel.IsSupport)
             {
                 var settings = DALIAOCSubpageViewModel.GetParams();
-                // Defaults to two zero bytes if no aoc_current prop is present.
+                // Defaults to two zero bytes if no aoc_cold_white prop (the page's channel 1 current) is present.
                 var aocData = new byte[2];
                 // only one prop in aoc
                 settings[0].props.ForEach(x =>
                 {
-                    if (x.name == "aoc_current")
+                    if (x.name == "aoc_cold_white")
                     {
                         // The current is stored big-endian. For example, 500 = 0x01F4 gives 0x01
                         // and then 0xF4.
