@@ -14,7 +14,7 @@ internal sealed class DriverModel
 {
     // Two-wire product type 6 / family 1 (600-1200 mA), driver firmware 1.2 (reported major first);
     // MP02_SIM_DRIVER ("type.subtype", e.g. 6.43) where the program starts gives another type and subtype.
-    public byte DeviceType = 6, DeviceFamily = 1;
+    private readonly byte DeviceType = 6, DeviceFamily = 1;
     private byte _firmwareMajor = 1, _firmwareMinor = 2;
     private const int MinAoc = 600, MaxAoc = 1200;
     // CLO: version 0, reserved, off, 16 points of (hour i, 100 %). 0-10 V: linear curve, 9.00 V / 1.50 V,

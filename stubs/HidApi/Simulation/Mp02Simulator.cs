@@ -35,13 +35,6 @@ public sealed class Mp02Simulator : ISimulatedDevice
 
     public int Beeps { get; private set; }
 
-    /// <summary>Type and subtype of the driver on the two-wire port (6 / 1 at first, unless MP02_SIM_DRIVER names another).</summary>
-    public (byte Type, byte Subtype) Driver
-    {
-        get => (_driver.DeviceType, _driver.DeviceFamily);
-        set { lock (this) (_driver.DeviceType, _driver.DeviceFamily) = value; }
-    }
-
     /// <summary>Line noise: this many of the next firmware fragments arrive with their first byte damaged.</summary>
     public int CorruptFragments { get; set; }
 
