@@ -260,8 +260,7 @@ public class DaliTests
         var vm = await Select(0);
         Assert.True(vm.DALIAOCSubpageViewModel.IsSupport);
         await Run(() => vm.FunctionTabIndex = (int)DALIFunctionIndexEnums.AOC_FUNC_INDEX);
-        vm.DALIAOCSubpageViewModel.ColdAOCVM.Value = 500;
-        await Run(async () => { vm.SaveCommand.Execute().Subscribe(); await Click("Ok"); });
+        await WriteAoc(vm, 500);
 
         vm.DALIAOCSubpageViewModel.ColdAOCVM.Value = 350;
         await Run(() => vm.ReadCommand.Execute().Subscribe());
