@@ -63,11 +63,15 @@ namespace MP02Iso15693
         public void ScanDevices(bool updateCheck = true)
         {
             var deviceList = new List<DeviceItem>();
-            // Enumerates every HID device and opens each one to read its ids, so any device that
-            // fails to open throws out of the scan.
+            // Enumerates every HID device and opens each one to read its ids; any device that
+            // fails to open is skipped.
             foreach (var enumerateDevice in Hid.Enumerate(0x0, 0x0))
             {
-                using var device = enumerateDevice.ConnectToDevice();
+                using var device = TryConnect(enumerateDevice);
+                if (device == null)
+                {
+                    continue;
+                }
                 var productId = device.GetDeviceInfo().ProductId;
                 var vendorId = device.GetDeviceInfo().VendorId;
                 if (productId == this.HID_PID && vendorId == HID_VID)
@@ -92,6 +96,18 @@ namespace MP02Iso15693
             this.CurrentDevice = null;
             DeviceList.Clear();
             DeviceList.AddRange(deviceList);
+        }
+
+        private static Device? TryConnect(DeviceInfo info)
+        {
+            try
+            {
+                return info.ConnectToDevice();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
 
