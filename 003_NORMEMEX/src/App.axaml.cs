@@ -96,11 +96,14 @@ public class App : Application
         // 生成日志信息
         string errorLog = $"【{DateTime.Now:yyyy-MM-dd HH:mm:ss}】{exceptionType}：\n{ex.Message}\n堆栈跟踪：{ex.StackTrace}";
         Console.WriteLine(errorLog);
-        var dialogMessage = MessageBoxManager.GetMessageBoxStandard(
-            "Error", ex.Message, ButtonEnum.Ok, Icon.Error, WindowStartupLocation.CenterScreen);
-        // Not awaited because this can run off the UI thread during a crash path; the dialog is
-        // started and left to run.
-        _ = dialogMessage.ShowAsync();
+        // Posted to the UI thread because this can run off it during a crash path; the dialog is
+        // started there and left to run.
+        Dispatcher.UIThread.Post(() =>
+        {
+            var dialogMessage = MessageBoxManager.GetMessageBoxStandard(
+                "Error", ex.Message, ButtonEnum.Ok, Icon.Error, WindowStartupLocation.CenterScreen);
+            _ = dialogMessage.ShowAsync();
+        });
     }
 
 
