@@ -228,8 +228,8 @@ public class RangeSlider : ContentControl
         // Both ends are clamped into [min, max] and swapped if crossed, so the drawing stays
         // consistent even when bound values arrive out of order; the properties themselves are
         // left unchanged.
-        double clampedStart = Math.Clamp(SelectionStart, min, max);
-        double clampedEnd = Math.Clamp(SelectionEnd, min, max);
+        double clampedStart = Math.Max(Math.Min(SelectionStart, max), min);
+        double clampedEnd = Math.Max(Math.Min(SelectionEnd, max), min);
 
         // Ensure start <= end
         if (clampedStart > clampedEnd)
@@ -342,7 +342,7 @@ public class RangeSlider : ContentControl
             // Clamping against the other handle's current value keeps the start never above the
             // end; snapping happens first, so a snapped tick beyond the other handle is pulled
             // back to it.
-            newStart = Math.Clamp(newStart, min, SelectionEnd);
+            newStart = Math.Min(Math.Max(newStart, min), SelectionEnd);
             SelectionStart = newStart;
         }
         else if (isDraggingEnd)
