@@ -116,6 +116,16 @@ namespace NORMEMEX.Helpers
                 throw new FormatException($"数据长度不匹配：声明{byteCount}字节，但实际{dataStr.Length / 2}字节");
             }
 
+            int sum = 0;
+            for (int k = 1; k < line.Length; k += 2)
+            {
+                sum += Convert.ToByte(line.Substring(k, 2), 16);
+            }
+            if ((sum & 0xFF) != 0)
+            {
+                throw new FormatException($"校验和错误：0x{checkSum:X2}");
+            }
+
             // 按记录类型处理
             switch (recordType)
             {
