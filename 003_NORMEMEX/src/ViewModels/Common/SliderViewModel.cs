@@ -146,7 +146,13 @@ namespace NORMEMEX.ViewModels.Common
 		{
 			SliderViewModel s = new()
 			{
-				Value = Value
+				Name = Name,
+				Unit = Unit,
+				Min = Min,
+				Max = Max,
+				Value = Value,
+				ValueConvert = ValueConvert,
+				CheckDelegate = CheckDelegate
 			};
 			return s;
 		}
