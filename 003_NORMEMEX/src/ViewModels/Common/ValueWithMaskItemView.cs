@@ -46,7 +46,7 @@ namespace NORMEMEX.ViewModels.Common
 					// cleared input resets to Minimum.
 					if (_Value == Minimum) this.RaiseAndSetIfChanged(ref _Value, Minimum + 1);
 					_Value = Minimum;
-					this.RaiseAndSetIfChanged(ref _Value, Minimum);
+					this.RaisePropertyChanged(nameof(Value));
 					OnValueChange?.Invoke(Minimum);
 				}
 				else
