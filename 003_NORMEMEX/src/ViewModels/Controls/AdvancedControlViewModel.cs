@@ -106,14 +106,13 @@ public class AdvancedControlViewModel:ViewModelBase,Interfaces.IIOControl
                 var bytes = NativeReader.ReadMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, pTag, StartAddress,
                     ReadSize);
                 var tt = new List<RowData>();
-                for (var i = 0; i < bytes.Length; i+=4)
+                for (var i = 0; i < bytes.Length && i/4 < RowDataList.Count; i+=4)
                 {
                     var cc=bytes.Take(new Range(i,i+4)).ToArray();
                     tt.Add(new RowData(cc,i/4,$"#{i/4}"));
                     // Each four-byte chunk lands in the row of the same ordinal as its position in
-                    // the returned buffer, so the first chunk always goes to row 0 whatever
-                    // StartAddress was. A buffer longer than 1024 bytes would index past the 256
-                    // rows.
+                    // the returned buffer; Write puts row n back at StartAddress + n * 4. Chunks
+                    // that would fall past the last of the 256 rows are not shown.
                     RowDataList[i/4]=new RowData(cc,i/4,$"#{i/4}");
                 }
             }
@@ -129,12 +128,12 @@ public class AdvancedControlViewModel:ViewModelBase,Interfaces.IIOControl
     }
 
     /// <summary>
-    /// Writes rows 0 to ReadSize - 1 back to the blocks they were read from, starting at
-    /// StartAddress.
+    /// Writes rows 0 to ReadSize - 1, at most the 256 rows, back to the blocks they were read from,
+    /// starting at StartAddress.
     /// </summary>
     public OptStatus Write(IntPtr pInTag,OptAsyncProgressDelegate progress)
     {
-        for (var i = 0; i < ReadSize; i++)
+        for (var i = 0; i < ReadSize && i < RowDataList.Count; i++)
         {
             if (NativeReader.WriteMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, pInTag, StartAddress + i * 4, 1, RowDataList[i].bytes) != NativeReader.StatusCode.OK)
                 return new OptStatus() { status = OptStatusEnum.OPT_FAILURE, message = $"Write {RowDataList[i].name} failed." };
