@@ -1820,10 +1820,10 @@ public class ConfigControlViewModel : ViewModelBase, IFuncControl, IIOControl, I
             }
 
             // Emergency colour temperature needs warm/cold white and dim flag 0. It also needs
-            // firmware major at least 10 and minor at least 30, each checked on its own.
+            // firmware version 10.30 or later.
             bool isSupportEmergencyColorTemperature = BasicDeviceCapInfo.support_warm_and_cold_white 
                 && BasicDeviceCapInfo.dali_and_dim_setting_func_flag == 0 
-                && NewProduct.IdentModel.FirmwareVersionMajor >= 10 && NewProduct.IdentModel.FirmwareVersionMinor >= 30;
+                && (NewProduct.IdentModel.FirmwareVersionMajor > 10 || (NewProduct.IdentModel.FirmwareVersionMajor == 10 && NewProduct.IdentModel.FirmwareVersionMinor >= 30));
             DCEmergencySubpageViewModel.Channel01VM.IsSupportEmergencyColorTemperature = isSupportEmergencyColorTemperature;
             DCEmergencySubpageViewModel.Channel02VM.IsSupportEmergencyColorTemperature = isSupportEmergencyColorTemperature;
             
