@@ -136,8 +136,8 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         }
 
         /// <summary>
-        /// Builds one AC amplitude dimming parameter item. Voltages go into both the prop list and
-        /// the report, but brightness goes into the report only, as a percentage.
+        /// Builds one AC amplitude dimming parameter item. Voltages and brightness go into both the
+        /// prop list and the report, with brightness reported as a percentage.
         /// </summary>
         public List<ParamItemType> GetParams()
         {
@@ -155,7 +155,9 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             proplist.Add(new PropJsonType { propName = "maximum_dim_ac_voltage", value = Convert.ToInt32(MaximumDimACVoltage) });
             reportlist.Add(new PropReportItemType { name = "Maximum Dimming AC Voltage", value = $"{MaximumDimACVoltage}V" });
 
+            proplist.Add(new PropJsonType { propName = "minimum_dim_brightness", value = Convert.ToInt32(MinimumDimBrightness) });
             reportlist.Add(new PropReportItemType { name = "Minimum Dimming Brightness", value = $"{MinimumDimBrightness}%" });
+            proplist.Add(new PropJsonType { propName = "maximum_dim_brightness", value = Convert.ToInt32(MaximumDimBrightness) });
             reportlist.Add(new PropReportItemType { name = "Maximum Dimming Brightness", value = $"{MaximumDimBrightness}%" });
         
             // Props and report lines are grouped under the AC amplitude dimming data name in the
