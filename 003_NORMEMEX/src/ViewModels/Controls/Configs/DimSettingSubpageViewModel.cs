@@ -218,6 +218,19 @@ namespace NORMEMEX.ViewModels.Controls.Configs
                 value = Convert.ToInt32(FadeTime).ToString()
             });
 
+            // <- dimming_curve ->
+            props.Add(new()
+            {
+                propName = "dimming_curve",
+                value = Convert.ToInt32(DimmingCurve)
+            });
+
+            propReports.Add(new()
+            {
+                name = "Dimming Curve",
+                value = Convert.ToInt32(DimmingCurve).ToString()
+            });
+
             // <- failure_level ->
             props.Add(new()
             {
