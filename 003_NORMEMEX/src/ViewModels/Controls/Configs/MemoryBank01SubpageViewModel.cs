@@ -330,7 +330,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             reports.Add(new PropReportItemType { name = $"Nominal Minimum AC Mains Voltage", value = NominalMinACMainsVoltage.IsMaskChecked ? "MASK" : $"{NominalMinACMainsVoltage.Value ?? NominalMinACMainsVoltage.Maximum}V" });
 
             // Nominal Max AC Mains Voltage
-            props.Add(new PropJsonType { propName = "nominal_maximum_ac_mains_voltage", value = (long)(NominalMaxACMainsVoltage.IsMaskChecked ? 0xFFFFFF : NominalMaxACMainsVoltage.Value ?? NominalMaxACMainsVoltage.Maximum) });
+            props.Add(new PropJsonType { propName = "nominal_maximum_ac_mains_voltage", value = (long)(NominalMaxACMainsVoltage.IsMaskChecked ? 0xFFFF : NominalMaxACMainsVoltage.Value ?? NominalMaxACMainsVoltage.Maximum) });
             reports.Add(new PropReportItemType { name = $"Nominal Maximum AC Mains Voltage", value = NominalMaxACMainsVoltage.IsMaskChecked ? "MASK" : $"{NominalMaxACMainsVoltage.Value ?? NominalMaxACMainsVoltage.Maximum}V" });
 
 
