@@ -185,13 +185,13 @@ public class MemoryBank207ChannelViewModel : ViewModelBase, IChannelViewModel, I
             {
                 name = "Rated Median Useful Life Of Source Starts",
                 section = sectionName,
-                value = $"{(RatedMedianUsefulLifeSourceState.IsMaskChecked ? "MASK" : $"{RatedMedianUsefulLifeSourceState.Value}" + "Starts")}"
+                value = $"{(RatedMedianUsefulLifeSourceState.IsMaskChecked ? "MASK" : $"{RatedMedianUsefulLifeSourceState.ExtendValue}" + "Starts")}"
             });
         }
         else
         {
             // On channel 1 the report shows ExtendValue, which is the stored value times 100.
-            // Channel 2 reports the raw stored value.
+            // Channel 2 reports the same converted value.
             list.Add(new PropJsonType
             {
                 propName = "rated_median_useful_life_of_source_starts0",
