@@ -529,10 +529,10 @@ namespace NORMEMEX.ViewModels.Controls.Configs
                 /// Some of products are on product list.
                 var currentLimit = MultiDT6CurrentsProductList.GetList().Where(x => x.DriverType == ident.DeviceType
                   && x.DriverSubtype == ident.DeviceSubType
-                  && (ident.FirmwareVersionMajor >= x.StartFwMajorVersion
-                      && ident.FirmwareVersionMajor <= x.EndFwMajorVersion
-                      && ident.FirmwareVersionMinor >= x.StartFwMinorVersion
-                      && ident.FirmwareVersionMinor <= x.EndFwMinorVersion
+                  && ((ident.FirmwareVersionMajor > x.StartFwMajorVersion
+                      || (ident.FirmwareVersionMajor == x.StartFwMajorVersion && ident.FirmwareVersionMinor >= x.StartFwMinorVersion))
+                      && (ident.FirmwareVersionMajor < x.EndFwMajorVersion
+                      || (ident.FirmwareVersionMajor == x.EndFwMajorVersion && ident.FirmwareVersionMinor <= x.EndFwMinorVersion))
                      )
                    ).LastOrDefault();
 
