@@ -136,7 +136,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         // The logical range must itself be ordered, and it is checked against the physical bounds
         // as written here. A null on either side of a comparison makes that comparison false.
         LogicalCCTHasError = LogicalCCTWarmest > LogicalCCTCoolest
-                             || LogicalCCTWarmest > PhysicalCCTWarmest || LogicalCCTCoolest > PhysicalCCTCoolest;
+                             || LogicalCCTWarmest < PhysicalCCTWarmest || LogicalCCTCoolest > PhysicalCCTCoolest;
         if (LogicalCCTHasError)
         {
             vm.Messages.Add("[DMX] Error: Logical CCT has errors.");
@@ -1304,7 +1304,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         processBarCurrent++;
         progress((int)(processBarCurrent / processBarMax * 100));
         
-        var mpCLOProps = Parameters.MappingToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_AOC_NAME, "", clo ,new ());
+        var mpCLOProps = Parameters.MappingToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_CLO_NAME, "", clo ,new ());
 
         _parametersType.parameters.Add(mpCLOProps);
 
@@ -1698,7 +1698,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         });
         ntcIsetReports.Add(new PropReportItemType(){
             name = "Brightness Of Thermal Shutdown",
-            value = $"{Convert.ToInt64(ThermalShutdownExecBrightness * 10)}%"
+            value = $"{ThermalShutdownExecBrightness:0.#}%"
         });
         ntcIsetReports.Add(new PropReportItemType(){
             name = "Temperature Coefficient",
@@ -1790,11 +1790,11 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         });
         limitSettingReports.Add(new PropReportItemType(){
             name = "Minimum Dimming",
-            value = $"{Convert.ToInt32(MinDimmingLevel * 10)}%"
+            value = $"{MinDimmingLevel:0.#}%"
         });
         limitSettingReports.Add(new PropReportItemType(){
             name = "Power On Level",
-            value = (string.Format("{0}",(EnablePowerOnLevelMask) ? "MASK" : $"{Convert.ToInt32(PowerOnLevel * 10)}%"))
+            value = (string.Format("{0}",(EnablePowerOnLevelMask) ? "MASK" : $"{PowerOnLevel:0.#}%"))
         });
         limitSettingReports.Add(new PropReportItemType(){
             name = "Power On Color Temperature",
@@ -1803,7 +1803,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
         });
         limitSettingReports.Add(new PropReportItemType(){
             name = "Failure Level",
-            value = (string.Format("{0}",(EnableFailureLevelMask) ? "MASK" : $"{Convert.ToInt32(FailureLevel * 10)}%"))
+            value = (string.Format("{0}",(EnableFailureLevelMask) ? "MASK" : $"{FailureLevel:0.#}%"))
         });
         limitSettingReports.Add(new PropReportItemType(){
             name = "Failure Color Temperature",
@@ -1816,7 +1816,7 @@ public class DMXControlViewModel : ViewModelBase, IFuncControl, IIOControl, IVal
 
         limitSettingReports.Add(new PropReportItemType(){
             name = "Failure Delay Time",
-            value = (string.Format("{0}",(EnableFailureDelayTimeMask) ? "MASK" : $"{Convert.ToInt32(FailureDelayTime * 10)}s"))
+            value = (string.Format("{0}",(EnableFailureDelayTimeMask) ? "MASK" : $"{FailureDelayTime:0.#}s"))
         });
 
         return limitSettingReports;
