@@ -62,6 +62,7 @@ public class NFCMemorySubpageViewModel: ViewModelBase
             // Each dump starts from an empty buffer, so bytes from an earlier dump are never
             // exported with a new one.
             dumpBytes.Clear();
+            CanExport = false;
             DumpProgress = 0;
 
             if (!NativeReader.IsConnected(NFCDevice.Instance.CurrentReaderPtr)) {
