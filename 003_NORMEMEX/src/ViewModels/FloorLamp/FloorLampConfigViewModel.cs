@@ -120,6 +120,11 @@ namespace NORMEMEX.ViewModels.FloorLamp
             List<string> tagNames = NativeReader.ScanTags(NFCDevice.Instance.CurrentReaderPtr);
             if (!_global.LocalMode)
             {
+                if (tagNames.Count == 0)
+                {
+                    return new OptStatus{status = OptStatusEnum.OPT_FAILURE
+                        , message = "Read failed: no tag found."};
+                }
                 tagPtr = NativeReader.GetTag(NFCDevice.Instance.CurrentReaderPtr, tagNames[0]);
             }
             var item = new ReadingParameters { Tag = tagPtr
@@ -167,6 +172,11 @@ namespace NORMEMEX.ViewModels.FloorLamp
             // writes then go out with a zero tag handle.
             if (!_global.LocalMode)
             {
+                if (tagNames.Count == 0)
+                {
+                    return new OptStatus{status = OptStatusEnum.OPT_FAILURE
+                        , message = "write failed: no tag found."};
+                }
                 tagPtr = NativeReader.GetTag(NFCDevice.Instance.CurrentReaderPtr, tagNames[0]);
             }
             foreach (var fc in _functions)
