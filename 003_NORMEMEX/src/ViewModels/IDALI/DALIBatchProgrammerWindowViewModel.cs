@@ -434,9 +434,14 @@ namespace NORMEMEX.ViewModels.IDALI
                             {
                                 this.BurnDetectedCount = 0;
                             });
-                            // A failed search goes straight to the next pass without the 5 second
-                            // wait or SendStopQuieScentModeCmd, and this happens in manual mode
-                            // too. The loop ends only when a search succeeds or the user cancels.
+                            // A failed search stops quiescent mode; manual mode then ends, and
+                            // auto mode retries after 5 seconds.
+                            await DALIManager.SendStopQuieScentModeCmd();
+                            if (!isAutoMode)
+                            {
+                                break;
+                            }
+                            await Task.Delay(5000);
                             continue;
                         }
                         Avalonia.Threading.Dispatcher.UIThread.Invoke(() =>
@@ -561,6 +566,7 @@ namespace NORMEMEX.ViewModels.IDALI
                                     if (this.IsCancelWorkThread)
                                     {
                                         _AddToLogs($"*********** User abort programming (Interrupt in Config)! ***************");
+                                        allSucceed = false;
                                         SetErrorStatus("Programming was aborted");
                                         await Task.Delay(1000);
                                         this.SetInfoStatus("Waiting to start");
@@ -715,9 +721,9 @@ namespace NORMEMEX.ViewModels.IDALI
                 Avalonia.Threading.Dispatcher.UIThread.Invoke(() =>
                 {
                     this.BurnDetectedCount = 0;
+                    this.IsCancelling = false;
                     this.IsOnWorking = false;
                 });
-                this.IsCancelling = false;
                 this.IsCancelWorkThread = false;
 
             });
