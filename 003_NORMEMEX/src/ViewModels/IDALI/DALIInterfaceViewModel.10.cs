@@ -241,7 +241,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
                     // The first response byte selects the source. A 0x00 means bytes 1 to 16 are
                     // copied, so the response must hold at least 17 bytes.
-                    if (response5.Item2[0] == 0x00)
+                    if (response5.Item2.Length >= 17 && response5.Item2[0] == 0x00)
                     {
                         Array.Copy(response5.Item2, 1, fireCmd, 0, 16);
                     }
@@ -251,7 +251,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         // 0x13 read.
                         response4 = SendAndReceive((byte)shortAddr, new byte[] { 0xA4, 0x01, 0x11, 0x00 }, timeoutMs: 800);
                         response5 = SendAndReceive((byte)shortAddr, new byte[] { 0xA4, 0x01, 0x13, 0x00 }, timeoutMs: 800);
-                        if (response5.Item2[0] == 0x00)
+                        if (response5.Item2.Length >= 17 && response5.Item2[0] == 0x00)
                         {
                             Array.Copy(response5.Item2, 1, fireCmd, 0, 16);
                         }
@@ -260,7 +260,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     var response7 = SendAndReceive((byte)shortAddr, new byte[] { 0xA4, 0x01, (byte)queryCmd, 0x00 }, timeoutMs: 800);
                     // A scene group counts as present when byte 3 of this reply is 0x80. One
                     // present group is enough to add the Scene item.
-                    if (response7.Item2[3] == 0x80) existScene++;
+                    if (response7.Item2.Length >= 4 && response7.Item2[3] == 0x80) existScene++;
                 }
                 if (existScene > 0)
                     vm.DALIExportConfigItems.Add(new CheckBoxItem { Value = 2, StringValue = "Scene", Name = pro.product_model, IsChecked = true });
