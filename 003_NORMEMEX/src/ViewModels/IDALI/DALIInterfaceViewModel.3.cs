@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Threading;
 using NORMEMEX.Common;
 using NORMEMEX.Common.Config;
 using NORMEMEX.Common.Constants;
@@ -476,6 +477,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     vm.Append($"Read tunable terminal successfully!");
                 }
 
+                await Dispatcher.UIThread.InvokeAsync(async () =>
                 {
                     var genWindow = new GenConfigSetWindow();
                     var genWindowVM = new GenConfigSetWindowViewModel
@@ -599,13 +601,12 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         }
 
                         vm.IsSucceed = true;
-                        (vm.ExportCommand as ICommand).Execute(null);
                         genWindow.Close();
                     });
                     // This awaits the generation window, so done is set and the success message
                     // appears only after that window closes, whether or not anything was saved.
                     await genWindow.ShowDialog(vm.GetWindow());
-                }
+                });
                 done = true;
 
                 await UIHelper.ShowDialogAsyncInUI("SUCCESS", $"Export successfully!", vm.GetWindow(), icon: Icon.Success);
