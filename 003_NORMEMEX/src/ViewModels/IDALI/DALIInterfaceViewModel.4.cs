@@ -54,11 +54,12 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             string jsonData = NativeMapping.GetJsonValuesFromDataByNameByInstance(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_DC_EMERGENCY_NAME, mbData.Skip(3).ToArray());
             var memoryData = MappingHelper.ParseMemoryData(jsonData);
             var paramItems = Parameters.MappingToParamItem(NFCDataNames.NFC_DATA_ADDR_FUNC_DC_EMERGENCY_NAME, "", memoryData, new List<PropReportItemType>());
-            // DCCT support needs a DT8 product with firmware major at least 10 and minor at least
-            // 30, both tested separately. For example, 10.30 and 10.45 pass, and 10.29 does not.
+            // DCCT support needs a DT8 product with firmware version at least 10.30. For example,
+            // 10.30, 10.45 and 11.0 pass, and 10.29 does not.
             bool isDcct = DALIBasicInfoSubpageViewModel.IsDT8Product &&
-                          DALIBasicInfoSubpageViewModel.FirmwareVersionMajor >= 10 &&
-                          DALIBasicInfoSubpageViewModel.FirmwareVersionMinor >= 30;
+                          (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor > 10 ||
+                           (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor == 10 &&
+                            DALIBasicInfoSubpageViewModel.FirmwareVersionMinor >= 30));
             DCEmergencySubpageViewModel.Channel01VM.IsSupportEmergencyColorTemperature = isDcct;
             if (isDcct)
             {
