@@ -762,10 +762,9 @@ namespace NORMEMEX.ViewModels.IDALI
                         }
                     }
 
-                    // This run is added only when colour temperature is supported. It does not
-                    // check isOk first, so it is sent even after an earlier failure and can turn
-                    // isOk back to true.
-                    if (DCEmergencySubpageViewModel.Channel01VM.IsSupportEmergencyColorTemperature)
+                    // This run is added only when colour temperature is supported, and only after
+                    // the earlier runs succeeded.
+                    if (isOk && DCEmergencySubpageViewModel.Channel01VM.IsSupportEmergencyColorTemperature)
                     {
                         totalBytesCount++;
                         isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x45, 0x11, [data[14], data[15]], null, true);
