@@ -854,12 +854,12 @@ public partial class DALIInterfaceViewModel :
                         EnergyDataSubpageViewModel.ActivePower = string.Format("{0}", step2OCWattageValue);
 
                         // Byte 3 of the second and third banks must equal 1 for their values to
-                        // show; otherwise "-" is shown. Their values are scaled with the scale
-                        // bytes of the first bank, not their own.
+                        // show; otherwise "-" is shown. Each bank's values are scaled with its
+                        // own scale bytes.
                         if (data2[3] == 1)
                         {
-                            var step5OCLLPercentage = DataUtils.MultiBytesToDoubleStringValue(data2.Skip(5).Take(6).ToArray(), 1000 * DataUtils.ScaleFactor(data[4]), 2);
-                            var step6OCWattageValue = DataUtils.MultiBytesToDoubleStringValue(data2.Skip(12).Take(4).ToArray(), DataUtils.ScaleFactor(data[11]), 2);
+                            var step5OCLLPercentage = DataUtils.MultiBytesToDoubleStringValue(data2.Skip(5).Take(6).ToArray(), 1000 * DataUtils.ScaleFactor(data2[4]), 2);
+                            var step6OCWattageValue = DataUtils.MultiBytesToDoubleStringValue(data2.Skip(12).Take(4).ToArray(), DataUtils.ScaleFactor(data2[11]), 2);
 
                             EnergyDataSubpageViewModel.ApparentEnergy = string.Format("{0}", step5OCLLPercentage);
                             EnergyDataSubpageViewModel.ApparentPower = string.Format("{0}", step6OCWattageValue);
@@ -875,8 +875,8 @@ public partial class DALIInterfaceViewModel :
 
                         if (data3[3] == 1)
                         {
-                            var step7OCWLPercentage = DataUtils.MultiBytesToDoubleStringValue(data3.Skip(5).Take(6).ToArray(), 1000 * DataUtils.ScaleFactor(data[4]), 2);
-                            var step8OCWattageValue = DataUtils.MultiBytesToDoubleStringValue(data3.Skip(12).Take(4).ToArray(), DataUtils.ScaleFactor(data[11]), 2);
+                            var step7OCWLPercentage = DataUtils.MultiBytesToDoubleStringValue(data3.Skip(5).Take(6).ToArray(), 1000 * DataUtils.ScaleFactor(data3[4]), 2);
+                            var step8OCWattageValue = DataUtils.MultiBytesToDoubleStringValue(data3.Skip(12).Take(4).ToArray(), DataUtils.ScaleFactor(data3[11]), 2);
 
                             EnergyDataSubpageViewModel.ActiveEnergyLoadSide = string.Format("{0}", step7OCWLPercentage);
                             EnergyDataSubpageViewModel.ActivePowerLoadSide = string.Format("{0}", step8OCWattageValue);
