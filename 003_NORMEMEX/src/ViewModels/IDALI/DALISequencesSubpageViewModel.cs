@@ -251,6 +251,10 @@ namespace NORMEMEX.ViewModels.IDALI
                         catch (Exception ex)
                         {
                             System.Diagnostics.Debug.WriteLine($"Failed to save file: {ex.Message}");
+                            await UIHelper.ShowDialogAsyncInUI(
+                                "Error",
+                                $"Failed to save file: {ex.Message}",
+                                _OwnerWnd, MsBox.Avalonia.Enums.Icon.Error, MsBox.Avalonia.Enums.ButtonEnum.Ok);
                         }
                     }
                 }
