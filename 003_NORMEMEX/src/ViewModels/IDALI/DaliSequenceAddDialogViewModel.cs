@@ -124,6 +124,7 @@ public class DaliSequenceAddDialogViewModel : ReactiveObject
         // 监听搜索文本变化，自动查找（防抖300ms）
         this.WhenAnyValue(x => x.CommandSearchText)
             .Throttle(TimeSpan.FromMilliseconds(300))
+            .ObserveOn(RxApp.MainThreadScheduler)
             .Subscribe(_ => SearchCommandById());
     }
 
