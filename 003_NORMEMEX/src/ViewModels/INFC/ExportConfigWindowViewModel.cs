@@ -404,6 +404,15 @@ public class ExportConfigWindowViewModel : ViewModelBase
             var enabledItems = _Parameters.parameters.Where(p => p.enabled).Where(p => p.name != NFCDataNames.NFC_DATA_FUNC_PASSWORD_PROTECTION).ToList();
             var text = NFCConfigHelper.SerializeToXml(nfcConfig, enabledItems, true);
             
+            var targetPath = file.Path.LocalPath;
+            if (System.IO.File.Exists(targetPath))
+            {
+                var targetAttributes = System.IO.File.GetAttributes(targetPath);
+                if ((targetAttributes & System.IO.FileAttributes.ReadOnly) != 0)
+                {
+                    System.IO.File.SetAttributes(targetPath, targetAttributes & ~System.IO.FileAttributes.ReadOnly);
+                }
+            }
             await using (Stream stream = await file.OpenWriteAsync())
             using (var streamWriter = new StreamWriter(stream))
             {
