@@ -501,7 +501,8 @@ public class MainWindowViewModel : ViewModelBase
             });
 
             // The two-wire indicator simply mirrors whether any HID device is currently connected.
-            TwoWireControllerConnected = HIDDeviceHandler.Instance.IsDeviceConnected;
+            var hidConnected = HIDDeviceHandler.Instance.IsDeviceConnected;
+            Dispatcher.UIThread.Post(() => TwoWireControllerConnected = hidConnected);
             // When the HID device disappears while MP02 is selected, MP02 is deselected in both
             // AppConfig and NativeReader. OnMP02SelectionChanged then clears the NFC connected
             // flag and name.
