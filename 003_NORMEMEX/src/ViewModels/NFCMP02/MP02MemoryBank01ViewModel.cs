@@ -274,11 +274,11 @@ public class MP02MemoryBank01ViewModel : ViewModelBase, IFunction
     {
 
         
-        // Takes bytes 2 to 7 of the little-endian UInt64 and then reverses them. Reading keeps the
-        // low 6 bytes instead, so the two paths differ.
+        // Takes the low 6 bytes of the UInt64 and sends them big-endian, matching what Reading
+        // keeps.
         byte[] gtinBytes = BitConverter.GetBytes(GTIN);
         byte[] gtinWritten = new byte[6];
-        Array.Copy(gtinBytes, 2, gtinWritten, 0, 6);
+        Array.Copy(gtinBytes, BitConverter.IsLittleEndian ? 0 : 2, gtinWritten, 0, 6);
         if (BitConverter.IsLittleEndian)
         {
             Array.Reverse(gtinWritten);
