@@ -146,6 +146,7 @@ namespace NORMEMEX.ViewModels
                                         SetWaitToReadStatus();
                                     }
                                 });
+                                if (!this._GlobalSetting.LocalMode) continue;
                             }
                             if (ret.status == OptStatusEnum.OPT_SUCCESS)
                             {
@@ -161,9 +162,8 @@ namespace NORMEMEX.ViewModels
                                     }
                                 });
                             }
-                            // On the USB path the loop always ends after one attempt, whatever the
-                            // result, so a failed read is not retried here even after the
-                            // two-second pause.
+                            // On the USB path the loop ends after one attempt, except that a failed
+                            // read outside local mode is retried after the two-second pause.
                             break;
                         }
                         else if (!this._GlobalSetting.LocalMode)
