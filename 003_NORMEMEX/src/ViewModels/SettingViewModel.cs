@@ -196,11 +196,10 @@ public class SettingViewModel : ViewModelBase
             }
             else
             {
-                // With exactly two entries there are no NFC readers, so Front is at index 0 and
-                // Top at index 1. Otherwise the indices 1 and 2 assume exactly one NFC reader sits
-                // ahead of them.
-                bool isMP1002 = DeviceInfos.Count == 2;
-                SelectedIndex = AppConfig.IsMP02TopMode ? isMP1002 ? 1 : 2 : isMP1002 ? 0 : 1;
+                // The saved MP02 antenna entry is looked up by its ID and name, so any number of
+                // NFC readers may sit ahead of it.
+                uint mp02TargetId = AppConfig.IsMP02TopMode ? MP02_DEVICE_ID_Top : MP02_DEVICE_ID_Front;
+                SelectedIndex = DeviceInfos.ToList().FindIndex(x => x.DeviceID == mp02TargetId && x.DeviceName.StartsWith("MP02"));
             }
         }
 	}
