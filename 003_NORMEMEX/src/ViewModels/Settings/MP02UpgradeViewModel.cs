@@ -222,6 +222,7 @@ namespace NORMEMEX.ViewModels.Settings
                         else
                         {
                             await MessageBoxManager.GetMessageBoxStandard("Error", "Device disconnected during update", MsBox.Avalonia.Enums.ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error, Avalonia.Controls.WindowStartupLocation.CenterOwner).ShowAsync();
+                            return false;
                         }
                     }
                 }
