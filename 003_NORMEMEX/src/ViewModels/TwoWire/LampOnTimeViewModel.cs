@@ -38,6 +38,9 @@ namespace NORMEMEX.ViewModels.TwoWire
         {
             // An empty hours field is written as one hour; e.g. 2.5 hours gives 9000 seconds.
             var seconds = (LampOnTimeInHours ?? 1) * 60 * 60;
+            // An hours value left as read keeps the exact seconds that were read.
+            if (LampOnTimeInHours == Math.Floor(LampOnTimeInSeconds / (3600.0) * 10) / 10)
+                seconds = LampOnTimeInSeconds;
 
             // 1.Write Lamp / Life Time
             var seconBytes = CommonUtils.SpitInt32ToBytes(Convert.ToInt32(seconds));
