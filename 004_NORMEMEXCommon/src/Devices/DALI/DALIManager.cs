@@ -355,8 +355,8 @@ namespace NORMEMEX.Common.Devices.DALI
         /// <returns></returns>
         public static async Task<DALIDeviceIdent> QueryGTINByShortAddress(byte shortAddress, bool isBlockDA24 = true)
         {
-            // A failed or short read returns an ident with GTIN and serial number left at their
-            // default values, never null.
+            // A failed or short read, or one holding an unanswered location, returns an ident with
+            // GTIN and serial number left at their default values, never null.
             DALIDeviceIdent ident = new DALIDeviceIdent();
             byte bank = 0x00;
             byte startLocation = 0x03;
@@ -364,6 +364,7 @@ namespace NORMEMEX.Common.Devices.DALI
             var readData = await Get102MemoryBankData(shortAddress, bank, startLocation, readCount, isBlockDA24);
             if (readData == null) return ident;
             if (readData.Count != readCount) return ident;
+            if (readData.Any(v => v < 0)) return ident;
             List<int> gtinBytes = new List<int>();
             // Bank 0 from location 3 holds the 6 GTIN bytes, most significant first. Reversing
             // them lets byte i go at bit 8*i.
