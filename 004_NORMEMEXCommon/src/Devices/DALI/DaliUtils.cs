@@ -83,7 +83,7 @@ public class DaliUtils
                     //DAPC
 
                     item.CommandName = $"DIRECT ARC POWER (DAPC) {b2}";
-                    item.Address = DaliCommand.DALI_COMMAND_TYPE_DAP;
+                    item.CommandType = DaliCommand.DALI_COMMAND_TYPE_DAP;
                 }
                 else
                 {
