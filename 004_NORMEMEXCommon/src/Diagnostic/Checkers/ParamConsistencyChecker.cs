@@ -137,8 +137,15 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
             // queries follow.
             foreach (var device in devices)
             {
-                var response = await context.SendWithRetryAsync(
-                    (byte)device.ShortAddress, 249, DaliAddressType.SHORT_ADDRESS);
+                // Each of up to 3 attempts, 100 ms apart, is sent right after its own enable.
+                byte? response = null;
+                for (int attempt = 0; attempt < 3 && !response.HasValue; attempt++)
+                {
+                    if (attempt > 0) await Task.Delay(100, cancellationToken);
+                    await DALIManager.SendEnableDeviceType(0x08);
+                    response = await context.SendWithRetryAsync(
+                        (byte)device.ShortAddress, 249, DaliAddressType.SHORT_ADDRESS, 1);
+                }
                 // A 0xFF answer is dropped like no answer, so that device stores no
                 // colourTypeFeatures and is skipped by every later colour query.
                 if (response.HasValue && response.Value != 0xFF)
@@ -241,8 +248,15 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
             var gearFeaturesValues = new Dictionary<int, byte>();
             foreach (var device in devices)
             {
-                var response = await context.SendWithRetryAsync(
-                    (byte)device.ShortAddress, 247, DaliAddressType.SHORT_ADDRESS);
+                // Each of up to 3 attempts, 100 ms apart, is sent right after its own enable.
+                byte? response = null;
+                for (int attempt = 0; attempt < 3 && !response.HasValue; attempt++)
+                {
+                    if (attempt > 0) await Task.Delay(100, cancellationToken);
+                    await DALIManager.SendEnableDeviceType(0x08);
+                    response = await context.SendWithRetryAsync(
+                        (byte)device.ShortAddress, 247, DaliAddressType.SHORT_ADDRESS, 1);
+                }
                 // As with colourTypeFeatures, a 0xFF answer is treated like no answer.
                 if (response.HasValue && response.Value != 0xFF)
                 {
@@ -475,11 +489,6 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
             // An empty set logs nothing, not even the step header.
             if (values.Count == 0) return;
 
-            var valueGroups = values
-                .GroupBy(v => v.Value)
-                .OrderBy(g => g.Key)
-                .ToList();
-
             // Background results: output all devices
             context.Logger.LogStep($"{variableName} results (grouped by value):");
             foreach (var (addr, value) in values.OrderBy(v => v.Value).ThenBy(v => v.Key))
@@ -494,8 +503,8 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 context.Logger.LogResult(desc);
             }
 
-            // Abnormal results: output all devices when values are inconsistent
-            if (valueGroups.Count > 1)
+            // Abnormal results: output all devices when values differ by more than the threshold
+            if (values.Values.Max() - values.Values.Min() > threshold)
             {
                 foreach (var (addr, value) in values.OrderBy(v => v.Value).ThenBy(v => v.Key))
                 {
