@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.RegularExpressions;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Fonts;
@@ -136,7 +137,7 @@ namespace NORMEMEX.Common.Diagnostic.Report
                     }
 
                     // Status check
-                    var deviceResults = report.Results.Where(r => r.DeviceAddress != null && r.DeviceAddress.Contains($"A{device.ShortAddress}") && !r.IsPassed).ToList();
+                    var deviceResults = report.Results.Where(r => r.DeviceAddress != null && (ContainsToken(r.DeviceAddress, $"A{device.ShortAddress}") || ContainsToken(r.DeviceAddress, $"A{device.ShortAddress:D2}")) && !r.IsPassed).ToList();
                     var statusStr = deviceResults.Any(i => i.Severity == Severity.Critical) ? "🔴 Critical" :
                                     deviceResults.Any(i => i.Severity == Severity.Warning) ? "🟡 Warning" : "🟢 OK";
                     // Only the first space-separated token of each checker name is listed. For
@@ -784,7 +785,7 @@ namespace NORMEMEX.Common.Diagnostic.Report
 
                     // This uses the same device-matching rule as the Markdown inventory, so both
                     // reports show the same status per device.
-                    var deviceResults = report.Results.Where(r => r.DeviceAddress != null && r.DeviceAddress.Contains($"A{device.ShortAddress}") && !r.IsPassed).ToList();
+                    var deviceResults = report.Results.Where(r => r.DeviceAddress != null && (ContainsToken(r.DeviceAddress, $"A{device.ShortAddress}") || ContainsToken(r.DeviceAddress, $"A{device.ShortAddress:D2}")) && !r.IsPassed).ToList();
                     var status = deviceResults.Any(i => i.Severity == Severity.Critical) ? "Critical" :
                                          deviceResults.Any(i => i.Severity == Severity.Warning) ? "Warning" : "OK";
                     var issues = deviceResults.Any() ? string.Join(", ", deviceResults.Select(i => i.CheckerName.Split(' ')[0]).Distinct()) : "-";
@@ -1254,10 +1255,10 @@ namespace NORMEMEX.Common.Diagnostic.Report
             }
 
             // Substring matching lets a failure whose variable name or description mentions the
-            // parameter count as well. A short name such as "scene1" is also contained in
-            // "scene10".
-            return variable.Contains(paramName, StringComparison.Ordinal)
-                || (failure.Description?.Contains(paramName, StringComparison.Ordinal) ?? false);
+            // parameter count as well. A short name such as "scene1" does not match "scene10",
+            // because a following digit ends the match.
+            return ContainsToken(variable, paramName)
+                || (failure.Description is not null && ContainsToken(failure.Description, paramName));
         }
 
         private static void AppendParameterValueRows(
@@ -1343,6 +1344,9 @@ namespace NORMEMEX.Common.Diagnostic.Report
             // row. Empty or null text prints as "-".
             return text.Replace("|", "\\|").Replace("\n", " ");
         }
+
+        private static bool ContainsToken(string text, string token) =>
+            Regex.IsMatch(text, Regex.Escape(token) + @"(?!\d)");
 
         private static (string Manufacturer, string Model) ResolveManufacturerAndModel(ulong gtin, ProductDALIGears? productDb)
         {
