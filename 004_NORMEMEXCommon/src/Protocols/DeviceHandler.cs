@@ -97,7 +97,11 @@ namespace NORMEMEX.Common.Protocols
             List<DeviceItem> devices = [];
             foreach (var item in Hid.Enumerate())
             {
-                // Every HID device is opened briefly just to read its IDs.
+                // Only devices whose enumerated IDs match are opened.
+                if (item.VendorId != HID_VID || item.ProductId != HID_PID)
+                {
+                    continue;
+                }
                 using (Device device = item.ConnectToDevice())
                 {
                     var pId = device.GetDeviceInfo().ProductId;
