@@ -139,10 +139,10 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = valueByte.Reverse().Concat(new byte[2]).ToArray()
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
                 var temp = response;
             }, 200, true);
-            return true;
+            return sent;
         }
 
 
@@ -247,9 +247,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
 
@@ -301,9 +301,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
 
@@ -358,9 +358,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public StartUpTimeResponse ReadStartUpTime()
@@ -397,9 +397,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DaliSettingResponse ReadDaliSetting()
@@ -456,9 +456,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DaliAddressResponse ReadDaliAddress()
@@ -503,9 +503,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DimmingLimitResponse ReadDimmingLimit()
@@ -545,9 +545,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DCEmergencyResponse ReadDcEmergency()
@@ -616,9 +616,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes.ToArray()
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DiagnosticResponse ReadDiagnostic()
@@ -709,9 +709,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public MemoryBank01Response ReadMemoryBank01()
@@ -748,9 +748,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = data
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public MemoryBank207Response ReadMemoryBank207()
@@ -783,9 +783,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = data
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public EndOfLifeResponse ReadEndOfLife()
@@ -832,9 +832,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DC010vSettingResponse Read010vData()
@@ -888,9 +888,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DirtyBytesResponse ReadDirtyByte()
@@ -925,10 +925,10 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
                 var reesult = response;
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public DirtyBytesResponse ReadDirtyByteCheck()
@@ -963,10 +963,10 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
                 var reesult = response;
             }, 200, true);
-            return true;
+            return sent;
         }
 
         public IntelligentCloResponse ReadIntelligentClo()
@@ -1021,9 +1021,9 @@ namespace NORMEMEX.Common.Protocols.TwoWire
                 Data = bytes
             };
             var packet = BuildPacket(frame);
-            HIDDeviceHandler.Instance.SendData(packet, (response) => {
+            var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
             }, 200, true);
-            return true;
+            return sent;
         }
 
         /// <summary>
@@ -1041,7 +1041,7 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             };
             var packet = BuildPacket(frame);
             var result = HIDDeviceHandler.Instance.SendData(packet, (response) => { }, 200, true);
-            return true;
+            return result;
         }
 
         public bool Bee()
