@@ -465,6 +465,7 @@ namespace NORMEMEX.Common.Reader
                         writeBytes.Add(0xBB);
                         writeBytes.Add(0x22);
                         var resultFlag = sdk.TransparentCommand(writeBytes.ToArray());
+                        return resultFlag ? StatusCode.OK : StatusCode.ERROR;
                     }
                     else if(tagPre == 0x02)
                     {
@@ -483,16 +484,16 @@ namespace NORMEMEX.Common.Reader
                         writeBytes.Add(0xDD);
                         writeBytes.Add(0x44);
                         var resultFlag = sdk.TransparentCommand(writeBytes.ToArray());
+                        return resultFlag ? StatusCode.OK : StatusCode.ERROR;
                     }
                 }
                 else
                 {
                     return StatusCode.ERROR;
                 }
-                // This is reached whenever a UID is held, so the Mp02 path reports OK whatever the
-                // transparent commands returned. Unrecognized chip bytes send nothing and also
-                // return OK.
-                return StatusCode.OK;
+                // This is reached only for unrecognized chip bytes, which send nothing and
+                // return ERROR.
+                return StatusCode.ERROR;
             }
             else
                 return (StatusCode)password_auth(pReader, pTag);
