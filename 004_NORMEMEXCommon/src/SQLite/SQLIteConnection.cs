@@ -38,10 +38,10 @@ namespace NORMEMEX.Common.SQLite
             // drop results from an earlier query.
             rows.Clear();
             int ret = NativeSC.Query(_connection, sql, _QueryCallback, sb);
-            // Any non-zero native result gives an empty list, the same as a query with no rows.
+            // Any non-zero native result raises an error carrying the code and native message.
             if (ret != 0) {
 
-                return new List<T>();
+                throw new InvalidOperationException("SQLite query failed with code " + ret + ": " + sb.ToString());
             }
 
             rows.ForEach(row =>
