@@ -141,7 +141,7 @@ namespace NORMEMEX.Common.Diagnostic
                 try
                 {
                     var mb0Data = await DALIManager.Get102MemoryBankData((byte)device.ShortAddress, 0, 3, 6u, true);
-                    if (mb0Data == null || mb0Data.Count < 6)
+                    if (mb0Data == null || mb0Data.Count < 6 || mb0Data.Any(v => v < 0))
                     {
                         context.Logger.LogStep($"A{device.ShortAddress:D2}: Failed to read Memory Bank 0 (GTIN)");
                     }
