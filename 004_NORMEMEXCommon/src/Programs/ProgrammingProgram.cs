@@ -1609,14 +1609,13 @@ public class ProgrammingProgram: IProgram
 				dt6PerChannelMax = features.extensions.dt6_max_current;
 				dt6TotalCombined = features.extensions.dt6_total_current;
 				// When several MultiDT6 rows match, the last one in list order wins, so a later,
-				// narrower row overrides an earlier one. Major and minor firmware are each checked
-				// against their own range. For example, firmware 2.5 matches a row with major 1–3
-				// and minor 0–9, but firmware 2.12 does not match it.
+				// narrower row overrides an earlier one. The firmware is checked as one version
+				// against the row's range. For example, firmware 2.12 matches a row from 1.0 to 3.9.
 				MultiDT6CurrentsProductList.MultiDT6CurrentsProductItem? multiRow = MultiDT6CurrentsProductList.GetList()
 					.Where(x => x.DriverType == driverType
 					            && x.DriverSubtype == driverSubtype
-					            && firmwareMajor >= x.StartFwMajorVersion && firmwareMajor <= x.EndFwMajorVersion
-					            && firmwareMinor >= x.StartFwMinorVersion && firmwareMinor <= x.EndFwMinorVersion)
+					            && (firmwareMajor > x.StartFwMajorVersion || (firmwareMajor == x.StartFwMajorVersion && firmwareMinor >= x.StartFwMinorVersion))
+					            && (firmwareMajor < x.EndFwMajorVersion || (firmwareMajor == x.EndFwMajorVersion && firmwareMinor <= x.EndFwMinorVersion)))
 					.LastOrDefault();
 				// Without a matching MultiDT6 row, the DT6 limits stay as the product features row
 				// gave them. A match replaces all three DT6 values but leaves the DT8 limits

@@ -154,15 +154,14 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
             product = dbUserContext.data.FirstOrDefault(x => x.product_model == DALIBasicInfoSubpageViewModel.ModelName)
         };
        
-        // Major and minor versions are range-checked independently, not as a combined version. For
-        // example, firmware 2.5 against a range of 1.0 to 3.3 is excluded, because minor 5 is
-        // greater than 3.
+        // The firmware is checked as one version against the range. For example, firmware 2.5 is
+        // inside a range of 1.0 to 3.3.
         var products = MultiDT6CurrentsProductList.GetList()
             .Where(x => x.DriverType == obj.product.driver_type && x.DriverSubtype == obj.product.driver_subtype && 
-            DALIBasicInfoSubpageViewModel.FirmwareVersionMajor >= x.StartFwMajorVersion && 
-            DALIBasicInfoSubpageViewModel.FirmwareVersionMajor <= x.EndFwMajorVersion && 
-            DALIBasicInfoSubpageViewModel.FirmwareVersionMinor >= x.StartFwMinorVersion && 
-            DALIBasicInfoSubpageViewModel.FirmwareVersionMinor <= x.EndFwMinorVersion)
+            (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor > x.StartFwMajorVersion ||
+             (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor == x.StartFwMajorVersion && DALIBasicInfoSubpageViewModel.FirmwareVersionMinor >= x.StartFwMinorVersion)) && 
+            (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor < x.EndFwMajorVersion ||
+             (DALIBasicInfoSubpageViewModel.FirmwareVersionMajor == x.EndFwMajorVersion && DALIBasicInfoSubpageViewModel.FirmwareVersionMinor <= x.EndFwMinorVersion)))
             .SelectMany(x => dbUserContext.data
             .Where(p => p.product_model == x.ProductName))
             .ToList();
