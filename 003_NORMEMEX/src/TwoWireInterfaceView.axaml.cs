@@ -385,6 +385,7 @@ public partial class TwoWireInterfaceView : UserControl
                         await MessageBoxManager.GetMessageBoxStandard("Error", "Device disconnected during update", MsBox.Avalonia.Enums.ButtonEnum.Ok,
                                 MsBox.Avalonia.Enums.Icon.Error)
                             .ShowAsync();
+                        return false;
                     }
                 }
             }

@@ -306,6 +306,7 @@ namespace NORMEMEX.ViewModels
                             await MessageBoxManager.GetMessageBoxStandard("Error", "Device disconnected during update",
                                 ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error,
                                 Avalonia.Controls.WindowStartupLocation.CenterScreen).ShowAsync();
+                            return false;
                         }
                     }
                 }
