@@ -36,6 +36,9 @@ public class MP02LampOnTimeViewModel : ViewModelBase, IFunction
     {
         // A null entry counts as 1 hour, so 3600 seconds. For example, 2.5 h becomes 9000 s.
         var lampOnTimeInSeconds = LampOnTimeInHours.GetValueOrDefault(1) * 60 * 60;
+        // An hours value left as read keeps the exact seconds that were read.
+        if (LampOnTimeInHours == Math.Floor(LampOnTimeInSeconds / 3600.00 * 10.00) / 10.00)
+            lampOnTimeInSeconds = LampOnTimeInSeconds;
         // Convert.ToInt32 rounds to the nearest whole second and throws above Int32.MaxValue
         // seconds, which is about 596,523 h.
         var array = CommonUtils.SpitInt32ToBytes(Convert.ToInt32(lampOnTimeInSeconds));
