@@ -398,6 +398,20 @@ public class DaliTests
         vm.ExportResultCommand.Execute().Subscribe();
         Assert.Contains("Export result file successfully!", await Click("Ok"));
         Assert.Contains("GTIN:2000000000015", File.ReadAllText(PathPicker.Path));
+
+        string path = DALIDevice.Instance.CurrentDevicePath;
+        DALIDevice.Instance.Close();
+        try
+        {
+            vm.GoToWorkCommand.Execute("manual").Subscribe();
+            await Click("Ok");
+            await Until(() => vm.TaskStatusTips == "Query devices failed!" && !vm.IsOnWorking);
+        }
+        finally
+        {
+            DALIDevice.Instance.SelectDevice(path);
+            DALIDevice.Instance.Open();
+        }
         Opened.OfType<DALIBatchProgrammerWindow>().Last().Close();
     }
 
@@ -549,6 +563,7 @@ public class DaliTests
         vm.ExportReportCommand.Execute().Subscribe();
         await Until(() => File.Exists(Path.Combine(Dir, "report_log.txt")));
         Assert.Contains("Bench", File.ReadAllText(PathPicker.Path!));
+        Assert.DoesNotContain("No response to QUERY COLOUR STATUS", File.ReadAllText(Path.Combine(Dir, "report_log.txt")));
         Pick(Path.Combine(Dir, "report.pdf"), wnd);
         vm.ExportReportCommand.Execute().Subscribe();
         await Until(() => File.Exists(PathPicker.Path!));

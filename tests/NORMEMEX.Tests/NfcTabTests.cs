@@ -183,6 +183,10 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         dmx.DMXStartAddress = 17;
         Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
         Assert.Equal(Convert.FromHexString("0011"), TagBytes(0x28, 2));
+
+        dmx.LogicalCCTWarmest = 3000; // inside the physical range, which starts warmer
+        Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
+        Assert.Equal(Convert.FromHexString("014D"), TagBytes(0x64, 2));
     }
 
     [AvaloniaFact]

@@ -13,6 +13,7 @@ using HidApi.Simulation;
 using Microsoft.Extensions.DependencyInjection;
 using NORMEMEX.Common.Protocols;
 using NORMEMEX.Common.Protocols.TwoWire;
+using NORMEMEX.Common.Utils;
 using NORMEMEX.Configs;
 using NORMEMEX.Interfaces;
 using NORMEMEX.ViewModels;
@@ -181,6 +182,17 @@ public class TwoWireTests : IClassFixture<FirmwareServer>, IDisposable
         Assert.Equal(1000, aoc.AOCCurrentValue);
         Assert.Equal(12.5, lamp.LampOnTimeInHours);
         Assert.Equal(5, dim.MinOutput);
+
+        // a lamp-on time left as read goes back to the second, not as the tenth of an hour shown
+        var time = NFCProtocol.Instance.ReadLampOnTime();
+        var seconds = CommonUtils.SpitInt32ToBytes(45100);
+        (time.set_lamp_on_time_0, time.set_lamp_on_time_1, time.set_lamp_on_time_2, time.set_lamp_on_time_3) = (seconds[0], seconds[1], seconds[2], seconds[3]);
+        NFCProtocol.Instance.WriteLampOnTime(time);
+        await Done(TwoWire.OnRead(true));
+        TwoWire.IsSelectAll = true;
+        await Done(TwoWire.OnWrite());
+        time = NFCProtocol.Instance.ReadLampOnTime();
+        Assert.Equal(45100, CommonUtils.BytesToLong([time.set_lamp_on_time_0, time.set_lamp_on_time_1, time.set_lamp_on_time_2, time.set_lamp_on_time_3], false));
     }
 
     [AvaloniaFact]
@@ -211,6 +223,14 @@ public class TwoWireTests : IClassFixture<FirmwareServer>, IDisposable
         await Box("Invalid file name!");
         var ident = NFCProtocol.Instance.ReadIdentification();
         Assert.Equal((1, 2), (ident.FirmwareRevisionLow, ident.FirmwareRevisionHigh));
+
+        _pickedFile = HexFile("6.43_v1.3.hex");
+        var lines = File.ReadAllLines(_pickedFile);
+        lines[1] = lines[1][..9] + "FF" + lines[1][11..]; // a code byte changed, its checksum kept
+        File.WriteAllLines(_pickedFile, lines);
+        view = ShowTwoWireTab();
+        Click(view, b => b.Content is StackPanel p && p.Children.OfType<Label>().Any(l => "Firmware Transfer".Equals(l.Content)));
+        await Box("Failed to parse the driver upgrade file!");
     }
 
     [AvaloniaFact]
