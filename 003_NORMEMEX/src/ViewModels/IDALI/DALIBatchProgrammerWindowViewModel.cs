@@ -399,7 +399,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // one epoch; auto mode repeats until IsCancelWorkThread is set.
                     while (!this.IsCancelWorkThread)
                     {
-                        await DALIManager.SendStartQuieScentModeCmd();
+                        await DALIManager.SendStartQuiescentModeCmd();
                         
                         _AddToLogs($"********** Start running programming task *************");
                         this.SetWarningStatus($"Starting...");
@@ -436,7 +436,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             });
                             // A failed search stops quiescent mode; manual mode then ends, and
                             // auto mode retries after 5 seconds.
-                            await DALIManager.SendStopQuieScentModeCmd();
+                            await DALIManager.SendStopQuiescentModeCmd();
                             if (!isAutoMode)
                             {
                                 break;
@@ -661,7 +661,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         }
                         // Quiescent mode is stopped once per epoch, after programming. A failed
                         // search skips this call.
-                        await DALIManager.SendStopQuieScentModeCmd();
+                        await DALIManager.SendStopQuiescentModeCmd();
                         if (isAutoMode)
                         {
                             if (!this.IsCancelWorkThread)

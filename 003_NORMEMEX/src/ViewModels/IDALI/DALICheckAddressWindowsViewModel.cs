@@ -11,7 +11,7 @@ namespace NORMEMEX.ViewModels.IDALI;
 
 public class DALICheckAddressWindowsViewModel : ViewModelBase
 {
-    public ReactiveCommand<Unit, Unit> ConfirmComamnd { get; set; }
+    public ReactiveCommand<Unit, Unit> ConfirmCommand { get; set; }
 
     private Window _window { get; set; }
     [Reactive] public bool isWorking { get; set; } = false;
@@ -38,7 +38,7 @@ public class DALICheckAddressWindowsViewModel : ViewModelBase
         Title = String.Empty;
         TipsColor = "#999";
         TipsBgColor = "#EEE";
-        ConfirmComamnd = ReactiveCommand.CreateFromTask(async () =>
+        ConfirmCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             CheckTips = "Deleting...";
             TipsBgColor = "#33ED6F21";

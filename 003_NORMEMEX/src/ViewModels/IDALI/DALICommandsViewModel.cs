@@ -65,7 +65,7 @@ public class DALICommandsViewModel : ViewModelBase
         }
     }
 
-    public void EnabldAllFunctions()
+    public void EnableAllFunctions()
     {
         DALIQuickTestSubpageViewModel.EnableAllFunctions = true;
     }

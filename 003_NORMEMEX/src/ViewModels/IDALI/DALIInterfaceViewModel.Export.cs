@@ -98,12 +98,12 @@ public partial class DALIInterfaceViewModel
                         // enable-device-type applies only to the next command, so nothing may be
                         // inserted between those two.
                         scenesCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)ctMirek_high, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
-                        scenesCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)ctMirek_low, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                        scenesCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)ctMirek_low, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                         scenesCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
                         scenesCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
                     }
                     // 1) Set Level
-                    scenesCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(scene.IntensityMask ? 0xFF : (
+                    scenesCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)(scene.IntensityMask ? 0xFF : (
                                                                           scene.IntensityValueModel.Value ?? 0xFF)),
                                                                       DaliCommand.CommandRepeatOptions.ONE_TIME)
                     ); // DTRx
@@ -137,7 +137,7 @@ public partial class DALIInterfaceViewModel
             var alc = (byte)DALILEDSubpageViewModel.AlogrithmCurve;
             // The curve value is cast straight to a byte and loaded into DTR0 before the device
             // type is enabled. The enable must stay directly before the command that follows.
-            ledCmds.Add(DALIManager.GetSend102DTR0BacthCmd(alc, DaliCommand.CommandRepeatOptions.ONE_TIME));
+            ledCmds.Add(DALIManager.GetSend102DTR0BatchCmd(alc, DaliCommand.CommandRepeatOptions.ONE_TIME));
             // choose led light
             ledCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd((byte)DaliDevType.DevTypeEnumeration.LED_LAMP));
             ledCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)227, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
@@ -199,19 +199,19 @@ public partial class DALIInterfaceViewModel
                 }
             }
             // 2) Set Minimum Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)minimumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)minimumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             // Minimum level is sent before maximum level, each as a DTR0 load followed by its
             // command. Every store command reads DTR0, so each DTR0 load must directly precede its
             // own command.
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2B, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 3) Set Maximum Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)maximumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)maximumLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 4) Set Fade Rate
             var fadeInfo = DataUtils.SplitFadeTimeRate(fadeTime);
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.time, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd(fadeInfo.time, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2E, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd(fadeInfo.rate, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd(fadeInfo.rate, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2F, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // 5) Set PowerOn CT（if CT module is supported）
             if (isDALI2)
@@ -219,12 +219,12 @@ public partial class DALIInterfaceViewModel
                 // Power-on colour temperature is sent as-is (not converted to mirek), high byte to
                 // DTR1 and low byte to DTR0. The default 0xFFFF gives 0xFF and 0xFF.
                 digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(powerOnCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(powerOnCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)(powerOnCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                 digitalSettingCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
                 digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
             }
             // 6) Set POWER_ON Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)powerOnLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)powerOnLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             // The power-on level is sent after the power-on colour-temperature block, because that
             // block reuses DTR0.
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2D, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
@@ -234,12 +234,12 @@ public partial class DALIInterfaceViewModel
                 // The system-failure colour-temperature block reuses DTR0/DTR1, so it must finish
                 // before the system-failure level is loaded into DTR0.
                 digitalSettingCmds.Add(DALIManager.GetSend102DTR1Cmd((byte)(systemFailureCT >> 8 & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
-                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)(systemFailureCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)(systemFailureCT & 0xFF), DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                 digitalSettingCmds.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
                 digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)231, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME));
             }
             // 8) Set SYSTEM_FAILURE Level
-            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BacthCmd((byte)systemFailureLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+            digitalSettingCmds.Add(DALIManager.GetSend102DTR0BatchCmd((byte)systemFailureLevel, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
             digitalSettingCmds.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)0x2C, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));
             // assign section name
             digitalSettingCmds.ForEach(x =>
@@ -262,7 +262,7 @@ public partial class DALIInterfaceViewModel
                 {
                     var x = new List<BatchCommandItem>();
                     x.Add(DALIManager.GetSend102DTR1Cmd(dtr1, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
-                    x.Add(DALIManager.GetSend102DTR0BacthCmd(dtr0, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
+                    x.Add(DALIManager.GetSend102DTR0BatchCmd(dtr0, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                     x.Add(DALIManager.GetSend102DTR2Cmd(dtr2, DaliCommand.CommandRepeatOptions.ONE_TIME)); // DTRx
                     x.Add(DALIManager.GetSendEnableDeviceTypeBatchCmd(0x08));
                     x.Add(DALIManager.GetSendDataWithoutAnswerBatchCmd((byte)242, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT));

@@ -218,7 +218,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         double cmdCount = 4;
         double sentCount = 0;
         if (isBlockDA24)
-            await DALIManager.SendStartQuieScentModeCmd();
+            await DALIManager.SendStartQuiescentModeCmd();
         cb?.Invoke(Convert.ToInt32((++sentCount / cmdCount) * 100));
         // In DALI, an application extended command such as 0xEE is only taken after Enable Device
         // Type, so this must come directly before the query.
@@ -227,7 +227,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         var dimCurve = await DALIManager.SendDataWithAnswer(shortAddr, 0xEE, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.ONE_TIME);
         cb?.Invoke(Convert.ToInt32((++sentCount / cmdCount) * 100));
         if (isBlockDA24)
-            await DALIManager.SendStopQuieScentModeCmd();
+            await DALIManager.SendStopQuiescentModeCmd();
         cb?.Invoke(Convert.ToInt32((++sentCount / cmdCount) * 100));
         // A null answer means the device gave no reply to the curve query.
         if (dimCurve == null)
@@ -352,7 +352,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
     public void OnRead() => OnReadFunctionAsync((DALIFunctionIndexEnums)FunctionTabIndex);
 
-    public void OnSave() => OnSaveFunctionAsycn((DALIFunctionIndexEnums)FunctionTabIndex);
+    public void OnSave() => OnSaveFunctionAsync((DALIFunctionIndexEnums)FunctionTabIndex);
 
     /// <summary>
     /// The DALI tab loads no configuration file.
@@ -389,7 +389,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
     private async Task DoSaveFunction()
     {
-        OnSaveFunctionAsycn((DALIFunctionIndexEnums)FunctionTabIndex);
+        OnSaveFunctionAsync((DALIFunctionIndexEnums)FunctionTabIndex);
     }
 
     private async Task DoExport()
@@ -403,7 +403,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         // shown, so the commands act on the current node.
         await DALICommandsViewModel.SetSelectedNode(_selectedNode);
 
-        DALICommandsViewModel.EnabldAllFunctions();
+        DALICommandsViewModel.EnableAllFunctions();
         DALICommandsWindow commandWnd = new DALICommandsWindow()
         {
             DataContext = DALICommandsViewModel

@@ -188,7 +188,7 @@ namespace NORMEMEX.ViewModels.IDALI
         /// <summary>
         /// 通用设置界面异步读操作 7.13.6.9
         /// </summary>
-        protected async Task GetMutilDT6_Currents()
+        protected async Task GetMultiDT6_Currents()
         {
             // Stays 0 if no channel_01_short_address entry exists; if several exist, the last one
             // wins.
@@ -288,8 +288,8 @@ namespace NORMEMEX.ViewModels.IDALI
 
             // Removing before adding keeps this same list instance from appearing twice in the
             // shared collection.
-            DALIMutilGearProductLists.Remove(productList);
-            DALIMutilGearProductLists.Add(productList);
+            DALIMultiGearProductLists.Remove(productList);
+            DALIMultiGearProductLists.Add(productList);
 
             TableSheetModel table_model = new(productList);
             MultiDT6CurrentsTable = table_model;

@@ -34,7 +34,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         // When isBlockDA24 is set, the quiescent mode started here has to be stopped on every
         // return path below; each early exit repeats the stop call for that reason.
         if (isBlockDA24)
-            await DALIManager.SendStartQuieScentModeCmd();
+            await DALIManager.SendStartQuiescentModeCmd();
 
         // Sixteen is the number of commands sent below, four per limit, so the last progress
         // report lands on exactly 100. If a command is added or removed, this count must change
@@ -61,7 +61,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         if (tcCoolestH == null || tcCoolestL == null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
 
             return false;
         }
@@ -83,7 +83,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         if (physicalCoolestL == null || physicalCoolestH == null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
 
             return false;
         }
@@ -104,7 +104,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         if (tcWarmestH == null || tcWarmestL == null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
 
             return false;
         }
@@ -124,7 +124,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         if (physicalWarmestH == null || physicalWarmestL == null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
 
             return false;
         }
@@ -147,7 +147,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
         TunableWhiteSubpageViewModel.Update(item, false);
 
         if (isBlockDA24)
-            await DALIManager.SendStopQuieScentModeCmd();
+            await DALIManager.SendStopQuiescentModeCmd();
 
 
         return true;

@@ -129,7 +129,7 @@ namespace NORMEMEX.ViewModels.IDALI
             }
         }
 
-        public void OnSaveFunctionAsycn(DALIFunctionIndexEnums index)
+        public void OnSaveFunctionAsync(DALIFunctionIndexEnums index)
         {
             Task.Run(async () =>
             {
@@ -167,17 +167,17 @@ namespace NORMEMEX.ViewModels.IDALI
                     {
                         case DALIFunctionIndexEnums.DALI_FUNC_INDEX:
                             {
-                                ret = await _OnWriteDALISetting(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
+                                ret = await _OnWriteDALISetting(shortAddr, isBlockDA24, cb: (v) => { SetWritingBusyTips(v); });
                                 break;
                             }
                         case DALIFunctionIndexEnums.SCENES_FUNC_INDEX:
                             {
-                                ret = await _OnWriteScene(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
+                                ret = await _OnWriteScene(shortAddr, isBlockDA24, cb: (v) => { SetWritingBusyTips(v); });
                                 break;
                             }
                         case DALIFunctionIndexEnums.GROUPS_FUNC_INDEX:
                             {
-                                ret = await _OnWriteGroup(shortAddr, isBlockDA24, cb: (v) => { SetWritingBustTips(v); });
+                                ret = await _OnWriteGroup(shortAddr, isBlockDA24, cb: (v) => { SetWritingBusyTips(v); });
                                 break;
                             }
                         default:
@@ -289,7 +289,7 @@ namespace NORMEMEX.ViewModels.IDALI
         private async Task<bool> _OnReadDALISetting(byte shortAddr, bool isBlockDA24 = true, Action<int> cb = null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
 
             bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
@@ -386,7 +386,7 @@ namespace NORMEMEX.ViewModels.IDALI
             if (!(minLevel != null && maxLevel != null && physicalMinLevel != null && powerOnLevel != null && failureLevel != null && fadeTimeRate != null))
             {
                 if (isBlockDA24)
-                    await DALIManager.SendStopQuieScentModeCmd();
+                    await DALIManager.SendStopQuiescentModeCmd();
                 return false;
             }
             else
@@ -449,7 +449,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 // Update matches on, so renaming one breaks that mapping.
                 DALISettingSubpageViewModel.Update(item, false);
                 if (isBlockDA24)
-                    await DALIManager.SendStopQuieScentModeCmd();
+                    await DALIManager.SendStopQuiescentModeCmd();
                 return true;
             }
         }
@@ -457,7 +457,7 @@ namespace NORMEMEX.ViewModels.IDALI
         private async Task<bool> _OnReadScene(byte shortAddr, bool isBlockDA24, Action<int> cb = null)
         {
             if (isBlockDA24)
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
 
             bool isDT8 = SelectedNode.DevType.TypeID == DaliDevType.DevTypeEnumeration.COLOUR;
 
@@ -499,7 +499,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 // set.
                 if (level == null)
                 {
-                    await DALIManager.SendStopQuieScentModeCmd();
+                    await DALIManager.SendStopQuiescentModeCmd();
                     return false;
                 }
 
@@ -522,7 +522,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     if (valueH == null || valueL == null)
                     {
-                        await DALIManager.SendStopQuieScentModeCmd();
+                        await DALIManager.SendStopQuiescentModeCmd();
                         return false;
                     }
 
@@ -652,7 +652,7 @@ namespace NORMEMEX.ViewModels.IDALI
             }
 
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
             return true;
         }
 
@@ -660,7 +660,7 @@ namespace NORMEMEX.ViewModels.IDALI
         {
             if (isBlockDA24)
             {
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
             }
 
             double cmdCount = 2;
@@ -676,7 +676,7 @@ namespace NORMEMEX.ViewModels.IDALI
             // membership.
             if (groupValueL == null || groupValueH == null)
             {
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
                 return false;
             }
             else
@@ -694,7 +694,7 @@ namespace NORMEMEX.ViewModels.IDALI
             }
 
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
             return true;
         }
     }

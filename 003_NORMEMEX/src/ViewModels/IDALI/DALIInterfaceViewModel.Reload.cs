@@ -93,7 +93,7 @@ public partial class DALIInterfaceViewModel :
                         // The device type and version queries are sent between the start and stop
                         // quiescent mode commands. The value returned by start is overwritten by
                         // the stop call and is never read.
-                        var version = await DALIManager.SendStartQuieScentModeCmd();
+                        var version = await DALIManager.SendStartQuiescentModeCmd();
 
                         // Get Device Type(s)
                         var vl = await DALIManager.QueryDALIDeviceTypeByShortAddress(shortAddr);
@@ -106,7 +106,7 @@ public partial class DALIInterfaceViewModel :
 
                         // Quiescent mode is left before the null check, so the stop command is
                         // still sent when the version query gets no answer.
-                        version = await DALIManager.SendStopQuieScentModeCmd();
+                        version = await DALIManager.SendStopQuiescentModeCmd();
 
                         if (version_qs == null)
                         {

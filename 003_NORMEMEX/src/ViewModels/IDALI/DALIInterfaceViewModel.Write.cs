@@ -53,7 +53,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 }
 
                 IsBusy = true;
-                SetWritingBustTips(0);
+                SetWritingBusyTips(0);
 
                 // From here on shortAddr holds the gear's current address. It stays unchanged for
                 // the rest of the call, even when the address-change branch gives the node a new
@@ -93,7 +93,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // The start and stop commands bracket every bus sequence below, and the stop
                     // is sent even when a step has failed and the loop exits early. Their results
                     // are discarded, so neither affects isOk.
-                    _ = await DALIManager.SendStartQuieScentModeCmd();
+                    _ = await DALIManager.SendStartQuiescentModeCmd();
                     foreach (SceneSettingViewModel model in scenesTotalModels)
                     {
                         if (model.IsChecked)
@@ -161,10 +161,10 @@ namespace NORMEMEX.ViewModels.IDALI
                         // Progress counts every scene, checked or not. For 16 scenes, after 4 of
                         // them the tip shows 4/16*100 = 25.
                         count += 1;
-                        SetWritingBustTips(Convert.ToInt32((count / totalCount) * 100));
+                        SetWritingBusyTips(Convert.ToInt32((count / totalCount) * 100));
                     }
 
-                    _ = await DALIManager.SendStopQuieScentModeCmd();
+                    _ = await DALIManager.SendStopQuiescentModeCmd();
 
                     // isOk is still false only if a step failed. An empty scene list would also
                     // leave it false and be reported as a failure.
@@ -184,7 +184,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 {
                     // The LED branch has no stage-by-stage progress. It jumps straight to 100 once
                     // all three steps succeed.
-                    _ = await DALIManager.SendStartQuieScentModeCmd();
+                    _ = await DALIManager.SendStartQuiescentModeCmd();
 
                     //Write Algorithm Curve Selected: 0xE3
                     bool isOk = (await DALIManager.Send102DTR0Cmd((byte)DALILEDSubpageViewModel.AlogrithmCurve)).success;
@@ -195,7 +195,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     bool isOk3 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0xE3, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
 
-                    _ = await DALIManager.SendStopQuieScentModeCmd();
+                    _ = await DALIManager.SendStopQuiescentModeCmd();
 
                     if (!isOk || !isOk2 || !isOk3)
                     {
@@ -204,7 +204,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         return;
                     }
 
-                    SetWritingBustTips(100);
+                    SetWritingBusyTips(100);
                     await UIHelper.ShowDialogAsyncInUI("Tips", "Write LED Data Successfully!", _MainWindow, MsBox.Avalonia.Enums.Icon.Success);
                 }
                 else if (index == DALIFunctionIndexEnums.TUNABLE_WHITE_INDEX)
@@ -236,7 +236,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     bool isOk = false;
 
-                    _ = await DALIManager.SendStartQuieScentModeCmd();
+                    _ = await DALIManager.SendStartQuiescentModeCmd();
 
                     // The divisor is fixed at 4, for the four recognised limit names. Other
                     // properties are skipped and do not add to the count.
@@ -264,7 +264,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             }
 
                             count += 1;
-                            SetWritingBustTips(Convert.ToInt32((count / totalCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((count / totalCount) * 100));
                         }
                         else if (propItem.name == "physical_coolest")
                         {
@@ -275,7 +275,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             }
 
                             count += 1;
-                            SetWritingBustTips(Convert.ToInt32((count / totalCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((count / totalCount) * 100));
                         }
                         else if (propItem.name == "tc_warmest")
                         {
@@ -286,7 +286,7 @@ namespace NORMEMEX.ViewModels.IDALI
                             }
 
                             count += 1;
-                            SetWritingBustTips(Convert.ToInt32((count / totalCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((count / totalCount) * 100));
                         }
                         else if (propItem.name == "tc_coolest")
                         {
@@ -297,11 +297,11 @@ namespace NORMEMEX.ViewModels.IDALI
                             }
 
                             count += 1;
-                            SetWritingBustTips(Convert.ToInt32((count / totalCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((count / totalCount) * 100));
                         }
                     }
 
-                    _ = await DALIManager.SendStopQuieScentModeCmd();
+                    _ = await DALIManager.SendStopQuiescentModeCmd();
 
                     // If props contains none of the four names, isOk stays false and the branch
                     // reports a failure.
@@ -364,7 +364,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         return;
                     }
 
-                    _ = await DALIManager.SendStartQuieScentModeCmd();
+                    _ = await DALIManager.SendStartQuiescentModeCmd();
 
                     //Change Known Hardware Address To DALI Unempty Address
                     byte knownShortAddr = (byte)DaliAddress.GetDaliAddressByType(SelectedNode.ShortAddress, DaliAddressType.SHORT_ADDRESS);
@@ -372,7 +372,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // encoding. The new address is carried in DTR0 by this call.
                     bool isOk = (await DALIManager.SendGearSetShortAddressWithDTR0Cmd(knownShortAddr, (byte)DaliAddress.GetDaliAddressByType(_shortAddr, DaliAddressType.SHORT_ADDRESS))).success;
 
-                    _ = await DALIManager.SendStopQuieScentModeCmd();
+                    _ = await DALIManager.SendStopQuiescentModeCmd();
 
                     if (!isOk)
                     {
@@ -407,7 +407,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     List<PropItemType> props = DALISettingSubpageViewModel.GetParams()[0].props;
 
-                    _ = await DALIManager.SendStartQuieScentModeCmd();
+                    _ = await DALIManager.SendStartQuiescentModeCmd();
 
                     // These are the fallbacks used when the form omits a property. The 0xFFFF
                     // colour temperatures fill both bytes of the DTR pair with 0xFF.
@@ -445,7 +445,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         completedRowCount = completedRowCount + 1;
-                        SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
+                        SetWritingBusyTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
 
                         isOk1 = (await DALIManager.Send102DTR0Cmd((byte)maxLightValue)).success;
                         isOk2 = await DALIManager.SendDataWithoutAnswer(shortAddr, 0x2A, DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
@@ -454,7 +454,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         completedRowCount = completedRowCount + 1;
-                        SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
+                        SetWritingBusyTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
 
                         // The combined fade value is split into time and rate. Each goes through
                         // DTR0 before its own store command, 0x2E for time and 0x2F for rate.
@@ -468,7 +468,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         completedRowCount = completedRowCount + 1;
-                        SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
+                        SetWritingBusyTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
 
                         if (isControlDevice)
                         {
@@ -491,7 +491,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         completedRowCount = completedRowCount + 1;
-                        SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
+                        SetWritingBusyTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
 
                         if (isControlDevice)
                         {
@@ -511,10 +511,10 @@ namespace NORMEMEX.ViewModels.IDALI
                         isOk = isOk1 & isOk2;
 
                         completedRowCount = completedRowCount + 1;
-                        SetWritingBustTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
+                        SetWritingBusyTips(Convert.ToInt32(completedRowCount / totalRowCount * 100));
                     }
 
-                    _ = await DALIManager.SendStopQuieScentModeCmd();
+                    _ = await DALIManager.SendStopQuiescentModeCmd();
 
                     if (!isOk)
                     {
@@ -572,7 +572,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                     // The memory-bank block starts at offset 0x3, and progress is reported through
                     // the callback passed in.
-                    isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x12, 0x3, aocData, (x) => SetWritingBustTips(x), true);
+                    isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x12, 0x3, aocData, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write AOC Successfully!", _MainWindow, MsBox.Avalonia.Enums.Icon.Success);
@@ -605,7 +605,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CLO_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0xE, 0x3, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0xE, 0x3, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write CLO Successfully!", _MainWindow, Icon.Success);
@@ -627,7 +627,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_CORRIDOR_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x7B, 0xE, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x7B, 0xE, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Corridor Successfully!", _MainWindow, Icon.Success);
@@ -649,7 +649,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_LUMINAIRE_TEMPERATURE_PROTECTION_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x13, 0x4, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x13, 0x4, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Luminaire Temperature Protection Successfully!", _MainWindow, MsBox.Avalonia.Enums.Icon.Success);
@@ -671,7 +671,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_AC_AMPLITUDE_DIMMING_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x14, 0x4, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x14, 0x4, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write AC Amplitude Dimming Successfully!", _MainWindow, Icon.Success);
@@ -693,7 +693,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_END_OF_LIFE_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x15, 0x4, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x15, 0x4, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Luminaire End Of Life Successfully!", _MainWindow, MsBox.Avalonia.Enums.Icon.Success);
@@ -715,7 +715,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     _ProductMappings.Activate(MemoryLayoutMapping.MappingType.DALI_MB);
                     var data = MappingHelper.ParsePropItems(_ProductMappings.DALIMappingInstancePtr, NFCDataNames.NFC_DATA_ADDR_FUNC_NIGHT_ENERGY_SAVING_MODE_NAME, props[0].props);
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x16, 0x4, data, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x16, 0x4, data, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Night Energy Saving Mode Successfully!", _MainWindow, Icon.Success);
@@ -749,7 +749,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     if (isOk)
                     {
                         completedBytesCount += 1;
-                        SetWritingBustTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
+                        SetWritingBusyTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
                     }
 
                     if (isOk)
@@ -758,7 +758,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         if (isOk)
                         {
                             completedBytesCount += 1;
-                            SetWritingBustTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
                         }
                     }
 
@@ -771,7 +771,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         if (isOk)
                         {
                             completedBytesCount += 1;
-                            SetWritingBustTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
                         }
                     }
 
@@ -781,7 +781,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         if (isOk)
                         {
                             completedBytesCount += 1;
-                            SetWritingBustTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
                         }
                     }
 
@@ -791,7 +791,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         if (isOk)
                         {
                             completedBytesCount += 1;
-                            SetWritingBustTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
+                            SetWritingBusyTips(Convert.ToInt32((completedBytesCount / totalBytesCount) * 100));
                         }
                     }
 
@@ -826,7 +826,7 @@ namespace NORMEMEX.ViewModels.IDALI
                         dataEx = null;
                     }
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x1, 0x3, data.ToArray(), (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0x1, 0x3, data.ToArray(), (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Luminnaire Data Successfully!", _MainWindow, Icon.Success);
@@ -846,7 +846,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     // A single byte is written: 1 when enabled, 0 otherwise.
                     byte[] ips = [IntegratedDALIPowerSupplySubpageViewModel.IsEnabled ? ((byte)0x1) : ((byte)0x0)];
 
-                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0xC9, 0x6, ips, (x) => SetWritingBustTips(x), true);
+                    bool isOk = await DALIManager.Set102MemoryBankData(shortAddr, 0xC9, 0x6, ips, (x) => SetWritingBusyTips(x), true);
                     if (isOk)
                     {
                         await UIHelper.ShowDialogAsyncInUI("Tips", "Write Integrated Bus Power Supply Data Successfully!", _MainWindow, Icon.Success);

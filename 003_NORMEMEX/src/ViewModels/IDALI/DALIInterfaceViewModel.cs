@@ -285,7 +285,7 @@ namespace NORMEMEX.ViewModels.IDALI
         /// 写功能时更新界面进度条进度
         /// </summary>
         /// <param name="progress"></param>
-        public void SetWritingBustTips(int progress)
+        public void SetWritingBusyTips(int progress)
         {
             BusyTips = $"Writing data: {progress}%";
         }
@@ -446,7 +446,7 @@ namespace NORMEMEX.ViewModels.IDALI
         /// Channel currents of the last multi-channel DT6 read, per gear, and the table shown of them.
         /// </summary>
         private readonly List<MultiDT6CurrentsProduct> productList = new();
-        private readonly List<List<MultiDT6CurrentsProduct>> DALIMutilGearProductLists = new();
+        private readonly List<List<MultiDT6CurrentsProduct>> DALIMultiGearProductLists = new();
         [Reactive]
         public TableSheetModel? MultiDT6CurrentsTable { get; set; }
 
@@ -543,10 +543,10 @@ namespace NORMEMEX.ViewModels.IDALI
         private async Task<bool> _OnWriteFunction(byte shortAddr, bool isBlockDA24, DALIFunctionIndexEnums function, Action<int>? cb)
         {
             if (isBlockDA24)
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
             var ret = await BatchCommandExecutor.Execute(shortAddr, _OnExportCommands([function]), cb);
             if (isBlockDA24)
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
             return ret;
         }
 

@@ -59,9 +59,9 @@ namespace NORMEMEX.ViewModels.IDALI
         [Reactive] public string ColorTemperatureText { get; set; } = "";
         public ReactiveCommand<Unit, Unit> ResetShortAddressCommand { get; set; }
         public ReactiveCommand<Unit, Unit> OFFCommand { get; set; }
-        public ReactiveCommand<Unit, Unit> MaxmimumLevelommand { get; set; }
+        public ReactiveCommand<Unit, Unit> MaximumLevelCommand { get; set; }
         public ReactiveCommand<Unit, Unit> MinimumLevelCommand { get; set; }
-        public ReactiveCommand<Unit, Unit> BrigtenCommand { get; set; }
+        public ReactiveCommand<Unit, Unit> BrightenCommand { get; set; }
         public ReactiveCommand<Unit, Unit> DimCommand { get; set; }
         public ReactiveCommand<string, Unit> RecallSceneCommand { get; set; }
         public ReactiveCommand<Unit, Unit> SendBrightnessCommand { get; set; }
@@ -147,9 +147,9 @@ namespace NORMEMEX.ViewModels.IDALI
             MaxColorTemperature = 6666;
             ResetShortAddressCommand = ReactiveCommand.CreateFromTask(ResetShortAddressCommandExecute);
             OFFCommand = ReactiveCommand.CreateFromTask(OFFCommandExecute);
-            MaxmimumLevelommand = ReactiveCommand.CreateFromTask(MaxmimumLevelommandExecute);
+            MaximumLevelCommand = ReactiveCommand.CreateFromTask(MaximumLevelCommandExecute);
             MinimumLevelCommand = ReactiveCommand.CreateFromTask(MinimumLevelCommandExecute);
-            BrigtenCommand = ReactiveCommand.CreateFromTask(BrigtenCommandExecute);
+            BrightenCommand = ReactiveCommand.CreateFromTask(BrightenCommandExecute);
             DimCommand = ReactiveCommand.CreateFromTask(DimCommandExecute);
             RecallSceneCommand = ReactiveCommand.CreateFromTask<string>(RecallSceneCommandExecute);
             SendBrightnessCommand = ReactiveCommand.CreateFromTask(SendBrightnessCommandExecute);
@@ -200,7 +200,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
                 // The reads are wrapped between the start and stop commands, so stop must stay
                 // after the last query.
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
 
                 // Dim Curve
                 await DALIManager.SendEnableDeviceType(6);
@@ -242,7 +242,7 @@ namespace NORMEMEX.ViewModels.IDALI
                     }
                 }
 
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
             }
             else
             {
@@ -286,10 +286,10 @@ namespace NORMEMEX.ViewModels.IDALI
                 shortAddr = (byte)SelectedNode.ShortAddress;
             }
 
-            await DALIManager.SendStartQuieScentModeCmd();
+            await DALIManager.SendStartQuiescentModeCmd();
             // A null value is sent as MinColorTemperature.
             await DALIManager.SendSetColorTemeratureCmd(shortAddr, (int)ColorUtil.ColorTemperatureToMirek(ColorTemperatureValue.GetValueOrDefault(MinColorTemperature)));
-            await DALIManager.SendStopQuieScentModeCmd();
+            await DALIManager.SendStopQuiescentModeCmd();
         }
 
         private async Task SendBrightnessCommandExecute()
@@ -300,10 +300,10 @@ namespace NORMEMEX.ViewModels.IDALI
                 shortAddr = (byte)SelectedNode.ShortAddress;
             }
 
-            await DALIManager.SendStartQuieScentModeCmd();
+            await DALIManager.SendStartQuiescentModeCmd();
             // The bus level is sent as it is. Brightness is only the percentage shown for it.
             bool ret = await DALIManager.SendDirectArcPowerCmd(shortAddr, (byte)BrightnessDALIValue);
-            await DALIManager.SendStopQuieScentModeCmd();
+            await DALIManager.SendStopQuiescentModeCmd();
         }
 
         private async Task OFFCommandExecute()
@@ -360,7 +360,7 @@ namespace NORMEMEX.ViewModels.IDALI
             }
         }
 
-        private async Task MaxmimumLevelommandExecute()
+        private async Task MaximumLevelCommandExecute()
         {
             DALISendDataResponse resp = await DeviceNode.SenOneTimeCommandByNode(SelectedNode,
                 Convert.ToByte(DaliGearCommands.RECALL_MAX_LEVEL));
@@ -371,7 +371,7 @@ namespace NORMEMEX.ViewModels.IDALI
             }
         }
 
-        private async Task BrigtenCommandExecute()
+        private async Task BrightenCommandExecute()
         {
             DALISendDataResponse resp = await DeviceNode.SenOneTimeCommandByNode(SelectedNode,
                 Convert.ToByte(DaliGearCommands.UP));
@@ -415,10 +415,10 @@ namespace NORMEMEX.ViewModels.IDALI
                 shortAddr = (byte)SelectedNode.ShortAddress;
             }
 
-            await DALIManager.SendStartQuieScentModeCmd();
+            await DALIManager.SendStartQuiescentModeCmd();
             // Sends a preset temperature directly, without changing ColorTemperatureValue.
             await DALIManager.SendSetColorTemeratureCmd(shortAddr, (int)ColorUtil.ColorTemperatureToMirek(value));
-            await DALIManager.SendStopQuieScentModeCmd();
+            await DALIManager.SendStopQuiescentModeCmd();
         }
 
         private async Task RecalSceneButtonCallback(string param)

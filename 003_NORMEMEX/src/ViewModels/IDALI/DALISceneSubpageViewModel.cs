@@ -167,7 +167,7 @@ public class DALISceneSubpageViewModel : ViewModelBase, Controls.Models.ISubpage
 
                 var success = false;
 
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
                 if (sceneObj.WithColorTemperature)
                 {
                     // 0xFF in both bytes is sent when colour temperature is masked.
@@ -198,7 +198,7 @@ public class DALISceneSubpageViewModel : ViewModelBase, Controls.Models.ISubpage
                 var s6 = await DALIManager.SendDataWithoutAnswer((byte)SelectedNode.ShortAddress, (byte)(setSceneBaseAddr + int.Parse(sceneObj.Index)), DaliAddressType.SHORT_ADDRESS, DaliCommand.CommandRepeatOptions.REPEAT);
                 // This overwrites the colour-step result, so only s5 and s6 decide success.
                 success = s5 && s6;
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
 
                 scene.ConfirmButtonText = "OK";
 

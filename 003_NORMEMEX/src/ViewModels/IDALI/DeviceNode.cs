@@ -65,8 +65,8 @@ public class DeviceNode : ViewModelBase, ICloneable
             }
         }
 
-        var retBroacdCast = await DALIDevice.Instance.SendBroadcast(cmd);
-        return retBroacdCast;
+        var broadcastResult = await DALIDevice.Instance.SendBroadcast(cmd);
+        return broadcastResult;
     }
 
     public async Task<DALISendDataResponse> SendOneTimeCommand(byte cmd)

@@ -729,27 +729,27 @@ namespace NORMEMEX.ViewModels.Tools
                                         var count = 0;
                                         var address = 0;
 
-                                        var bitchList = DataUtils.SplitDataByChunkSize(this._BinFiles, chunkSize);
-                                        var bitchLen = bitchList.Count;
+                                        var chunks = DataUtils.SplitDataByChunkSize(this._BinFiles, chunkSize);
+                                        var chunkCount = chunks.Count;
                                         var index = 0;
-                                        while (index < bitchList.Count)
+                                        while (index < chunks.Count)
                                         {
-                                            var blockCount = bitchList[index].Count / 4;
+                                            var blockCount = chunks[index].Count / 4;
                                             result = NativeReader.WriteMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, tag, address, blockCount,
-                                                   bitchList[index].ToArray()) == NativeReader.StatusCode.OK;
+                                                   chunks[index].ToArray()) == NativeReader.StatusCode.OK;
                                             if (result == false)
                                             {
                                                 break;
                                             }
                                             //verify
                                             var verifyResult = NativeReader.ReadMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, tag, address, blockCount).ToList();
-                                            if (!verifyResult.SequenceEqual(bitchList[index]))
+                                            if (!verifyResult.SequenceEqual(chunks[index]))
                                             {
                                                 result = false;
                                                 break;
                                             }
                                             count++;
-                                            decimal progress = (decimal)count / bitchLen * 100;
+                                            decimal progress = (decimal)count / chunkCount * 100;
                                             Dispatcher.UIThread.Invoke(() =>
                                             {
                                                 if (!this.IsBoxProgramming)

@@ -293,9 +293,9 @@ namespace NORMEMEX.Common.Devices.DALI
         }
 
         /// <summary>
-        /// 发送启动QuieScent Mode命令
+        /// 发送启动Quiescent Mode命令
         /// </summary>
-        public static async Task<DALISendDataResponse> SendStartQuieScentModeCmd()
+        public static async Task<DALISendDataResponse> SendStartQuiescentModeCmd()
         {
             return await DALIDevice.Instance.SendData(new byte[] { 0xff, 0xfe, 0x1d }, DaliCommand.CommandRepeatOptions.REPEAT);
         }
@@ -317,9 +317,9 @@ namespace NORMEMEX.Common.Devices.DALI
         }
 
         /// <summary>
-        /// 发送停止QuieScent Mode命令
+        /// 发送停止Quiescent Mode命令
         /// </summary>
-        public static async Task<DALISendDataResponse> SendStopQuieScentModeCmd()
+        public static async Task<DALISendDataResponse> SendStopQuiescentModeCmd()
         {
             return await DALIDevice.Instance.SendData(new byte[] { 0xff, 0xfe, 0x1e }, DaliCommand.CommandRepeatOptions.REPEAT);
         }
@@ -499,7 +499,7 @@ namespace NORMEMEX.Common.Devices.DALI
             List<byte> emptyLocations = new List<byte>();
             if (isBlockDA24)
             {
-                var sendQSMode = await DALIManager.SendStartQuieScentModeCmd();
+                var sendQSMode = await DALIManager.SendStartQuiescentModeCmd();
                 if (!sendQSMode.success) return null;
             }
             //设置DTR0=128，为发送IC_PRG_SHORT命令做准备工作
@@ -594,7 +594,7 @@ namespace NORMEMEX.Common.Devices.DALI
 
             if (isBlockDA24)
             {
-                var sendStopSQMode = await DALIManager.SendStopQuieScentModeCmd();
+                var sendStopSQMode = await DALIManager.SendStopQuiescentModeCmd();
             }
             // On an early null return, the quiescent-mode stop is skipped.
             tipsCb($"Search completed!", null);
@@ -866,7 +866,7 @@ namespace NORMEMEX.Common.Devices.DALI
             List<DALINode> daliNodes = new List<DALINode>();
             if (isBlockDA24)
             {
-                var startQuie = await DALIManager.SendStartQuieScentModeCmd();
+                var startQuie = await DALIManager.SendStartQuiescentModeCmd();
                 if (!startQuie.success) return null;
             }
             // DTR0 = 0xff followed by broadcast set-short-address clears every short address, so
@@ -925,7 +925,7 @@ namespace NORMEMEX.Common.Devices.DALI
 
             if (isBlockDA24)
             {
-                var sendStopSQMode = await DALIManager.SendStopQuieScentModeCmd();
+                var sendStopSQMode = await DALIManager.SendStopQuiescentModeCmd();
             }
             tipsCb($"search completed!", null);
             return daliNodes;
@@ -937,7 +937,7 @@ namespace NORMEMEX.Common.Devices.DALI
         /// <param name="dtr0"></param>
         /// <param name="repeatOptions"></param>
         /// <returns></returns>
-        public static BatchCommandItem GetSend102DTR0BacthCmd(byte dtr0, DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME)
+        public static BatchCommandItem GetSend102DTR0BatchCmd(byte dtr0, DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME)
         {
             BatchCommandItem item = new BatchCommandItem();
             item.RepeatOptions = repeatOptions;
@@ -1028,7 +1028,7 @@ namespace NORMEMEX.Common.Devices.DALI
             List<int> bankData = new List<int>();
             if (isBlockDA24)
             {
-                var sendQSMode = await DALIManager.SendStartQuieScentModeCmd();
+                var sendQSMode = await DALIManager.SendStartQuiescentModeCmd();
                 if (!sendQSMode.success) return null;
             }
             // The bank goes in DTR1 and the start location in DTR0. Each read at this address then
@@ -1051,7 +1051,7 @@ namespace NORMEMEX.Common.Devices.DALI
             }
             if (isBlockDA24)
             {
-                var sendStopQSMode = await DALIManager.SendStopQuieScentModeCmd();
+                var sendStopQSMode = await DALIManager.SendStopQuiescentModeCmd();
             }
             return bankData;
         }
@@ -1066,7 +1066,7 @@ namespace NORMEMEX.Common.Devices.DALI
             List<BatchCommandItem> cmd = new List<BatchCommandItem>();
             cmd.Add(GetSend102DTR1Cmd(bank));
             cmd.Add(
-                GetSend102DTR0BacthCmd(0x02));
+                GetSend102DTR0BatchCmd(0x02));
             cmd.Add(new BatchCommandItem { TargetType = DaliAddressType.SHORT_ADDRESS, Data = new int[] { 0x81, }, RepeatOptions = DaliCommand.CommandRepeatOptions.REPEAT });
             byte[] writeCmd = new byte[]
                 {
@@ -1076,7 +1076,7 @@ namespace NORMEMEX.Common.Devices.DALI
             {
                 Data = writeCmd.Select(o => (int)Convert.ToInt32(o)).ToArray(),
             });
-            cmd.Add(GetSend102DTR0BacthCmd(startLocation));
+            cmd.Add(GetSend102DTR0BatchCmd(startLocation));
             foreach (var d in data)
             {
                 writeCmd = new byte[]
@@ -1108,7 +1108,7 @@ namespace NORMEMEX.Common.Devices.DALI
             double totalCmdCount = data.Length + 7;
             if (isBlockDA24)
             {
-                var sendQSMode = await DALIManager.SendStartQuieScentModeCmd();
+                var sendQSMode = await DALIManager.SendStartQuiescentModeCmd();
                 if (!sendQSMode.success) return false;
             }
             cb?.Invoke(Convert.ToInt32((1) / totalCmdCount * 100));
@@ -1163,7 +1163,7 @@ namespace NORMEMEX.Common.Devices.DALI
             await DALIManager.SendDataWithAnswer(shortAddr, 0x90);
             if (isBlockDA24)
             {
-                var sendStopQSMode = await DALIManager.SendStopQuieScentModeCmd();
+                var sendStopQSMode = await DALIManager.SendStopQuiescentModeCmd();
             }
             cb?.Invoke(Convert.ToInt32((totalCmdCount) / totalCmdCount * 100));
             return true;
@@ -1181,7 +1181,7 @@ namespace NORMEMEX.Common.Devices.DALI
         {
             if (isBlockDA24)
             {
-                await DALIManager.SendStartQuieScentModeCmd();
+                await DALIManager.SendStartQuiescentModeCmd();
             }
             byte[] outData = new byte[255];
             byte location = 0;
@@ -1234,7 +1234,7 @@ namespace NORMEMEX.Common.Devices.DALI
 
             if (isBlockDA24)
             {
-                await DALIManager.SendStopQuieScentModeCmd();
+                await DALIManager.SendStopQuiescentModeCmd();
             }
             // Only the locations read are returned, including location 0, which holds the bound.
             return outData.Take(lastAccessibleLocation + 1).ToArray();
@@ -1261,13 +1261,13 @@ namespace NORMEMEX.Common.Devices.DALI
             DaliCommand.CommandRepeatOptions repeatOptions = DaliCommand.CommandRepeatOptions.ONE_TIME, bool isBlockDA24 = true)
         {
             if (isBlockDA24)
-                await SendStartQuieScentModeCmd();
+                await SendStartQuiescentModeCmd();
             var result = new Dictionary<string, string?>();
             string[] keys = { "High", "Low" };
             for (int i = 0; i < Math.Min((int)count, 2); i++)
                 result[keys[i]] = (await SendDataWithAnswer(shortAddr, (byte)(cmd + i), addressType, repeatOptions))?.ToString();
             if (isBlockDA24)
-                await SendStopQuieScentModeCmd();
+                await SendStopQuiescentModeCmd();
             return result;
         }
 

@@ -60,7 +60,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
         private byte[] MasterKeyBytes = new byte[8] { 255, 255, 255, 255, 255, 255, 255, 255 };
         private byte[] ServiceKeyBytes = new byte[8] { 255, 255, 255, 255, 255, 255, 255, 255 };
 
-        [Reactive] public string OEMEnabldMask { get; set; } = "Transparent";
+        [Reactive] public string OEMEnabledMask { get; set; } = "Transparent";
 
         [Reactive] public ReactiveCommand<string, Unit> ResetPassword { get; set; }
         [Reactive] public string ResetPasswordText { get; set; } = "Reset";
@@ -565,7 +565,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             // 如果是默认密码则直接关闭锁定功能
             if (MasterKeyBytes.All(x => x == 255))
             {
-                OEMEnabldMask = "Transparent";
+                OEMEnabledMask = "Transparent";
                 ProtectedFuncLockedStatus = false;
                 return;
             }
@@ -576,7 +576,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             // 密码相等则取消写保护, 否则提示密码错误
             if (inputMd5Keys.SequenceEqual(MasterKeyBytes))
             {
-                OEMEnabldMask = "Transparent";
+                OEMEnabledMask = "Transparent";
                 ProtectedFuncLockedStatus = false;
             }
             else
@@ -587,7 +587,7 @@ namespace NORMEMEX.ViewModels.Controls.Configs
 
         private async Task HandleLockFuncTasksCommand()
         {
-            OEMEnabldMask = "#33999999";
+            OEMEnabledMask = "#33999999";
             ProtectedFuncLockedStatus = true;
             ProtectedFuncKeyContent = string.Empty;
         }
