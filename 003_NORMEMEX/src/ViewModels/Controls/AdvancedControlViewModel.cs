@@ -105,15 +105,13 @@ public class AdvancedControlViewModel:ViewModelBase,Interfaces.IIOControl
             {
                 var bytes = NativeReader.ReadMultipleBlocks(NFCDevice.Instance.CurrentReaderPtr, pTag, StartAddress,
                     ReadSize);
-                var tt = new List<RowData>();
                 for (var i = 0; i < bytes.Length && i/4 < RowDataList.Count; i+=4)
                 {
-                    var cc=bytes.Take(new Range(i,i+4)).ToArray();
-                    tt.Add(new RowData(cc,i/4,$"#{i/4}"));
+                    var blockBytes=bytes.Take(new Range(i,i+4)).ToArray();
                     // Each four-byte chunk lands in the row of the same ordinal as its position in
                     // the returned buffer; Write puts row n back at StartAddress + n * 4. Chunks
                     // that would fall past the last of the 256 rows are not shown.
-                    RowDataList[i/4]=new RowData(cc,i/4,$"#{i/4}");
+                    RowDataList[i/4]=new RowData(blockBytes,i/4,$"#{i/4}");
                 }
             }
         }

@@ -33,16 +33,15 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
     {
         // A short address of -1 means the device has no address, so nothing is sent and only the
         // recount runs.
-        var dyr = this;
-        if (dyr.SelectedNode != null && dyr.SelectedNode.ShortAddress != -1)
+        if (this.SelectedNode != null && this.SelectedNode.ShortAddress != -1)
         {
-            byte shortAddr = (byte)dyr.SelectedNode.ShortAddress;
+            byte shortAddr = (byte)this.SelectedNode.ShortAddress;
             // The command byte is the base command plus the group number. For example, group 3
             // sends AddToGroup + 3. The cast to byte wraps if the sum passes 255.
             int commandNumber = (int)DaliGearCommands.ADD_TO_GROUP_0;
             int commandNumber1 = (int)DaliGearCommands.REMOVE_FROM_GROUP_0;
             int groupId = int.Parse(index);
-            var group = dyr.GroupSubpageViewModel.GroupModels[groupId];
+            var group = this.GroupSubpageViewModel.GroupModels[groupId];
 
             // Selected is the group's current membership, so true means this call removes the
             // device.
@@ -54,7 +53,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 // skipped.
                 if (!result)
                 {
-                    await dyr.SendDataFailureAsync();
+                    await this.SendDataFailureAsync();
                     return;
                 }
 
@@ -64,30 +63,30 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 group.Update(false);
 
                 // 移除灯具Node
-                if (dyr.SelectedNode.ParentNode.GroupID != groupId)
+                if (this.SelectedNode.ParentNode.GroupID != groupId)
                 {
-                    var node = dyr.DeviceNodes.First()
+                    var node = this.DeviceNodes.First()
                         .SubNodes.First(x => x.GroupID == groupId)
                         .SubNodes.First(x => x.ShortAddress == shortAddr);
 
-                    dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(node);
+                    this.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(node);
 
                     node = null;
                 }
                 else
                 {
-                    var anotherGroup = dyr.GroupSubpageViewModel.GroupModels.FirstOrDefault(x => x.Selected);
+                    var anotherGroup = this.GroupSubpageViewModel.GroupModels.FirstOrDefault(x => x.Selected);
 
                     // This copy is taken before the removal so it can be re-parented to the root
                     // when no group remains.
-                    var node = (DeviceNode)dyr.SelectedNode.Clone();
-                    dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(dyr.SelectedNode);
+                    var node = (DeviceNode)this.SelectedNode.Clone();
+                    this.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.Remove(this.SelectedNode);
 
                     
                     if (anotherGroup != null)
                     {
                         // Select another group 
-                        dyr.SelectedNode = dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == int.Parse(anotherGroup.Index))
+                        this.SelectedNode = this.DeviceNodes.First().SubNodes.First(x => x.GroupID == int.Parse(anotherGroup.Index))
                             .SubNodes.First(x => x.ShortAddress == shortAddr);
                     }
                     else
@@ -95,10 +94,10 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                         // A root parent with GroupID -1 marks an ungrouped device. The add path
                         // checks for this mark.
                         node.ParentNode = new DeviceNode() { IsRoot = true, GroupID = -1 };
-                        dyr.DeviceNodes.First().SubNodes.Add(node);
+                        this.DeviceNodes.First().SubNodes.Add(node);
 
-                        dyr.SelectedNode =
-                            dyr.DeviceNodes.First().SubNodes.First(x => x.ShortAddress == shortAddr);
+                        this.SelectedNode =
+                            this.DeviceNodes.First().SubNodes.First(x => x.ShortAddress == shortAddr);
                     }
                     
                     node = null;
@@ -108,7 +107,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 // Success is reported only after the bus command succeeded and the tree was
                 // updated.
                 await UIHelper.ShowDialogAsyncInUI("Tips", $"Remove from Group {groupId} successfully!",
-                    dyr._MainWindow);
+                    this._MainWindow);
             }
 
             else
@@ -118,7 +117,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
                 if (!result)
                 {
-                    await dyr.SendDataFailureAsync();
+                    await this.SendDataFailureAsync();
                     return;
                 }
 
@@ -126,7 +125,7 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 group.Update(true);
 
                 // 添加灯具Node
-                var model = dyr.DeviceNodes.First().SubNodes.FirstOrDefault(x => x.GroupID == groupId);
+                var model = this.DeviceNodes.First().SubNodes.FirstOrDefault(x => x.GroupID == groupId);
 
                 if (model == null)
                 {
@@ -140,20 +139,20 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
 
                     // Each group holds its own clone, so one device can appear under several
                     // groups at once.
-                    var child = (DeviceNode)dyr.SelectedNode.Clone();
+                    var child = (DeviceNode)this.SelectedNode.Clone();
                     child.ParentNode = new DeviceNode() { IsRoot = false, GroupID = groupId };
 
                     node.SubNodes.Add(child);
-                    dyr.DeviceNodes.First().SubNodes.Add(node);
+                    this.DeviceNodes.First().SubNodes.Add(node);
 
                     // Only an ungrouped device leaves the root. A device already in another group
                     // keeps that node and the selection.
-                    if (dyr.SelectedNode.ParentNode.GroupID == -1)
+                    if (this.SelectedNode.ParentNode.GroupID == -1)
                     {
-                        dyr.DeviceNodes.First().SubNodes.Remove(dyr.SelectedNode);
+                        this.DeviceNodes.First().SubNodes.Remove(this.SelectedNode);
 
-                        dyr.SelectedNode =
-                            dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
+                        this.SelectedNode =
+                            this.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
                     }
 
                     node = null;
@@ -161,30 +160,30 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                 }
                 else
                 {
-                    var node = (DeviceNode)dyr.SelectedNode.Clone();
+                    var node = (DeviceNode)this.SelectedNode.Clone();
                     node.ParentNode = new DeviceNode() { IsRoot = false, GroupID = groupId };
 
 
                     model.SubNodes.Add(node);
 
                     // This branch checks IsRoot rather than GroupID -1. Ungrouped nodes set both.
-                    if (dyr.SelectedNode.ParentNode.IsRoot)
+                    if (this.SelectedNode.ParentNode.IsRoot)
                     {
-                        dyr.DeviceNodes.First().SubNodes.Remove(dyr.SelectedNode);
+                        this.DeviceNodes.First().SubNodes.Remove(this.SelectedNode);
 
-                        dyr.SelectedNode =
-                            dyr.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
+                        this.SelectedNode =
+                            this.DeviceNodes.First().SubNodes.First(x => x.GroupID == groupId).SubNodes.First(x => x.ShortAddress == shortAddr);
                     }
 
                     node = null;
                 }
 
                 await UIHelper.ShowDialogAsyncInUI("Tips", $"Add to Group {groupId} successfully!",
-                    dyr._MainWindow);
+                    this._MainWindow);
             }
         }
 
         // This also runs when no device is selected, but not after a failed send.
-        dyr.CalculateDeviceCount();
+        this.CalculateDeviceCount();
     }
 }

@@ -72,7 +72,7 @@ namespace NORMEMEX.ViewModels.IDALI
 
             // Handle the Bit Error Rate Test toggle with a confirmation dialog
             // Using WhenAnyValue (Rx Observable) instead of intercepting the Command avoids popup freeze crash
-            // 使用 ObserveOn(MainThreadScheduler) 确保在 UI 线程弹出对话框，避免 Issue #14/#17 Bus error
+            // 使用 ObserveOn(MainThreadScheduler) 确保在 UI 线程弹出对话框
             this.WhenAnyValue(x => x.IsBitErrorRateTestEnabled)
                 .Where(isChecked => isChecked && !_isConfirming && OwnerWindow != null)
                 .ObserveOn(RxApp.MainThreadScheduler)

@@ -34,7 +34,7 @@ namespace NORMEMEX.Common.Product.Items
         /// capped at 1050. That cap is lower than two channels at their maximum (1500). Every entry
         /// starts at firmware 10.30.
         /// </summary>
-        private static readonly List<MultiDT6CurrentsProductItem> _ = new()
+        private static readonly List<MultiDT6CurrentsProductItem> _items = new()
         {
             new MultiDT6CurrentsProductItem { DriverType = 2, DriverSubtype = 18, StartFwMajorVersion = 10, StartFwMinorVersion = 30, DT6MinCurrent =300, DT6MaxCurrent =750, DT6TotalCurrent = 1050 },
             new MultiDT6CurrentsProductItem { DriverType = 2, DriverSubtype = 17, StartFwMajorVersion = 10, StartFwMinorVersion = 30, DT6MinCurrent = 50, DT6MaxCurrent = 850, DT6TotalCurrent = 1200 },
@@ -46,7 +46,7 @@ namespace NORMEMEX.Common.Product.Items
         /// </summary>
         public static List<MultiDT6CurrentsProductItem> GetList()
         {
-            return _;
+            return _items;
         }
     }
 }

@@ -140,7 +140,6 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             };
             var packet = BuildPacket(frame);
             var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
-                var temp = response;
             }, 200, true);
             return sent;
         }
@@ -926,7 +925,6 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             };
             var packet = BuildPacket(frame);
             var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
-                var reesult = response;
             }, 200, true);
             return sent;
         }
@@ -964,7 +962,6 @@ namespace NORMEMEX.Common.Protocols.TwoWire
             };
             var packet = BuildPacket(frame);
             var sent = HIDDeviceHandler.Instance.SendData(packet, (response) => {
-                var reesult = response;
             }, 200, true);
             return sent;
         }
