@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the firmware / announcement web service that 003_NORMEMEX/src/Helpers/HttpHelper.cs calls.
+# Stand-in for the firmware / announcement web service that NORMEMEX/src/Helpers/HttpHelper.cs calls.
 """Answers HttpHelper's routes from the files in files/:
 
   GET /api/firmware/version, /api/firmware/testVersion  -> the version text from firmware.json
