@@ -11,10 +11,13 @@ namespace NORMEMEX.Common.Diagnostic
         public ScanMetadata AddressScanMetadata { get; set; } = new ScanMetadata();
         public bool EnableBitErrorRateTest { get; set; } = false;
 
-        public async Task<byte?> SendWithRetryAsync(byte shortAddr, byte cmd, DaliAddressType addressType = DaliAddressType.SHORT_ADDRESS, int retries = 3, int delayMs = 100)
+        public async Task<byte?> SendWithRetryAsync(byte shortAddr, byte cmd, DaliAddressType addressType = DaliAddressType.SHORT_ADDRESS, int retries = 3, int delayMs = 100, byte? enableDeviceType = null)
         {
             for (int i = 0; i < retries; i++)
             {
+                // An application extended command needs its ENABLE DEVICE TYPE right before every
+                // attempt, since the enable covers only the next command.
+                if (enableDeviceType.HasValue) await DALIManager.SendEnableDeviceType(enableDeviceType.Value);
                 // Encode the address byte so the TX log shows the frame as sent on the bus.
                 byte encodedAddr = (byte)DaliAddress.GetDaliAddressByType(shortAddr, addressType);
                 byte[] txFrame = new byte[] { encodedAddr, cmd };

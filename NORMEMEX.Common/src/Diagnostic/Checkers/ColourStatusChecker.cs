@@ -32,17 +32,10 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
                 int addr = device.ShortAddress;
                 string groupStr = device.GroupAddresses.Any() ? " (G" + string.Join(",", device.GroupAddresses) + ")" : "";
 
-                // Command 0xF8 is sent by short address with up to 3 attempts, 100 ms apart.
-                // Enabling device type 8 must come before every colour query, since the query is
-                // sent as an extended command.
-                byte? response = null;
-                for (int attempt = 0; attempt < 3 && !response.HasValue; attempt++)
-                {
-                    if (attempt > 0) await Task.Delay(100, cancellationToken);
-                    await DALIManager.SendEnableDeviceType(8);
-                    response = await context.SendWithRetryAsync(
-                        (byte)addr, 0xF8, DaliAddressType.SHORT_ADDRESS, 1, 100);
-                }
+                // Command 0xF8 is sent by short address with up to 3 attempts, 100 ms apart, each
+                // after enabling device type 8, since the query is an extended command.
+                byte? response = await context.SendWithRetryAsync(
+                    (byte)addr, 0xF8, DaliAddressType.SHORT_ADDRESS, 3, 100, enableDeviceType: 8);
 
                 // A missing reply and 0xFF are both treated as no answer, so a status of 0xFF is
                 // never decoded.

@@ -137,15 +137,8 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
             // queries follow.
             foreach (var device in devices)
             {
-                // Each of up to 3 attempts, 100 ms apart, is sent right after its own enable.
-                byte? response = null;
-                for (int attempt = 0; attempt < 3 && !response.HasValue; attempt++)
-                {
-                    if (attempt > 0) await Task.Delay(100, cancellationToken);
-                    await DALIManager.SendEnableDeviceType(0x08);
-                    response = await context.SendWithRetryAsync(
-                        (byte)device.ShortAddress, 249, DaliAddressType.SHORT_ADDRESS, 1);
-                }
+                var response = await context.SendWithRetryAsync(
+                    (byte)device.ShortAddress, 249, DaliAddressType.SHORT_ADDRESS, enableDeviceType: 0x08);
                 // A 0xFF answer is dropped like no answer, so that device stores no
                 // colourTypeFeatures and is skipped by every later colour query.
                 if (response.HasValue && response.Value != 0xFF)
@@ -248,15 +241,8 @@ namespace NORMEMEX.Common.Diagnostic.Checkers
             var gearFeaturesValues = new Dictionary<int, byte>();
             foreach (var device in devices)
             {
-                // Each of up to 3 attempts, 100 ms apart, is sent right after its own enable.
-                byte? response = null;
-                for (int attempt = 0; attempt < 3 && !response.HasValue; attempt++)
-                {
-                    if (attempt > 0) await Task.Delay(100, cancellationToken);
-                    await DALIManager.SendEnableDeviceType(0x08);
-                    response = await context.SendWithRetryAsync(
-                        (byte)device.ShortAddress, 247, DaliAddressType.SHORT_ADDRESS, 1);
-                }
+                var response = await context.SendWithRetryAsync(
+                    (byte)device.ShortAddress, 247, DaliAddressType.SHORT_ADDRESS, enableDeviceType: 0x08);
                 // As with colourTypeFeatures, a 0xFF answer is treated like no answer.
                 if (response.HasValue && response.Value != 0xFF)
                 {
