@@ -121,7 +121,9 @@ namespace NORMEMEX.ViewModels.Controls.Configs
             set
             {
                 // In NFC mode the new curve resets MinimumLevel to the product's default for that
-                // curve. In DALI mode the minimum falls back to the physical minimum.
+                // curve. In DALI mode the minimum falls back to the physical minimum. The curve is
+                // stored first, so the level setters called below format for the new curve.
+                this.RaiseAndSetIfChanged(ref _AlogrithmCurve, value);
                 var mode = App.ServiceProvider.GetService<GlobalSetting>().InterfaceType;
                 if (mode == GlobalSetting.ProgramInterfaceType.NFC)
                 {
@@ -204,12 +206,12 @@ namespace NORMEMEX.ViewModels.Controls.Configs
                         PhysicalMinimumLevelProxi =
                             $"{((PhysicalMinimumLevel / 254.0) * 100).ToString("0.00")}%[{PhysicalMinimumLevel}]";
                     }
+                    // Assigning a set level to itself re-runs its setter, which rebuilds its text.
+                    if (PowerOnLevelValue.HasValue) PowerOnLevelValue = PowerOnLevelValue;
+                    if (SystemFailureLevelValue.HasValue) SystemFailureLevelValue = SystemFailureLevelValue;
                 }
 
-                // The field is stored only after the branches above. Setters called from inside
-                // them still see the previous curve, and the text assigned here is what ends up
-                // shown.
-                this.RaiseAndSetIfChanged(ref _AlogrithmCurve, value);
+                if (MaximumLevel.HasValue) MaximumLevel = MaximumLevel;
                 CheckLevelError();
             }
         }
