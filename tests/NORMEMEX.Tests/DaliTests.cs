@@ -193,6 +193,19 @@ public class DaliTests
 
         Assert.Equal((byte)230, await DALIManager.SendDataWithAnswer(0, 0xA1));
         Assert.Equal((byte)200, await DALIManager.SendDataWithAnswer(0, 0xA3));
+
+        var main = App.ServiceProvider.GetService<MainWindowViewModel>()!;
+        main.InterfaceIndex = 1; // the DALI tab
+        var channel = vm.DALISettingSubpageViewModel.Channel01VM;
+        channel.AlogrithmCurve = 0;
+        channel.AlogrithmCurve = 1; // linear: n / 254
+        Assert.Equal(("90.55", "78.74"), (channel.MaximumLevelProxmi, channel.PowerOnLevelProxmi));
+        main.InterfaceIndex = 0;
+
+        vm.SelectedNode = vm.DeviceNodes[0]; // the bus, which has no short address
+        vm.SaveCommand.Execute().Subscribe();
+        Assert.Contains("Operation failure", await Click("Ok"));
+        await Until(() => Opened.All(w => w is not Wnd_WritingFloat || !w.IsVisible));
     }
 
     [AvaloniaFact]

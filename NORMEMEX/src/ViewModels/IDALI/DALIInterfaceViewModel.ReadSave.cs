@@ -205,6 +205,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 catch (Exception ex)
                 {
                     LogHelper.PrintError($"OnSaveFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
+                    await CloseProgressBar();
                     await SendOperationFailureAsync();
                 }
                 finally
@@ -277,6 +278,7 @@ namespace NORMEMEX.ViewModels.IDALI
                 catch (Exception ex)
                 {
                     LogHelper.PrintError($"OnReadFunction_{index}: {ex.Message}, stack: {ex.StackTrace}");
+                    await CloseProgressBar();
                     await SendOperationFailureAsync();
                 }
                 finally
@@ -630,6 +632,7 @@ namespace NORMEMEX.ViewModels.IDALI
                                 }
                                 else
                                 {
+                                    sceneSettingViewModel.ColorTemperatureMask = false;
                                     var colorValueCT = ColorUtil.MirekToColorTemperature(sceneIntensityAndCTs[i].ColorTemperature);
                                     sceneSettingViewModel.ColorTemperatureValueModel.Value = colorValueCT;
                                     sceneSettingViewModel.ColorTemperatureText = $"{colorValueCT}K";
