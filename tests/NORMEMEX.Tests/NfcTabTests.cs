@@ -147,6 +147,11 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         Assert.Equal(Convert.FromHexString("02BC"), TagBytes(0x24, 2));   // AOC 700 mA
         Assert.Equal(0xC8, TagBytes(0x32, 1)[0]);                          // power-on level 200
         Assert.Equal(Convert.FromHexString("50FFFF000000057E40"), TagBytes(0x61, 9)); // emergency 80 %, lamp-on 360000 s
+
+        var channel = config.DALISettingSubpageViewModel.Channel01VM;
+        channel.AlogrithmCurve = 0;
+        channel.AlogrithmCurve = 1; // linear: the product's minimum shows as n / 254
+        Assert.Equal((channel.MinimumLevel!.Value / 254.0 * 100).ToString("0.00"), channel.MinimumLevelProxmi);
     }
 
     [AvaloniaFact]
@@ -167,7 +172,7 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         var lamp = Vm.FloorLampViewModel;
         lamp.AocViewModel.IsChecked = lamp.PIRViewModel.IsChecked = true;
         Assert.Equal("Read Completed!", await Run(() => Vm.OnRead()));
-        Assert.Equal((1, 500L, 60L), (Vm.TabIndex, lamp.AocViewModel.AocCh1, lamp.PIRViewModel.RunOnTime1));
+        Assert.Equal((1, 500L, 60L, "1.2.0"), (Vm.TabIndex, lamp.AocViewModel.AocCh1, lamp.PIRViewModel.RunOnTime1, Vm.ProductBasicInfo.FirmwareVersion));
         lamp.AocViewModel.AocCh1 = 600;
         Assert.Equal("Write Completed!", await Run(() => _ = Vm.OnWrite()));
         Assert.Equal(Convert.FromHexString("0258"), TagBytes(0x24, 2));
@@ -335,6 +340,6 @@ public class NfcTabTests(NfcTabFixture fx) : IClassFixture<NfcTabFixture>
         File.WriteAllText(wrong, "not a configuration");
         PickedFile.Into(Owner, wrong);
         Assert.Contains("Import config file failed", await Run(() => Vm.OnLoad()));
-        App.ServiceProvider.GetService<GlobalSetting>().LocalMode = false;
+        Assert.Contains("Please connect NFC reader first!", await Run(() => Vm.OnRead())); // still no local data
     }
 }

@@ -363,7 +363,7 @@ namespace NORMEMEX.ViewModels.FloorLamp
                 DeviceFamily = ProductInfoViewModel.DeviceFamily,
                 ProductModel = ProductInfoViewModel.ProductModel,
                 DeviceTypeName = ProductInfoViewModel.DeviceTypeName,
-                FirmwareVersion = ProductInfoViewModel.DeviceFamily,
+                FirmwareVersion = ProductInfoViewModel.FirmwareVersion,
                 DeviceType = ProductInfoViewModel.DeviceType,
                 DeviceSubtype = ProductInfoViewModel.DeviceSubType,
                 MinCurrent = ProductInfoViewModel.MinCurrent,

@@ -1115,10 +1115,6 @@ namespace NORMEMEX.ViewModels.INFC
 
                     if (fileExtension == FileExtensions.ENCRYPETED_NFC_CONFIG_FILE_EXT.ToUpper())
                     {
-                        // Local mode is set before parsing, so it stays on even if the file then
-                        // fails to load.
-                        _GlobalSetting.LocalMode = true;
-
                         using (var reader1 = new StreamReader(stream))
                         {
                             byte[] emfBytes = DataHelper.ReadFromStream(stream);
@@ -1150,6 +1146,9 @@ namespace NORMEMEX.ViewModels.INFC
 
                             if (retLoadFile)
                             {
+                                // Local mode is set only once the file has loaded, so a file that
+                                // fails leaves the next read on the tag.
+                                _GlobalSetting.LocalMode = true;
                                 // _ConfigType is kept so later reads and writes can force the NTAG
                                 // layout for NFCB in local mode.
                                 _ConfigType = config.Type;
@@ -1243,8 +1242,7 @@ namespace NORMEMEX.ViewModels.INFC
 
                             // 4. 设置配置并读取
                             _ConfigType = config.Type;
-                            // Local mode is set only after all checks pass, unlike the encrypted
-                            // path.
+                            // Local mode is set only after all checks pass.
                             _GlobalSetting.LocalMode = true;
 
                             if (config.Type == ConfigType.DMX)
