@@ -247,10 +247,14 @@ public class DALIDevice : IDevice
 
         /* Wait for the response ================> */
         var retSend = DALI.MasterHost.NativeIMaster.SendData(this.CurrentHandlePtr, sentPackage.FullBytes.ToArray());
-        // If the native send fails, the call returns at once without timeout and the subscriber
-        // stays attached.
+        // If the native send fails, the call detaches the subscriber and returns at once without
+        // timeout.
         if (retSend != DALI.MasterHost.NativeIMaster.StatusCode.OK)
         {
+            lock (_DataPublisher)
+            {
+                _DataPublisher.EventHappened -= SessionSubscriber.OnEventHappened;
+            }
             response.timeout = false;
             response.success = false;
             response.frames = new List<DALI.DaliFrame.FramePackage>();
@@ -274,6 +278,10 @@ public class DALIDevice : IDevice
         /* Time Out */
         if (!completed)
         {
+            lock (_DataPublisher)
+            {
+                _DataPublisher.EventHappened -= SessionSubscriber.OnEventHappened;
+            }
             response.timeout = true;
             response.success = false;
             response.frames = new List<DALI.DaliFrame.FramePackage>();

@@ -132,26 +132,28 @@ namespace NORMEMEX.ViewModels.IDALI
             // is the newest entry or is followed by exactly one entry that is neither a request
             // nor a no-answer response; a framing error also qualifies. Two or more entries after
             // the request leave the reference null, so a reply is matched only to the request
-            // directly before it.
-            DaliFrame.FramePackage? exResp = gFramePackages.LastOrDefault(x => x.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_16);
+            // directly before it. The list changes only on the UI thread, so the lookup reads a
+            // copy taken there.
+            var recorded = Dispatcher.UIThread.Invoke(() => gFramePackages.ToList());
+            DaliFrame.FramePackage? exResp = recorded.LastOrDefault(x => x.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_16);
 
             List<byte>? referenceFrame = null;
             var _paused = paused;
             var displayItem = true;
             if (exResp != null)
             {
-                var exRespIdx = gFramePackages.IndexOf(exResp);
-                if (exRespIdx == gFramePackages.Count - 1)
+                var exRespIdx = recorded.IndexOf(exResp);
+                if (exRespIdx == recorded.Count - 1)
                 {
                     referenceFrame = exResp.DataBytes;
                 }
-                else if (gFramePackages.Count - exRespIdx - 1 == 1)
+                else if (recorded.Count - exRespIdx - 1 == 1)
                 {
                     // && binds tighter than ||, so a framing error qualifies on its own, whatever
                     // the first two tests say.
-                    if (gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_16 &&
-                             gFramePackages.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_NO_ANSWER ||
-                             gFramePackages.Last().PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_FRAME_ERROR)
+                    if (recorded.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_16 &&
+                             recorded.Last().PayloadType != DaliFrame.FramePayloadType.RESPONSE_BITS_NO_ANSWER ||
+                             recorded.Last().PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_FRAME_ERROR)
                     {
                         referenceFrame = exResp.DataBytes;
                     }
