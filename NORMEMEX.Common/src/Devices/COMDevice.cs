@@ -89,10 +89,16 @@ public class COMDevice : IDevice
                 var INTERVAL = 5;
                 do
                 {
+                    // Each attempt starts with an empty buffer and its own 200 ms window, so a
+                    // late reply to an earlier frame is not taken as this one's.
+                    lock (DataBufferLocker)
+                    {
+                        _ReceivedDataBuffer.Clear();
+                    }
+                    isTimeOut = false;
+                    elapsed = 0;
                     sp.Write(data, 0, data.Length);
 
-                    // isTimeOut is never reset, so once the first attempt times out, the later
-                    // retries write the data again but skip waiting, and the method returns null.
                     while (isTimeOut == false)
                     {
                         lock (DataBufferLocker)
