@@ -98,6 +98,7 @@ namespace NORMEMEX.ViewModels
                     }
                     catch (Exception e)
                     {
+                        this.IsDownloadingFile = false;
                         await MessageBoxManager.GetMessageBoxStandard("Error", e.Message,
                             ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error,
                             Avalonia.Controls.WindowStartupLocation.CenterScreen).ShowAsync();

@@ -300,12 +300,11 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     }
 
                     var dt = DateTime.Now;
-                    // The production week is the two-digit year plus the ISO week divided by 52.
-                    // For example, week 13 of year 24 gives 24 + 0.25, written as "24.25". Week 52
-                    // or 53 gives a value of one or more, which lands on the next year's whole
-                    // number or beyond.
-                    float year = Convert.ToInt32(dt.ToString("yy"));
-                    float week = ISOWeek.GetWeekOfYear(dt) / 52.0f;
+                    // The production week is the two-digit ISO year plus the ISO week divided by
+                    // 52. For example, week 13 of year 24 gives 24 + 0.25, written as "24.25".
+                    // Weeks 52 and 53 count as week 51, so the value stays below the next year.
+                    float year = ISOWeek.GetYear(dt) % 100;
+                    float week = Math.Min(ISOWeek.GetWeekOfYear(dt), 51) / 52.0f;
                     // The number is formatted with the current culture, so the decimal separator
                     // can be a comma. The bytes written follow that text.
                     string prodWeek = $"{year + week}";
