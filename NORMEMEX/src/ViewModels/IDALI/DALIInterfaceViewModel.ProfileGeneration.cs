@@ -305,9 +305,8 @@ public partial class DALIInterfaceViewModel : ViewModelBase, IInterfaceView
                     // Weeks 52 and 53 count as week 51, so the value stays below the next year.
                     float year = ISOWeek.GetYear(dt) % 100;
                     float week = Math.Min(ISOWeek.GetWeekOfYear(dt), 51) / 52.0f;
-                    // The number is formatted with the current culture, so the decimal separator
-                    // can be a comma. The bytes written follow that text.
-                    string prodWeek = $"{year + week}";
+                    // The number is written with a point, whatever the culture.
+                    string prodWeek = (year + week).ToString(CultureInfo.InvariantCulture);
 
                     // The buffer is two zero bytes, then up to 7 version bytes, then up to 4
                     // serial bytes, so at most 13 bytes.
