@@ -132,9 +132,9 @@ namespace NORMEMEX.ViewModels.IDALI
             // is the newest entry or is followed by exactly one entry that is neither a request
             // nor a no-answer response; a framing error also qualifies. Two or more entries after
             // the request leave the reference null, so a reply is matched only to the request
-            // directly before it. The list changes only on the UI thread, so the lookup reads a
-            // copy taken there.
-            var recorded = Dispatcher.UIThread.Invoke(() => gFramePackages.ToList());
+            // directly before it. So only the last two entries matter, and as the list changes
+            // only on the UI thread, the lookup reads a copy of them taken there.
+            var recorded = Dispatcher.UIThread.Invoke(() => gFramePackages.TakeLast(2).ToList());
             DaliFrame.FramePackage? exResp = recorded.LastOrDefault(x => x.PayloadType == DaliFrame.FramePayloadType.RESPONSE_BITS_16);
 
             List<byte>? referenceFrame = null;
